@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses BlobState behaviour unchanged.
+/// </summary>
+public class LittleBlobState : BlobState
+{
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// MediumBlobState is a specific type of blob so it extends BlobState 
+public class MediumBlobState : BlobState
+{
+}
