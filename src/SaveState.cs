@@ -33,7 +33,7 @@ public class SaveState
     /// <summary>
     /// Returns defValue when the key is missing, when no conversion applies, or when conversion
     /// throws. JSON numbers come back as long or double, so int and float keys are narrowed; other
-    /// stored values arrive as JToken and are converted with ToObject.
+    /// stored values arrive as JToken and are converted once with ToObject.
     /// </summary>
     public T Get<T>(string key, T defValue)
     {
@@ -60,7 +60,10 @@ public class SaveState
                     }
                     else if (value is JToken)
                     {
-                        return ((JToken)value).ToObject<T>();
+                        // Kept in place of the token, so a value changed in place is saved.
+                        T converted = ((JToken)value).ToObject<T>();
+                        saveData[key] = converted;
+                        return converted;
                     }
                 }
                 catch

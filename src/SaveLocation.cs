@@ -1,0 +1,9 @@
+/// <summary>
+/// Where SaveSystem keeps its files.
+/// </summary>
+public enum SaveLocation
+{
+    GameFolder,
+    MyDocuments,
+    PersistentDataPath
+}
