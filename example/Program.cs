@@ -14,6 +14,10 @@ public static class Program
     {
         Scenes.Register();
         EngineHost.LoadFirstScene(Scenes.MainMenu);
+        if (args.Length > 0)
+        {
+            Scenes.PlayLevelFromEditor(args[0]);
+        }
         EngineHost.RunFor(0.5f);
         PrintStatus();
 
@@ -46,6 +50,19 @@ public static class Program
             case "frames":
                 EngineHost.Step(int.Parse(words[1], CultureInfo.InvariantCulture));
                 return true;
+            case "music":
+            case "sfx":
+            case "volume":
+                return AudioCommands.Run(words);
+            case "click":
+            case "drag":
+            case "key":
+            case "axis":
+            case "nav":
+            case "touch":
+                return MenuCommands.Run(words);
+            case "path":
+                return LevelObjectCommands.Run(words);
         }
         return false;
     }
@@ -53,5 +70,14 @@ public static class Program
     private static void PrintStatus()
     {
         Console.WriteLine("[Screen] scene: " + SceneManager.GetActiveScene().name);
+        Scenes.PrintLevelStatus();
+        Scenes.PrintPlayerStatus();
+        Console.WriteLine(AudioCommands.Status());
+        string menus = MenuCommands.Status();
+        if (menus.Length > 0)
+        {
+            Console.WriteLine(menus);
+        }
+        Console.Write(LevelObjectCommands.Status());
     }
 }

@@ -17,6 +17,8 @@ public static partial class Scenes
     public static void Register()
     {
         EngineHost.RegisterScene(MainMenu, BuildMainMenu);
+        RegisterLevelScenes();
+        RegisterEnemyLevel();
     }
 
     /// <summary>
@@ -35,6 +37,8 @@ public static partial class Scenes
         {
             BuildSceneNavigator();
         }
+        BuildMenus();
+        BuildAudio();
     }
 
     private static void BuildSceneNavigator()
@@ -48,7 +52,9 @@ public static partial class Scenes
         EngineHost.SetField(navigator, "creditsScreen", SceneRef(Credits));
         var levels = new object[SceneNavigator.TOTAL_LEVELS];
         levels[0] = SceneRef(FirstLevel);
+        levels[1] = SceneRef(EnemyLevel);
         EngineHost.SetField(navigator, "levels", Serialized.ArrayOf(typeof(SceneNavigator), "SceneRef", levels));
+        EngineHost.SetField(navigator, "cutscenes", Serialized.ArrayOf(typeof(SceneNavigator), "Cutscene", Serialized.New(typeof(SceneNavigator), "Cutscene", "cutsceneData", IntroCutscene, "levelIndex", 0)));
     }
 
     private static object SceneRef(string name)

@@ -85,7 +85,7 @@ public class SaveSystem : MonoBehaviour
             // A missing version reads as Version.Zero, so a session without one is also cleared.
             if (savedVersion != ProjectSettings.GameVersion)
             {
-                currentSession.DeleteAll();
+                ClearSession();
                 Debug.LogWarning("Save file version did not match current game version. The save data has been deleted.");
             }
             // The stamp is written even when nothing changed, so the next save records the current
@@ -131,7 +131,24 @@ public class SaveSystem : MonoBehaviour
         if (instance != null)
         {
             instance.currentSession = new SaveState();
+            ClearSession();
         }
+    }
+
+    /// <summary>
+    /// Empties the session and writes its defaults, for a new session and a cleared one alike.
+    /// </summary>
+    public static void ClearSession()
+    {
+        LevelStats[] levelStats = new LevelStats[80];
+        // The fresh defaults are infinite best time and 0 stars for each of the 80 levels. These
+        // are written back after DeleteAll so the session still has the keys that other code
+        // reads.
+        levelStats.Populate (new LevelStats (float.PositiveInfinity, 0));
+        SaveSystem.Session.DeleteAll ();
+        SaveSystem.Session.Set ("Game.LevelStats", levelStats);
+        SaveSystem.Session.Set ("Game.LevelProgress", 0);
+        SaveSystem.Session.Set ("Game.TotalStars", 0);
     }
 
     public static void SaveSession()

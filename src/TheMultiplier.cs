@@ -194,7 +194,7 @@ public class TheMultiplier : BlobAI
 
         // A new path is requested when none exists and the pathfinder is idle, or when the refresh
         // interval has passed, so the route follows a moving target.
-        if ((currentPath == null && PathFinding.Pathfinder.Instance.Result == Pathfinder.Status.Ready) // only if the path isn't calculated yet
+        if ((currentPath == null && PathFinding.Pathfinder.Instance.Result == Pathfinder.PathResult.Success) // only if the path isn't calculated yet
             || Time.time - lastPathCalculationTime > refreshPathInterval)
         {
             CalculatePath();

@@ -193,7 +193,7 @@ public class TheSpitter : BlobAI
         Stop();
         // && binds tighter than ||, so this repaths either when there is no path and the last
         // search succeeded, or whenever the refresh interval has passed.
-        if (currentPath == null && Pathfinder.Instance.Result == Pathfinder.StatusCode.Success || Time.time - lastPathCalculationTime > refreshPathInterval)
+        if (currentPath == null && Pathfinder.Instance.Result == Pathfinder.PathResult.Success || Time.time - lastPathCalculationTime > refreshPathInterval)
         {
             CalculatePath();
         }

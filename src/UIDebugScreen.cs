@@ -124,21 +124,13 @@ public class UIDebugScreen : MenuState
     public void DeleteSaveData ()
     {
         // Delete the session data
-        LevelStats[] levelStats = new LevelStats[80];
-        // The fresh defaults are infinite best time and 0 stars for each of the 80 levels. These
-        // are written back after DeleteAll so the session still has the keys that other code
-        // reads.
-        levelStats.Populate (new LevelStats (float.PositiveInfinity, 0));
-        SaveSystem.Session.DeleteAll ();
-        SaveSystem.Session.Set ("Game.LevelStats", levelStats);
-        SaveSystem.Session.Set ("Game.LevelProgress", 0);
-        SaveSystem.Session.Set ("Game.TotalStars", 0);
+        SaveSystem.ClearSession ();
     }
 
     // Button: UnlockLevelsButton
     public void UnlockAllLevels ()
     {
-        // A progress value of 80 matches the size of the stats array written above.
+        // A progress value of 80 matches the size of the stats array written by SaveSystem.ClearSession.
         SaveSystem.Session.Set ("Game.LevelProgress", 80);
     }
 

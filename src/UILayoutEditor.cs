@@ -106,7 +106,7 @@ public class UILayoutEditor : MenuState
 
         // Add a listener to our ui scale slider
         uiScale.onValueChanged.AddListener (
-            (float value) => SaveSystem.GlobalState.Set ("UI.Scale", value));
+            (float value) => SaveKeyCollection.GlobalKeys.uiScale.Value = value);
     }
 	
 	//---------------------- Editor ----------------------//

@@ -53,6 +53,7 @@ public class UILevelSelectScreen : MenuState
 
         // Disable the previous button since it doesn't make sense for a new level select screen
         previousButton.SetActive (false);
+        nextButton.SetActive (true);
 
         // It is possible for a player to have completed all levels mid-play session, but we should never create new profiles into this
         if (worldIndex == SceneNavigator.NumberOfPlayableWorlds - 1)

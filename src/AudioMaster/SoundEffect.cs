@@ -69,7 +69,7 @@ namespace AudioMaster
 				// skipped.
 				if (m_fadeOut)
 				{
-					Volume = Mathf.MoveTowards(Volume, 0f, m_fadeOutSpeed * Time.deltaTime);
+					Volume = Mathf.MoveTowards(Volume, 0f, m_fadeOutSpeed * (IgnoreTimescale ? Time.unscaledDeltaTime : Time.deltaTime));
 
 					if (Volume <= 0f)
 					{

@@ -107,6 +107,8 @@ namespace AudioMaster
 				track.audioSettings = m_defaultAudioSettings;
 			}
 
+			// A reused object may keep its FollowTransform; a null Target keeps it at this point.
+			soundEffect.GetOrAddComponent<FollowTransform>().Target = null;
 			soundEffect.transform.position = position;
 			soundEffect.IgnoreTimescale = m_ignoreTimescale;
 			soundEffect.Volume = m_muted ? 0 : track.volume * m_volume;

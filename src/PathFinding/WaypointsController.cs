@@ -39,6 +39,10 @@ namespace PathFinding
         {
             float minDistance = float.PositiveInfinity;
             Node closesNode = null;
+            if (_waypoints == null)
+            {
+                return null;
+            }
             for(int i = 0; i < _waypoints.Count; i++)
             {
                 // Comparing squared lengths gives the same order as real distances, e.g. 9 < 16

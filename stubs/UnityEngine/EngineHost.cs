@@ -66,6 +66,12 @@ namespace UnityEngine
             return new GameObject(name, true);
         }
 
+        /// <summary>A blank audio asset of that length in seconds, as an imported sound file is to the game.</summary>
+        public static AudioClip NewAudioClip(string name, float length)
+        {
+            return new AudioClip(name, length);
+        }
+
         /// <summary>Sets a field by name (private and base-class fields too), as a scene file would.</summary>
         public static void SetField(object target, string fieldName, object value)
         {
@@ -83,6 +89,31 @@ namespace UnityEngine
                 value = field.FieldType.IsEnum ? Enum.ToObject(field.FieldType, value) : Convert.ChangeType(value, field.FieldType);
             }
             field.SetValue(target, value);
+        }
+
+        // ---------------- Input ----------------
+
+        /// <summary>A key, joystick button or mouse button (KeyCode.Mouse0..2) goes down or up; seen from the next frame.</summary>
+        public static void SetKey(KeyCode key, bool down)
+        {
+            Input.SetKey(key, down);
+        }
+
+        /// <summary>The first joystick's axis by number, -1..1.</summary>
+        public static void SetJoystickAxis(int axis, float value)
+        {
+            Input.SetJoystickAxis(axis, value);
+        }
+
+        public static void SetMousePosition(Vector2 position)
+        {
+            Input.mousePosition = position;
+        }
+
+        /// <summary>A finger touches (Began), moves (Moved) or lifts (Ended) at a screen point.</summary>
+        public static void SetTouch(int fingerId, Vector2 position, TouchPhase phase)
+        {
+            Input.SetTouch(fingerId, position, phase);
         }
 
         // ---------------- Frames ----------------
@@ -111,6 +142,7 @@ namespace UnityEngine
                 ProcessInvokes();
                 RunPendingStarts();
                 CallOnAll("LateUpdate");
+                Camera.RenderAll();
                 Coroutines.ResumeEndOfFrame();
                 ProcessDestroys();
                 SceneManagement.SceneManager.ProcessPendingLoads();
@@ -118,6 +150,7 @@ namespace UnityEngine
             }
             finally
             {
+                Input.EndFrame();
                 Time.EndFixedStep();
                 inFrame = false;
             }
@@ -191,6 +224,7 @@ namespace UnityEngine
             SceneManagement.SceneManager.Reset();
             Screen.Reset();
             QualitySettings.vSyncCount = 1;
+            Input.Reset();
         }
 
         // ---------------- Registry ----------------

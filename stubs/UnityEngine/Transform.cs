@@ -245,6 +245,12 @@ namespace UnityEngine
         }
 
         // Moves along the object's own axes (Space.Self), as Unity's default does.
+        /// <summary>Turns by Euler angles (degrees) about the object's own axes.</summary>
+        public void Rotate(Vector3 eulers)
+        {
+            localRotationValue = localRotationValue * Quaternion.Euler(eulers);
+        }
+
         public void Translate(Vector3 translation)
         {
             position = position + rotation * translation;

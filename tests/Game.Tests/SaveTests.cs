@@ -33,7 +33,7 @@ public class SaveTests
         EngineHost.Quit();
 
         GameRun.Start(dir);
-        Assert.False(SaveSystem.Session.Has(SaveKeyCollection.GAME_LEVEL_PROGRESS));
+        Assert.Equal(0, SaveSystem.Session.Get(SaveKeyCollection.GAME_LEVEL_PROGRESS, -1));
         Assert.Contains(EngineHost.Log, line => line.Contains("Save file version did not match"));
     }
 

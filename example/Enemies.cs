@@ -1,0 +1,551 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using PathFinding;
+using UnityEngine;
+using UnityEngine.Events;
+using A = PathFinding.Node.AIAction;
+
+/// <summary>
+/// The enemies as a level scene holds them: one of each blob with its components, serialized fields
+/// and event wiring, the projectile and paint-tube prefabs, and the waypoint graph that the two
+/// bosses' A* paths run over. Each enemy stands in a bay of its own on a ground strip (layer 22).
+/// </summary>
+public static partial class Scenes
+{
+    private const float Bay = 24f;
+
+    public const string EnemyLevel = "World_1_Level_2";
+
+    private static void RegisterEnemyLevel()
+    {
+        EngineHost.RegisterScene(EnemyLevel, BuildEnemyLevel);
+    }
+
+    /// <summary>
+    /// World 1, level 2: the player starts at x 0; one of each enemy stands in a bay of its own,
+    /// 24 units wide, from x 8 eastwards; the portal is past the last bay.
+    /// </summary>
+    private static void BuildEnemyLevel()
+    {
+        Ground("GroundWest", new Vector2(-5f, -1f), new Vector2(8f, 0f));
+        PlayerParts.AddCheckpoint("Checkpoint0", 0, new Vector2(0f, 0.8f));
+        var portalSpawnPoint = new GameObject("PortalSpawnPoint");
+        portalSpawnPoint.transform.position = new Vector3(8f + 16 * Bay + 4f, 2f, 0f);
+        PlaceEnemies(8f, 0f);
+    }
+
+    /// <summary>
+    /// Places one of each enemy, bay after bay to the right of x, on ground whose top is at y.
+    /// </summary>
+    public static void PlaceEnemies(float x, float y)
+    {
+        Ground("EnemyGround", new Vector2(x, y - 1f), new Vector2(x + 16 * Bay + 8f, y));
+        Func<Vector2, BlobAI>[] kinds = { Medium, Large, Speedy, Bludgeon, Cloud, Knight, Bat, Butterfly, Giant, Legion, Unstable, Psychedelic, Little, Mover, Multiplier, Spitter };
+        for (int i = 0; i < kinds.Length; i++)
+        {
+            kinds[i](new Vector2(x + i * Bay + Bay / 2f, y));
+        }
+    }
+
+    /// <summary>The middle of the bay of the enemy kind at that index of the list above, in the enemy level.</summary>
+    public static Vector2 BayOf(int index)
+    {
+        return new Vector2(8f + index * Bay + Bay / 2f, 0f);
+    }
+
+    // ---------------- The blob kinds (at = the middle of the bay, on the ground) ----------------
+
+    public static MediumBlobAI Medium(Vector2 at)
+    {
+        return Blob<MediumBlobAI, MediumBlobState>("MediumBlob", at, AttackColor.RED, 2, BlobClass.Medium, 4f);
+    }
+
+    public static LargeBlobAI Large(Vector2 at)
+    {
+        var ai = Blob<LargeBlobAI, BlobState>("LargeBlob", at, AttackColor.BLUE, 3, BlobClass.Large, 4f,
+            Clip("isThrowing", 0.4f, "FirePaintball", 0.8f, "SwitchToPatrolling"),
+            Clip("isHurt", 0.3f, "OnHurtAnimationCompleated"));
+        ai.paintball = Projectile<EnemyPaintball>("EnemyPaintball");
+        return ai;
+    }
+
+    public static SpeedyBlobAI Speedy(Vector2 at)
+    {
+        var ai = Blob<SpeedyBlobAI, SpeedyBlobState>("SpeedyBlob", at, AttackColor.YELLOW, 2, BlobClass.Speedy, 6f);
+        EngineHost.SetField(ai.GetComponent<SpeedyBlobState>(), "speedyBlobAI", ai);
+        return ai;
+    }
+
+    public static BludgeonBlobAI Bludgeon(Vector2 at)
+    {
+        return Blob<BludgeonBlobAI, BlobState>("BludgeonBlob", at, AttackColor.RED, 3, BlobClass.Bludgeon, 4f,
+            Clip("isAttacking", 0.4f, "WhipAttack", 0.8f, "SwitchToPatrolling"));
+    }
+
+    public static CloudBlobAI Cloud(Vector2 at)
+    {
+        return Blob<CloudBlobAI, BlobState>("CloudBlob", at, AttackColor.YELLOW, 2, BlobClass.Cloud, 4f,
+            Clip("isAttacking", 0.4f, "WhipAttack", 0.8f, "SwitchToPatrolling"),
+            Clip("isIdle", 0.3f, "OnFlipAnimationComplited"));
+    }
+
+    public static KnightBlobAI Knight(Vector2 at)
+    {
+        return Blob<KnightBlobAI, BlobState>("KnightBlob", at, AttackColor.BLUE, 3, BlobClass.Knight, 4f,
+            Clip("isAttacking", 0.1f, "ChargeBegin", 0.5f, "ChargeAttack", 0.9f, "ChargeEnd"),
+            Clip("isTurning", 0f, "TurnBegin", 0.3f, "TurnEnd"));
+    }
+
+    /// <summary>Flies 3 units up; a solid child collider with a BlobFallTrigger lands it when shot down.</summary>
+    public static BatBlobAI Bat(Vector2 at)
+    {
+        var ai = Blob<BatBlobAI, BatBlobState>("BatBlob", at + Vector2.up * 3f, AttackColor.RED, 2, BlobClass.Bat, 4f,
+            Clip("isAttacking", 0.3f, "FirePaintball", 0.6f, "OnAttackingAnimationCompleted"),
+            Clip("isTakingOff", 0.5f, "OnTakeOffAnimationCompleted"));
+        EngineHost.SetField(ai, "laserball", Projectile<EnemyLaserball>("EnemyLaserball"));
+        EngineHost.SetField(ai, "obstaclesMask", (LayerMask)(1 << GroundLayer));
+        var state = ai.GetComponent<BatBlobState>();
+        EngineHost.SetField(state, "onBlobShotDown", Event(ai.OnShotDown));
+        FallTrigger(ai, state.FallStun);
+        return ai;
+    }
+
+    public static ButterflyBlobAI Butterfly(Vector2 at)
+    {
+        var ai = Blob<ButterflyBlobAI, ButterflyBlobState>("ButterflyBlob", at + Vector2.up * 3f, AttackColor.YELLOW, 2, BlobClass.Butterfly, 4f,
+            Clip("isTakingOff", 0.5f, "OnTakeOffAnimationCompleted"));
+        EngineHost.SetField(ai, "obstaclesMask", (LayerMask)(1 << GroundLayer));
+        var state = ai.GetComponent<ButterflyBlobState>();
+        EngineHost.SetField(state, "onBlobShotDown", Event(ai.OnShotDown));
+        FallTrigger(ai, state.FallStun);
+        return ai;
+    }
+
+    /// <summary>Stands still and throws boomerangs; only a boomerang hit back into it stuns it.</summary>
+    public static GiantBlobAI Giant(Vector2 at)
+    {
+        var ai = Blob<GiantBlobAI, GiantBlobState>("GiantBlob", at + Vector2.up, AttackColor.BLUE, 4, BlobClass.Giant, 0f,
+            Clip("isAttacking", 0.4f, "FireBoomerang", 0.8f, "OnAttackAnimationCompleated"),
+            Clip("isHurt", 0.3f, "OnHurtAnimationCompleated"));
+        ai.GetComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+        ai.gameObject.AddComponent<EdgeCollider2D>().isTrigger = true;
+        EngineHost.SetField(ai, "obstaclesMask", (LayerMask)(1 << GroundLayer));
+        var boomerang = Projectile<EnemyBoomerang>("EnemyBoomerang");
+        EngineHost.SetField(boomerang, "groundLayer", (LayerMask)(1 << GroundLayer));
+        EngineHost.SetField(ai, "boomerang", boomerang);
+        return ai;
+    }
+
+    /// <summary>Hops along its patrol; when hurt it splits into three minions that jump at the player.</summary>
+    public static LegionBlobAI Legion(Vector2 at)
+    {
+        var group = new GameObject("Legion");
+        var ai = Blob<LegionBlobAI, LegionBlobState>("LegionBlob", at, AttackColor.RED, 3, BlobClass.Legion, 4f,
+            Loop(1f, 0.2f, "JumpBegin", 0.7f, "JumpEnd"),
+            Clip("isSplitting", 0.5f, "OnSplitAnimationCompleted"));
+        ai.transform.SetParent(group.transform);
+        EngineHost.SetField(ai, "parent", group);
+
+        var minions = new GameObject("LegionMinions");
+        minions.transform.SetParent(group.transform);
+        minions.transform.position = at + Vector2.up * 2f;
+        var legionMinions = minions.AddComponent<LegionMinions>();
+        EngineHost.SetField(legionMinions, "parent", group);
+        EngineHost.SetField(legionMinions, "legionBlob", ai.gameObject);
+        EngineHost.SetField(ai, "legionMinions", minions);
+        EngineHost.SetField(ai, "spawnMinionsRelative", true);
+        for (int i = 0; i < 3; i++)
+        {
+            var minion = Blob<LegionBlobLittleAI, LittleBlobState>("LegionMinion" + i, at + new Vector2(i - 1f, 2f), AttackColor.RED, 1, BlobClass.Legion, 0f,
+                Clip("jump", 0.1f, "JumpBegin", 0.5f, "JumpEnd", 0.6f, "OnJumpAnimationCompleted"));
+            minion.transform.SetParent(minions.transform);
+            minion.GetComponent<Rigidbody2D>().isKinematic = false;
+            minion.GetComponent<LittleBlobState>().OnBlobKilled.AddListener(_ => legionMinions.LegionBlobLittleKilled(minion));
+        }
+        return ai;
+    }
+
+    /// <summary>Cycles its colour; a hit of another colour blows it up, hurting a player close by.</summary>
+    public static UnstableBlobAI Unstable(Vector2 at)
+    {
+        return Blob<UnstableBlobAI, UnstableBlobState>("UnstableBlob", at, AttackColor.RED, 1, BlobClass.Unstable, 0f);
+    }
+
+    public static PsychedelicBlobAI Psychedelic(Vector2 at)
+    {
+        return Blob<PsychedelicBlobAI, BlobState>("PsychedelicBlob", at, AttackColor.RED, 2, BlobClass.Psychedelic, 4f,
+            Loop(0.6f, 0.1f, "JumpBegin", 0.5f, "JumpEnd"));
+    }
+
+    public static LittleBlobAI Little(Vector2 at)
+    {
+        return Blob<LittleBlobAI, LittleBlobState>("LittleBlob", at, AttackColor.YELLOW, 1, BlobClass.Little, 0f);
+    }
+
+    public static TheMover Mover(Vector2 at)
+    {
+        var ai = Blob<TheMover, BlobState>("TheMover", at + Vector2.up, AttackColor.RED, 20, BlobClass.Boss, 6f,
+            Loop("IsAttacking", 0.9f, 0.5f, "WhipAttack", 0.9f, "AttackingAnimationComplete"),
+            Clip("IsHurt", 0.3f, null),
+            Clip("IsDead", 0.5f, "OnDeadAnimationCompleted"));
+        ai.GetComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+        return ai;
+    }
+
+    /// <summary>
+    /// The boss that spits little blobs (unstable ones below 11 health), walking, jumping and falling
+    /// along A* paths over a platform of its bay.
+    /// </summary>
+    public static TheMultiplier Multiplier(Vector2 at)
+    {
+        var ai = Boss<TheMultiplier>("TheMultiplier", at, Clip("IsAttacking", 0.2f, "SpittingAnimationStart", 0.5f, "ThrowLittleBlob", 1f, "SpittingAnimationComplete"));
+        ai.waypointController = BossWaypoints(at);
+        ai.obstaclesMask = ai.groundMask = 1 << GroundLayer;
+        ai.mainCollider = ai.GetComponents<BoxCollider2D>()[1];
+        ai.spitBasePositionObject = SpitBase(ai);
+        ai.littleBlob = Blob<LittleBlobAI, LittleBlobState>(EngineHost.NewPrefab("LittleBlob"), Vector2.zero, AttackColor.RED, 1, BlobClass.Little, 0f);
+        ai.unstableBlob = Blob<UnstableBlobAI, UnstableBlobState>(EngineHost.NewPrefab("UnstableBlob"), Vector2.zero, AttackColor.BLUE, 3, BlobClass.Unstable, 0f);
+        return ai;
+    }
+
+    /// <summary>The boss that spits paintballs (three at a time below 40% health), on A* paths too.</summary>
+    public static TheSpitter Spitter(Vector2 at)
+    {
+        var ai = Boss<TheSpitter>("TheSpitter", at, Clip("IsAttacking", 0.2f, "SpittingAnimationStart", 0.5f, "SpitAttack", 1f, "SpittingAnimationComplete"));
+        ai.waypointController = BossWaypoints(at);
+        ai.obstaclesMask = ai.groundMask = 1 << GroundLayer;
+        ai.mainCollider = ai.GetComponents<BoxCollider2D>()[1];
+        ai.spitBasePositionObject = SpitBase(ai);
+        ai.paintBall = Projectile<EnemyPaintball>("EnemyPaintball");
+        return ai;
+    }
+
+    /// <summary>
+    /// A WaypointsController whose waypointsObject has one Waypoint child per point; each link is
+    /// a connection (from, to, action) as the editor would author it.
+    /// </summary>
+    public static WaypointsController BuildWaypoints(Vector2[] points, params (int from, int to, Node.AIAction action)[] links)
+    {
+        var nodes = new GameObject("Waypoints");
+        var waypoints = new Waypoint[points.Length];
+        for (int i = 0; i < points.Length; i++)
+        {
+            var child = new GameObject("Waypoint" + i);
+            child.transform.SetParent(nodes.transform);
+            child.transform.position = points[i];
+            waypoints[i] = child.AddComponent<Waypoint>();
+        }
+        foreach (var link in links)
+        {
+            waypoints[link.from].connections.Add(new WaypointsController.WaypointGameObjectConnection { toNodeObject = waypoints[link.to].gameObject, action = link.action });
+        }
+        var controller = new GameObject("WaypointsController").AddComponent<WaypointsController>();
+        controller.waypointsObject = nodes;
+        return controller;
+    }
+
+    // ---------------- Parts ----------------
+
+    /// <summary>
+    /// A blob: sprite, animator with its clips, kinematic body, trigger box, its state and AI with
+    /// patrol waypoints halfSpan either side (pursuit limits twice that), events wired as in the scene.
+    /// </summary>
+    private static TAI Blob<TAI, TState>(string name, Vector2 at, AttackColor color, int health, BlobClass kind, float halfSpan, params EnemyAnimator.Clip[] clips)
+        where TAI : BlobAI where TState : BlobState
+    {
+        return Blob<TAI, TState>(new GameObject(name), at, color, health, kind, halfSpan, clips);
+    }
+
+    private static TAI Blob<TAI, TState>(GameObject go, Vector2 at, AttackColor color, int health, BlobClass kind, float halfSpan, params EnemyAnimator.Clip[] clips)
+        where TAI : BlobAI where TState : BlobState
+    {
+        string name = go.name;
+        go.tag = "Enemy";
+        go.transform.position = at + Vector2.up * 0.5f;
+        go.AddComponent<SpriteRenderer>();
+        go.AddComponent<Animator>();
+        go.AddComponent<Rigidbody2D>().isKinematic = true;
+        go.AddComponent<BoxCollider2D>().isTrigger = true;
+        var state = go.AddComponent<TState>();
+        EngineHost.SetField(state, "startHealth", health);
+        EngineHost.SetField(state, "attackableColor", color);
+        EngineHost.SetField(state, "blobClass", kind);
+        EngineHost.SetField(state, "dropCount", 2);
+        EngineHost.SetField(state, "paintTubePrefabs", new[] { PaintTube() });
+        var ai = go.AddComponent<TAI>();
+        if (halfSpan > 0f)
+        {
+            EngineHost.SetField(ai, "patrolWaypoints", Marks(name + "Patrol", go.transform.position, halfSpan));
+            EngineHost.SetField(ai, "pursuitLimit", Marks(name + "Limit", go.transform.position, 2f * halfSpan));
+        }
+        var animator = go.AddComponent<EnemyAnimator>();
+        animator.clips.Add(Clip("isHurt", 0.3f, "OnHurtAnimationCompleted"));
+        animator.clips.Add(Clip("isDead", 0.5f, "OnDeadAnimationCompleted"));
+        animator.clips.AddRange(clips);
+        return ai;
+    }
+
+    private static T Boss<T>(string name, Vector2 at, EnemyAnimator.Clip attack) where T : BlobAI
+    {
+        var ai = Blob<T, BlobState>(name, at + new Vector2(-6f, 1f), AttackColor.RED, 30, BlobClass.Boss, 0f, attack,
+            Clip("IsHurt", 0.3f, "OnHurtAnimationCompleted"),
+            Clip("IsDead", 0.5f, "KilledAnimationComplete"),
+            Loop("IsJumping", 0.3f, 0.3f, "StartJumpingAnimationComplete"));
+        ai.GetComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+        var body = ai.GetComponent<Rigidbody2D>();
+        body.isKinematic = false;
+        body.mass = 2f;
+        ai.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(1.8f, 2f);
+        EngineHost.SetField(ai, "patrolWaypoints", Marks(name + "Patrol", ai.transform.position, 8f));
+        EngineHost.SetField(ai, "pursuitLimit", Marks(name + "Limit", ai.transform.position, 11f));
+        return ai;
+    }
+
+    /// <summary>
+    /// The bay's path graph: floor either side of a 2-unit platform in the middle; walk along the
+    /// floor, jump up onto the platform, fall off it.
+    /// </summary>
+    private static WaypointsController BossWaypoints(Vector2 at)
+    {
+        Ground("BossPlatform", at + new Vector2(-2f, 0f), at + new Vector2(2f, 2f));
+        float y = at.y + 1f;
+        return BuildWaypoints(new[] { new Vector2(at.x - 10f, y), new Vector2(at.x - 4f, y), new Vector2(at.x, y + 2f), new Vector2(at.x + 4f, y), new Vector2(at.x + 10f, y) },
+            (0, 1, A.Walk), (1, 0, A.Walk), (1, 2, A.Jump), (2, 1, A.Fall), (2, 3, A.Fall), (3, 2, A.Jump), (3, 4, A.Walk), (4, 3, A.Walk));
+    }
+
+    private static GameObject SpitBase(BlobAI boss)
+    {
+        var spit = new GameObject("SpitBase");
+        spit.transform.SetParent(boss.transform);
+        spit.transform.position = boss.transform.position + Vector3.up;
+        return spit;
+    }
+
+    /// <summary>A solid child collider on the body, whose landing calls the state's FallStun.</summary>
+    private static void FallTrigger(BlobAI ai, UnityAction fallStun)
+    {
+        var feet = new GameObject("FallTrigger");
+        feet.transform.SetParent(ai.transform);
+        feet.transform.localPosition = Vector3.zero;
+        feet.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
+        EngineHost.SetField(feet.AddComponent<BlobFallTrigger>(), "OnFellDown", Event(fallStun));
+    }
+
+    /// <summary>A projectile prefab: sprite, animator (a short death clip), trigger circle, a body without gravity.</summary>
+    private static T Projectile<T>(string name) where T : Component
+    {
+        var go = EngineHost.NewPrefab(name);
+        go.AddComponent<SpriteRenderer>();
+        go.AddComponent<Animator>();
+        go.AddComponent<Rigidbody2D>().gravityScale = 0f;
+        var collider = go.AddComponent<CircleCollider2D>();
+        collider.isTrigger = true;
+        collider.radius = 0.25f;
+        go.AddComponent<EnemyAnimator>().clips.Add(Clip("isDead", 0.3f, "OnDeadAnimationCompleted"));
+        var projectile = go.AddComponent<T>();
+        if (typeof(T) != typeof(EnemyBoomerang))
+        {
+            EngineHost.SetField(projectile, "groundLayer", (LayerMask)(1 << GroundLayer));
+        }
+        return projectile;
+    }
+
+    private static EnemyDropPaintTube paintTube;
+
+    /// <summary>The paint tube a blob drops (value 1), picked up by the player.</summary>
+    private static EnemyDropPaintTube PaintTube()
+    {
+        if (paintTube == null)
+        {
+            var go = EngineHost.NewPrefab("PaintTube");
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            var body = new GameObject("Body");
+            body.transform.SetParent(go.transform);
+            EngineHost.SetField(paintTube = go.AddComponent<EnemyDropPaintTube>(), "body", body.transform);
+            EngineHost.SetField(paintTube, "value", 1);
+        }
+        return paintTube;
+    }
+
+    public static void Ground(string name, Vector2 min, Vector2 max)
+    {
+        var go = new GameObject(name);
+        go.layer = GroundLayer;
+        go.transform.position = (min + max) / 2f;
+        go.AddComponent<BoxCollider2D>().size = max - min;
+    }
+
+    /// <summary>Two marker transforms, halfSpan left and right of the position (left one first).</summary>
+    private static List<Transform> Marks(string name, Vector3 around, float halfSpan)
+    {
+        var marks = new List<Transform>();
+        foreach (float side in new[] { -1f, 1f })
+        {
+            var mark = new GameObject(name + (side < 0 ? "Left" : "Right"));
+            mark.transform.position = around + Vector3.right * side * halfSpan;
+            marks.Add(mark.transform);
+        }
+        return marks;
+    }
+
+    private static UnityEvent Event(UnityAction call)
+    {
+        var e = new UnityEvent();
+        e.AddListener(call);
+        return e;
+    }
+
+    /// <summary>A clip played when the trigger is set: (time, event name) pairs.</summary>
+    private static EnemyAnimator.Clip Clip(string parameter, params object[] timesAndEvents)
+    {
+        var clip = new EnemyAnimator.Clip { parameter = parameter };
+        for (int i = 0; i < timesAndEvents.Length; i += 2)
+        {
+            clip.times.Add(Convert.ToSingle(timesAndEvents[i]));
+            clip.events.Add((string)timesAndEvents[i + 1]);
+        }
+        return clip;
+    }
+
+    /// <summary>A clip that repeats from the start (no parameter) or while its bool is on.</summary>
+    private static EnemyAnimator.Clip Loop(string boolParameter, float length, params object[] timesAndEvents)
+    {
+        var clip = Clip(boolParameter, timesAndEvents);
+        clip.loop = length;
+        return clip;
+    }
+
+    private static EnemyAnimator.Clip Loop(float length, params object[] timesAndEvents)
+    {
+        return Loop(null, length, timesAndEvents);
+    }
+
+    /// <summary>
+    /// What the screen shows of the enemies: each blob's state, position, colour and health, and
+    /// the blob count.
+    /// </summary>
+    public static void PrintEnemies()
+    {
+        foreach (BlobAI blob in UnityEngine.Object.FindObjectsOfType<BlobAI>())
+        {
+            var state = blob.GetComponent<BlobState>();
+            Console.WriteLine("[Screen] " + blob.name + ": " + blob.BlobStateTYPE + " at (" + blob.transform.position.x.ToString("0.0") + ", " + blob.transform.position.y.ToString("0.0") + ") "
+                + state.AttackableColor + " health " + state.CurrentHealth);
+        }
+    }
+}
+
+/// <summary>
+/// The animator controller's part for an enemy (clips are assets, not code): when the AI sets a
+/// trigger or turns a bool on, the clip of that name plays and calls its animation events by
+/// SendMessage at their times. A new clip cuts off the one playing, as a transition would.
+/// </summary>
+public class EnemyAnimator : MonoBehaviour
+{
+    [Serializable]
+    public class Clip
+    {
+        public string parameter;
+        public float loop;
+        public List<float> times = new List<float>();
+        public List<string> events = new List<string>();
+    }
+
+    public List<Clip> clips = new List<Clip>();
+
+    private Animator animator;
+    private Coroutine playing;
+
+    private void Start()
+    {
+        animator = GetComponent<Animator>();
+        foreach (Clip clip in clips)
+        {
+            if (string.IsNullOrEmpty(clip.parameter))
+            {
+                StartCoroutine(Play(clip));
+            }
+        }
+    }
+
+    /// <summary>
+    /// The scene's persistent event calls of a blob: its state's damage, death and stun events call
+    /// its AI (set here so that instantiated blobs get them too, as prefabs carry them).
+    /// </summary>
+    private void Awake()
+    {
+        BlobState state = GetComponent<BlobState>();
+        BlobAI ai = GetComponent<BlobAI>();
+        if (state != null && ai != null)
+        {
+            state.OnBlobDamaged.AddListener(ai.OnDamageTaken);
+            state.OnBlobKilled.AddListener(_ => ai.Killed());
+            Event(state, "onStunBegan").AddListener(ai.StunBegan);
+            Event(state, "onStunEnded").AddListener(ai.StunEnded);
+        }
+    }
+
+    private static UnityEvent Event(BlobState state, string field)
+    {
+        return (UnityEvent)typeof(BlobState).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(state);
+    }
+
+    // Triggers start their clip at once; a bool's looping clip starts when no other clip plays.
+    private void Update()
+    {
+        foreach (Clip clip in clips)
+        {
+            if (!string.IsNullOrEmpty(clip.parameter) && clip.loop == 0f && animator.TakeTrigger(clip.parameter))
+            {
+                Begin(clip);
+            }
+        }
+        foreach (Clip clip in clips)
+        {
+            if (!string.IsNullOrEmpty(clip.parameter) && clip.loop > 0f && playing == null && animator.GetBool(clip.parameter))
+            {
+                Begin(clip);
+            }
+        }
+    }
+
+    private void Begin(Clip clip)
+    {
+        if (playing != null)
+        {
+            StopCoroutine(playing);
+        }
+        animator.EnterState(clip.parameter, clip.loop > 0f ? clip.loop : clip.times.Count > 0 ? clip.times[clip.times.Count - 1] : 0f);
+        playing = StartCoroutine(Play(clip));
+    }
+
+    private IEnumerator Play(Clip clip)
+    {
+        do
+        {
+            float at = 0f;
+            for (int i = 0; i < clip.events.Count; i++)
+            {
+                yield return new WaitForSeconds(clip.times[i] - at);
+                at = clip.times[i];
+                if (clip.events[i] != null)
+                {
+                    SendMessage(clip.events[i], SendMessageOptions.DontRequireReceiver);
+                }
+            }
+            if (clip.loop > at)
+            {
+                yield return new WaitForSeconds(clip.loop - at);
+            }
+        }
+        while (clip.loop > 0f && (string.IsNullOrEmpty(clip.parameter) || animator.GetBool(clip.parameter)));
+        if (!string.IsNullOrEmpty(clip.parameter))
+        {
+            playing = null;
+            animator.ExitState();
+        }
+    }
+}
+

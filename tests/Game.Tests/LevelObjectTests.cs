@@ -1,0 +1,221 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("Engine")]
+public class LevelObjectTests
+{
+    /// <summary>
+    /// Loads the first level from the main menu, past its cutscene, as a player does.
+    /// </summary>
+    internal static void StartLevel(int progress = 0)
+    {
+        GameRun.Start();
+        SaveSystem.Session.Set(SaveKeyCollection.GAME_LEVEL_PROGRESS, progress);
+        EnterLevel(() => SceneNavigator.LoadLevel(0));
+    }
+
+    private static void EnterLevel(System.Action load)
+    {
+        load();
+        EngineHost.Step(2);
+        if (SceneManager.GetActiveScene().name == Scenes.Cutscene)
+        {
+            SceneNavigator.LoadLevelAfterCutScene();
+        }
+        EngineHost.Step(7);
+        Assert.Equal(Scenes.FirstLevel, SceneManager.GetActiveScene().name);
+    }
+
+    private static string TextOf(string name)
+    {
+        return GameObject.Find(name).GetComponent<Text>().text;
+    }
+
+    [Fact]
+    public void ClockwiseSpinnerTurnsTheNegativeWay()
+    {
+        StartLevel();
+        var spinner = GameObject.Find("Spinner").transform;
+        float before = spinner.eulerAngles.z;
+        EngineHost.RunFor(0.5f);
+        Assert.Equal(-45f, (spinner.eulerAngles.z - before + 540f) % 360f - 180f, 0);
+    }
+
+    [Fact]
+    public void CurveSpinnerFollowsItsCurve()
+    {
+        StartLevel();
+        EngineHost.RunFor(1f);
+        // Near curve time 1 the curve gives almost a quarter turn.
+        Assert.InRange(GameObject.Find("Swinger").transform.eulerAngles.z, 80f, 90f);
+    }
+
+    [Fact]
+    public void PingPongPathTurnsBackAtItsEnds()
+    {
+        StartLevel();
+        var path = GameObject.Find("SawPath").GetComponent<ObstaclePath>();
+        string[] order = Enumerable.Range(0, 6).Select(i => path.GetNextWaypoint().name).ToArray();
+        Assert.Equal(new[] { "WaypointA", "WaypointB", "WaypointC", "WaypointB", "WaypointA", "WaypointB" }, order);
+    }
+
+    [Fact]
+    public void OneWayPathEndsOnNull()
+    {
+        StartLevel();
+        var path = GameObject.Find("SawPath").GetComponent<ObstaclePath>();
+        path.PingPong = false;
+        Assert.Equal("WaypointA", path.GetNextWaypoint().name);
+        path.GetNextWaypoint();
+        path.GetNextWaypoint();
+        Assert.Null(path.GetNextWaypoint());
+    }
+
+    [Fact]
+    public void ExtrasShowFpsToolTipAndFileText()
+    {
+        StartLevel();
+        EngineHost.Step(10);
+        Assert.Equal("60.00 fps (16.67 ms)", TextOf("FpsLabel"));
+        Assert.StartsWith("Tool Tip: ", TextOf("ToolTipText"));
+        Assert.Contains(TextOf("ToolTipText").Substring(10), Scenes.DataAsset("tooltips.xml").text);
+        Assert.Equal(Scenes.DataAsset("about.txt").text, TextOf("AboutLabel"));
+    }
+
+    [Fact]
+    public void ColorMaskFitsTheLevelAndFillsWhenTheLevelIsCleared()
+    {
+        StartLevel();
+        var camera = GameObject.Find("ColorMaskCamera").GetComponent<Camera>();
+        // 65 x 20 units at aspect 1.5: the width decides, 65 / 3.
+        Assert.Equal(65f / 3f, camera.orthographicSize, 3);
+        Assert.Equal(new Vector3(27.5f, 0f, -10f), camera.transform.position);
+        Assert.Equal((260, 173), (camera.targetTexture.width, camera.targetTexture.height));
+        var plane = GameObject.Find("ColorMaskPlane").GetComponent<MeshRenderer>();
+        Assert.True(plane.enabled);
+        Assert.Same(camera.targetTexture, plane.sharedMaterial.mainTexture);
+
+        Vector3 playerPosition = GameContext.Instance.PlayerController.transform.position;
+        GameContext.Instance.LevelState.onLevelCleared.Invoke();
+        EngineHost.RunFor(1f);
+        var fill = Object.FindObjectOfType<ColorMaskFill>().transform;
+        Assert.Equal(playerPosition, fill.position);
+        Assert.InRange(fill.localScale.x, 38f, 42f);
+        EngineHost.RunFor(2f);
+        Assert.Equal(65f, fill.localScale.x);
+    }
+
+    [Theory]
+    [InlineData(0, true)]
+    [InlineData(1, false)]
+    public void ViewportFollowsLevelProgressAndTileMeshesFollowIt(int progress, bool active)
+    {
+        StartLevel(progress);
+        EngineHost.RunFor(1f);
+        var viewport = GameContext.Instance.ColorMaskViewport;
+        Assert.Equal(active, viewport.IsActive);
+        Assert.Equal(active, viewport.gameObject.activeSelf);
+        var tiles = GameObject.Find("ground").GetComponent<MeshRenderer>().sharedMaterial;
+        Assert.Same(active ? viewport.GetComponent<Camera>().targetTexture : null, tiles.GetTexture("_MaskTex"));
+    }
+
+    [Fact]
+    public void InkBleedFollowsItsSettingAndGrayscaleIsOnForReachedLevels()
+    {
+        StartLevel();
+        var inkBleed = Object.FindObjectOfType<InkBleedEffect>();
+        Assert.False(inkBleed.enabled);
+        SaveKeyCollection.GlobalKeys.useInkBleed.Value = true;
+        Assert.True(inkBleed.enabled);
+        EngineHost.Step();
+        var material = (Material)typeof(InkBleedEffect).GetField("inkBleedMaterial", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(inkBleed);
+        Assert.NotNull(material.GetTexture("_PrevFrame"));
+        SaveKeyCollection.GlobalKeys.useInkBleed.Value = false;
+        Assert.False(inkBleed.enabled);
+
+        Assert.True(Object.FindObjectOfType<Luminosity.ImageEffects.Grayscale>().enabled);
+    }
+
+    [Fact]
+    public void PaintStreamGrowsStopsAtTheWallAndIsToggled()
+    {
+        StartLevel();
+        var stream = GameObject.Find("PaintStream").GetComponent<PaintStream>();
+        var tip = GameObject.Find("PaintStreamTip").transform;
+        EngineHost.RunFor(1.7f);
+        Assert.Equal(PaintStream.State.Opened, stream.CurrentState);
+        // The wall 2.25 units away holds the three-unit stream short of it.
+        Assert.InRange(tip.localPosition.x, 2f, 2.25f);
+        Assert.True(GameObject.Find("PaintStreamSegment1").activeSelf);
+        EngineHost.RunFor(2f);
+        Assert.Equal(PaintStream.State.Closing, stream.CurrentState);
+        EngineHost.RunFor(1f);
+        Assert.Equal(PaintStream.State.Closed, stream.CurrentState);
+        Assert.Null(GameObject.Find("PaintStreamSegment0"));
+        EngineHost.RunFor(1.5f);
+        Assert.NotEqual(PaintStream.State.Closed, stream.CurrentState);
+    }
+
+    [Fact]
+    public void SwitchHitInItsColourTurnsOnAndOffAndClosesTheStreamThatRestarts()
+    {
+        StartLevel();
+        EngineHost.RunFor(2f);
+        var stateSwitch = GameObject.Find("Switch").GetComponent<ObjectStateSwitch>();
+        var stream = GameObject.Find("RestartStream").GetComponent<PaintStream>();
+        Assert.Equal(PaintStream.State.Opened, stream.CurrentState);
+
+        stateSwitch.Interact(AttackColor.BLUE);
+        Assert.False(stateSwitch.IsActive);
+        stateSwitch.Interact(AttackColor.RED);
+        Assert.True(stateSwitch.IsActive);
+        Assert.Equal(PaintStream.State.Closing, stream.CurrentState);
+        EngineHost.RunFor(1.5f);
+        Assert.Equal(PaintStream.State.Closed, stream.CurrentState);
+        EngineHost.RunFor(2f);
+        Assert.NotEqual(PaintStream.State.Closed, stream.CurrentState);
+
+        stateSwitch.Interact(AttackColor.RED);
+        Assert.False(stateSwitch.IsActive);
+    }
+
+    [Fact]
+    public void PlatformTipsAwayFromThePlayerAndComesBack()
+    {
+        StartLevel();
+        EngineHost.RunFor(4f);
+        var player = GameContext.Instance.PlayerController.transform;
+        player.position = new Vector3(35.5f, 4.2f, 0f);
+        var platform = GameObject.Find("TippingPlatform").transform;
+        EngineHost.RunFor(1.2f);
+        Assert.Equal(90f, platform.eulerAngles.z, 1);
+        player.position = new Vector3(0f, 0.8f, 0f);
+        EngineHost.RunFor(2f);
+        Assert.Equal(0f, platform.eulerAngles.z, 1);
+    }
+
+    [Fact]
+    public void GhostReplaysTheLastRunOfTheLevel()
+    {
+        StartLevel();
+        // A reload first, so the recording below starts on an empty buffer.
+        EnterLevel(SceneNavigator.ReloadLevel);
+        var player = GameContext.Instance.PlayerController.transform;
+        EngineHost.RunFor(1f);
+        player.position = new Vector3(12f, 0.8f, 0f);
+        EngineHost.RunFor(1f);
+        EnterLevel(SceneNavigator.ReloadLevel);
+
+        var ghost = GameObject.Find("Ghost");
+        Assert.Equal(0.5f, ghost.GetComponent<SpriteRenderer>().color.a);
+        EngineHost.RunFor(0.5f);
+        Assert.InRange(ghost.transform.position.x, -1f, 1f);
+        EngineHost.RunFor(1f);
+        Assert.InRange(ghost.transform.position.x, 11f, 13f);
+        EngineHost.RunFor(2f);
+        Assert.Null(GameObject.Find("Ghost"));
+    }
+}

@@ -1,0 +1,320 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("Engine")]
+public class PlayerTests
+{
+    // The first level from the start, past its cutscene and intro pan; session values set first.
+    private static PlayerState StartLevel(string sessionKey = null, int value = 0)
+    {
+        GameRun.Start();
+        if (sessionKey != null)
+        {
+            SaveSystem.Session.Set(sessionKey, value);
+        }
+        SceneNavigator.LoadLevel(0);
+        return EnterLevel();
+    }
+
+    private static PlayerState EnterLevel()
+    {
+        EngineHost.RunFor(0.5f);
+        if (SceneManager.GetActiveScene().name == Scenes.Cutscene)
+        {
+            Click("SkipButton");
+        }
+        // The intro pan takes the input; the skip key ends it.
+        StandaloneInputController input = Object.FindObjectOfType<StandaloneInputController>();
+        for (int i = 0; i < 300 && (input == null || input.State != InputState.LevelPan); i++)
+        {
+            EngineHost.Step();
+            input = Object.FindObjectOfType<StandaloneInputController>();
+        }
+        Press(KeyCode.Return);
+        for (int i = 0; i < 600 && input.State != InputState.Gameplay; i++)
+        {
+            EngineHost.Step();
+        }
+        Assert.Equal(InputState.Gameplay, input.State);
+        return GameContext.Instance.PlayerState;
+    }
+
+    private static void Press(KeyCode key)
+    {
+        EngineHost.SetKey(key, true);
+        EngineHost.Step();
+        EngineHost.SetKey(key, false);
+        EngineHost.Step();
+    }
+
+    private static void Hold(KeyCode key, float seconds)
+    {
+        EngineHost.SetKey(key, true);
+        EngineHost.RunFor(seconds);
+        EngineHost.SetKey(key, false);
+        EngineHost.Step();
+    }
+
+    private static void Click(string name)
+    {
+        Assert.True(EventSystem.current.Click(MenuCommands.FindActive(name)), name);
+        EngineHost.Step();
+    }
+
+    private static BlobState Blob
+    {
+        get { return GameObject.Find("Blob").GetComponent<BlobState>(); }
+    }
+
+    // Walks right until the blob stops the player, just in reach of the brush.
+    private static void WalkToBlob()
+    {
+        Hold(KeyCode.RightArrow, 2f);
+        Assert.InRange(GameContext.Instance.PlayerState.transform.position.x, 7f, 7.2f);
+    }
+
+    [Fact]
+    public void WalksBothWaysAndJumpsFromTheGround()
+    {
+        PlayerState player = StartLevel();
+        Hold(KeyCode.RightArrow, 0.5f);
+        Assert.InRange(player.transform.position.x, 2.3f, 2.7f);
+        Hold(KeyCode.A, 0.5f);
+        Assert.InRange(player.transform.position.x, -0.2f, 0.2f);
+        Assert.Equal(-1f, player.transform.localScale.x);
+
+        Press(KeyCode.Space);
+        EngineHost.RunFor(0.3f);
+        Assert.True(player.transform.position.y > 2f);
+        EngineHost.RunFor(1f);
+        Assert.Equal(0.8f, player.transform.position.y, 2);
+    }
+
+    [Fact]
+    public void ColourChangesByCycleDirectAndTouchButtons()
+    {
+        PlayerState player = StartLevel();
+        Press(KeyCode.E);
+        Assert.Equal(AttackColor.YELLOW, player.AttackColor);
+        Press(KeyCode.E);
+        Assert.Equal(AttackColor.BLUE, player.AttackColor);
+        Press(KeyCode.Q);
+        Assert.Equal(AttackColor.YELLOW, player.AttackColor);
+        Press(KeyCode.Alpha1);
+        Assert.Equal(AttackColor.RED, player.AttackColor);
+        Click("ColorBlueButton");
+        Assert.Equal(AttackColor.BLUE, player.AttackColor);
+    }
+
+    [Fact]
+    public void MeleeHurtsOnlyABlobOfThePlayersColour()
+    {
+        StartLevel();
+        WalkToBlob();
+        Press(KeyCode.Alpha3);
+        Press(KeyCode.J);
+        EngineHost.RunFor(0.5f);
+        Assert.Equal(3, Blob.CurrentHealth);
+
+        Press(KeyCode.Alpha1);
+        Press(KeyCode.J);
+        EngineHost.RunFor(0.5f);
+        Assert.Equal(2, Blob.CurrentHealth);
+    }
+
+    [Fact]
+    public void MeleeDamagePerkRaisesTheBrushDamage()
+    {
+        StartLevel("Perks.MeleeDamageBonus", 100);
+        WalkToBlob();
+        Press(KeyCode.J);
+        EngineHost.RunFor(0.5f);
+        Assert.Equal(1, Blob.CurrentHealth);
+    }
+
+    [Fact]
+    public void RangedShotCostsPaintAndKillsTheBlob()
+    {
+        PlayerState player = StartLevel();
+        Press(KeyCode.K);
+        EngineHost.RunFor(1f);
+        Assert.Equal(3, Blob.CurrentHealth);
+
+        Hold(KeyCode.RightArrow, 0.7f);
+        Assert.Equal(3, player.PaintMeter.CurrentPaint);
+        Press(KeyCode.K);
+        Assert.Equal(1, player.PaintMeter.CurrentPaint);
+        EngineHost.RunFor(1f);
+        Assert.Equal(0, Blob.CurrentHealth);
+        Assert.Equal("0x", GameObject.Find("EnemyCount").GetComponent<Text>().text);
+    }
+
+    [Fact]
+    public void RainbowNeedsAFullMeterAndHurtsAnyColour()
+    {
+        PlayerState player = StartLevel();
+        Press(KeyCode.Alpha2);
+        Hold(KeyCode.RightArrow, 0.7f);
+        Press(KeyCode.L);
+        EngineHost.RunFor(1f);
+        Assert.Equal(3, Blob.CurrentHealth);
+
+        player.PaintMeter.Add(10);
+        Press(KeyCode.L);
+        EngineHost.RunFor(1f);
+        Assert.Equal(0, player.PaintMeter.CurrentPaint);
+        Assert.Equal(0, Blob.CurrentHealth);
+    }
+
+    [Fact]
+    public void BumpAndKnockDownLowerHealthOnTheHud()
+    {
+        PlayerState player = StartLevel();
+        WalkToBlob();
+        Assert.Equal(2, player.CurrentHealth);
+        EngineHost.RunFor(1f);
+        Assert.Equal(0f, GameObject.Find("Heart2").GetComponent<Image>().fillAmount);
+        Assert.Equal(1f, GameObject.Find("Heart1").GetComponent<Image>().fillAmount);
+
+        GameContext.Instance.PlayerController.KnockDown(-1f, 0.5f);
+        Hold(KeyCode.RightArrow, 0.4f);
+        Assert.True(player.transform.position.x < 6f);
+    }
+
+    [Fact]
+    public void DeathRespawnsAtTheFurthestCheckpointWithFullHealth()
+    {
+        PlayerState player = StartLevel();
+        player.transform.position = new Vector3(15f, 0.8f, 0f);
+        Hold(KeyCode.RightArrow, 3f);
+        Assert.False(player.IsAlive);
+        EngineHost.RunFor(2f);
+        Assert.True(player.IsAlive);
+        Assert.Equal(3, player.CurrentHealth);
+        Assert.InRange(player.transform.position.x, 15.9f, 16.1f);
+    }
+
+    [Fact]
+    public void GodModeBlocksDamageButNotTheKillZone()
+    {
+        PlayerState player = StartLevel();
+        PlayerState.GodMode = true;
+        try
+        {
+            player.DealDamage(5);
+            Assert.Equal(3, player.CurrentHealth);
+            player.Kill();
+            Assert.False(player.IsAlive);
+        }
+        finally
+        {
+            PlayerState.GodMode = false;
+        }
+    }
+
+    [Fact]
+    public void PickupsFillThePaintMeterAndHeal()
+    {
+        PlayerState player = StartLevel();
+        WalkToBlob();
+        Assert.Equal(3, player.PaintMeter.CurrentPaint);
+        Assert.Equal(2, player.CurrentHealth);
+        Press(KeyCode.Alpha1);
+        for (int i = 0; i < 3; i++)
+        {
+            Press(KeyCode.J);
+            EngineHost.RunFor(0.5f);
+        }
+        Hold(KeyCode.RightArrow, 1.4f);
+        Assert.Equal(3, player.CurrentHealth);
+        Assert.Equal(10, player.PaintMeter.CurrentPaint);
+        EngineHost.RunFor(1f);
+        Assert.Equal(1f, GameObject.Find("PaintFill").GetComponent<Image>().fillAmount, 2);
+    }
+
+    [Fact]
+    public void ExtraHeartsPerkRaisesMaxHealth()
+    {
+        Assert.Equal(5, StartLevel("Perks.ExtraHearts", 2).MaxHealth);
+    }
+
+    [Fact]
+    public void CollectibleUnlocksOnlyWhenProgressIsSaved()
+    {
+        PlayerState player = StartLevel();
+        player.transform.position = new Vector3(32f, 0.8f, 0f);
+        EngineHost.RunFor(0.2f);
+        Assert.False(CollectibleSystem.IsCollectibleUnlocked("RedSet", "Red1"));
+        GameContext.Instance.LevelState.SaveProgress();
+        Assert.True(CollectibleSystem.IsCollectibleUnlocked("RedSet", "Red1"));
+    }
+
+    [Fact]
+    public void PauseResumeRestartAndQuitToMenu()
+    {
+        StartLevel();
+        Press(KeyCode.Escape);
+        Assert.Equal(0f, Time.timeScale);
+        Click("ResumeButton");
+        Assert.Equal(1f, Time.timeScale);
+
+        Press(KeyCode.Escape);
+        Click("RestartButton");
+        Assert.Equal(1f, Time.timeScale);
+        EnterLevel();
+        Assert.Equal(Scenes.FirstLevel, SceneManager.GetActiveScene().name);
+
+        Press(KeyCode.Escape);
+        Click("QuitLevelButton");
+        Click("ConfirmQuitButton");
+        EngineHost.RunFor(1.5f);
+        Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void PortalSavesStarsAndTimeAndShowsVictory()
+    {
+        PlayerState player = StartLevel();
+        player.transform.position = GameContext.Instance.WorldPortal.transform.position;
+        EngineHost.RunFor(1.5f);
+        Assert.Equal(0f, Time.timeScale);
+        LevelStats stats = SaveSystem.Session.Get<LevelStats[]>("Game.LevelStats", null)[0];
+        Assert.Equal(LevelStats.SILVER_STAR_TWO | LevelStats.SILVER_STAR_THREE, stats.UnlockedStars);
+        Assert.InRange(stats.FastestTime, 1f, 5f);
+        Assert.EndsWith("Fastest: " + stats.FastestTime.ToString("0.0"), GameObject.Find("ElapsedTime").GetComponent<Text>().text);
+
+        Click("NextLevelButton");
+        EngineHost.RunFor(1.5f);
+        Assert.Equal("World_1_Level_2", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void DebugScreenTogglesGodModeFillsHealsAndKills()
+    {
+        PlayerState player = StartLevel();
+        WalkToBlob();
+        EngineHost.SetKey(KeyCode.LeftShift, true);
+        Press(KeyCode.F10);
+        EngineHost.SetKey(KeyCode.LeftShift, false);
+        Click("GodModeButton");
+        Assert.True(PlayerState.GodMode);
+        Assert.Equal("God Mode: On", GameObject.Find("GodModeButton").GetComponent<Text>().text);
+        Click("GodModeButton");
+        Click("FillPaintMeterButton");
+        Click("RestoreHealthButton");
+        Click("KillAllEnemiesButton");
+        Assert.Equal(10, player.PaintMeter.CurrentPaint);
+        Assert.Equal(3, player.CurrentHealth);
+        Assert.Equal(0, Blob.CurrentHealth);
+
+        Click("UnlockLevelsButton");
+        Assert.Equal(80, SaveSystem.Session.Get<int>("Game.LevelProgress", 0));
+        Click("DeleteSaveDataButton");
+        Assert.Equal(0, SaveSystem.Session.Get<int>("Game.LevelProgress", 0));
+        Click("CloseDebugButton");
+        Assert.Equal(1f, Time.timeScale);
+    }
+}

@@ -1,0 +1,271 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("Engine")]
+public class SceneFlowTests
+{
+    private static string ActiveScene
+    {
+        get { return SceneManager.GetActiveScene().name; }
+    }
+
+    private static void Click(string name)
+    {
+        Assert.True(MenuCommands.Run(new[] { "click", name }));
+    }
+
+    private static string Shown(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        return go == null ? null : go.GetComponent<Text>().text;
+    }
+
+    // Plays the first level once it has been beaten (so no cutscene comes first).
+    private static void StartLevel(float seconds)
+    {
+        GameRun.Start();
+        SaveSystem.Session.Set(SaveKeyCollection.GAME_LEVEL_PROGRESS, 1);
+        SceneNavigator.LoadLevel(0);
+        EngineHost.RunFor(seconds);
+    }
+
+    private static Vector3 MainCamera
+    {
+        get { return GameContext.Instance.CameraController.transform.position; }
+    }
+
+    private static void MovePlayer(float x, float seconds)
+    {
+        GameContext.Instance.PlayerState.transform.position = new Vector3(x, 0.8f, 0f);
+        EngineHost.RunFor(seconds);
+    }
+
+    [Fact]
+    public void LevelLoadsThroughTheLoadingScreenWithThePlayerSetupThenIsNotified()
+    {
+        GameRun.Start();
+        SaveSystem.Session.Set(SaveKeyCollection.GAME_LEVEL_PROGRESS, 1);
+        SceneNavigator.LoadLevel(0);
+        EngineHost.Step();
+        Assert.Equal(Scenes.LoadingScreen, ActiveScene);
+
+        EngineHost.RunFor(0.5f);
+        Assert.Equal(Scenes.FirstLevel, ActiveScene);
+        Assert.Equal(Scenes.PlayerSetup, GameContext.Instance.gameObject.scene.name);
+        Assert.Equal("World 1 - Level 1", GameContext.Instance.WorldInfoSplashScreen.GetComponentInChildren<Text>(true).text);
+        Assert.NotNull(GameContext.Instance.LevelSetup);
+        Assert.False(GameContext.Instance.LevelSetup.LevelPan.IsPanning);
+
+        EngineHost.RunFor(1f);
+        Assert.True(GameContext.Instance.LevelSetup.LevelPan.IsPanning);
+        Assert.Null(GameObject.Find("SceneLoader"));
+    }
+
+    [Fact]
+    public void IntroPanShowsTheWorldSplashThenGivesGameplayInput()
+    {
+        StartLevel(1.5f);
+        Assert.All(Object.FindObjectsOfType<InputController>(), c => Assert.Equal(InputState.LevelPan, c.State));
+        Assert.Null(GameObject.Find("MainCamera"));
+
+        EngineHost.RunFor(3.5f);
+        Assert.Equal("World 1 - Level 1", Shown("WorldInfoLabel"));
+        Assert.Equal(1f, GameObject.Find("WorldInfoPanel").GetComponent<CanvasGroup>().alpha);
+
+        EngineHost.RunFor(3f);
+        Assert.Null(GameObject.Find("WorldInfoPanel"));
+        Assert.Null(GameObject.Find("LevelPan"));
+        Assert.NotNull(GameObject.Find("MainCamera"));
+        Assert.All(Object.FindObjectsOfType<InputController>(), c => Assert.Equal(InputState.Gameplay, c.State));
+    }
+
+    [Fact]
+    public void SkipKeyStopsTheIntroPan()
+    {
+        StartLevel(1.5f);
+        Vector3 panAt = GameObject.Find("LevelPan").transform.position;
+        EngineHost.SetKey(KeyCode.Return, true);
+        EngineHost.Step(2);
+        EngineHost.SetKey(KeyCode.Return, false);
+        EngineHost.RunFor(0.2f);
+        Assert.True(GameObject.Find("LevelPan").transform.position.x > panAt.x - 5f);
+        Assert.NotNull(GameObject.Find("WorldInfoPanel"));
+    }
+
+    [Fact]
+    public void CutsceneTypesItsLinesWithImagesThenLoadsTheLevel()
+    {
+        GameRun.Start();
+        SceneNavigator.LoadLevel(0);
+        EngineHost.RunFor(0.5f);
+        Assert.Equal(Scenes.Cutscene, ActiveScene);
+        string typed = Shown("DialogueText");
+        Assert.True(typed.Length > 5 && "The blobs drained every colour from the town.".StartsWith(typed));
+        Assert.NotNull(GameObject.Find("ActionRight"));
+        Assert.Null(GameObject.Find("ActionLeft"));
+
+        Click("NextButton");
+        EngineHost.RunFor(0.1f);
+        Assert.Equal("The blobs drained every colour from the town.", Shown("DialogueText"));
+        Click("NextButton");
+        EngineHost.RunFor(2f);
+        Assert.Equal("Grab your brush. Red, yellow, blue!", Shown("DialogueText"));
+        Assert.Null(GameObject.Find("ActionRight"));
+        Assert.NotNull(GameObject.Find("ActionLeft"));
+
+        Click("NextButton");
+        Assert.Equal(Scenes.LoadingScreen, ActiveScene);
+        EngineHost.RunFor(0.5f);
+        Assert.Equal(Scenes.FirstLevel, ActiveScene);
+    }
+
+    [Fact]
+    public void SkippedCutsceneGoesOnToTheLevel()
+    {
+        GameRun.Start();
+        SceneNavigator.LoadLevel(0);
+        EngineHost.RunFor(0.2f);
+        Click("SkipButton");
+        Assert.Equal(Scenes.LoadingScreen, ActiveScene);
+    }
+
+    [Fact]
+    public void CutsceneSceneWithNoCutsceneGoesOnToTheLevel()
+    {
+        GameRun.Start();
+        SaveSystem.TempState.Set("LevelToLoad", Scenes.FirstLevel);
+        SaveSystem.TempState.Set("CutsceneData", "Cutscenes/Missing");
+        SceneManager.LoadScene(Scenes.Cutscene);
+        EngineHost.Step(2);
+        Assert.Equal(Scenes.LoadingScreen, ActiveScene);
+    }
+
+    [Fact]
+    public void RestartReloadsTheLevelAndNextLevelEndsInTheCreditsThenTheMainMenu()
+    {
+        StartLevel(1.5f);
+        GameContext.Instance.LevelState.RestartLevel();
+        EngineHost.Step();
+        Assert.Equal(Scenes.LoadingScreen, ActiveScene);
+        EngineHost.RunFor(1.5f);
+        Assert.Equal(Scenes.FirstLevel, ActiveScene);
+        Assert.True(GameContext.Instance.LevelSetup.LevelPan.IsPanning);
+
+        GameContext.Instance.LevelState.GoToNextLevel();
+        EngineHost.RunFor(1.5f);
+        Assert.Equal(Scenes.EnemyLevel, ActiveScene);
+        GameContext.Instance.LevelState.GoToNextLevel();
+        EngineHost.Step();
+        Assert.Equal(Scenes.Credits, ActiveScene);
+        EngineHost.RunFor(3.5f);
+        Assert.Equal(Scenes.MainMenu, ActiveScene);
+    }
+
+    [Fact]
+    public void QuitLevelGoesBackToTheMainMenu()
+    {
+        StartLevel(1.5f);
+        GameContext.Instance.LevelState.QuitLevel();
+        EngineHost.Step();
+        Assert.Equal(Scenes.MainMenu, ActiveScene);
+        Assert.False(GameContext.Exists);
+    }
+
+    [Fact]
+    public void BuildProfileLimitsTheWorlds()
+    {
+        GameRun.Start();
+        var navigator = Object.FindObjectOfType<SceneNavigator>();
+        var included = Enumerable.Range(0, SceneNavigator.TOTAL_LEVELS).Select(i => i < SceneNavigator.LEVELS_PER_WORLD).ToArray();
+        EngineHost.SetField(navigator, "buildProfiles", Serialized.ArrayOf(typeof(SceneNavigator), "BuildProfile",
+            Serialized.New(typeof(SceneNavigator), "BuildProfile", "name", "Demo", "numberOfWorlds", 1, "levelsIncludedInBuild", included)));
+        Assert.Equal(1, SceneNavigator.NumberOfPlayableWorlds);
+
+        SceneNavigator.LoadLevel(1, 0);
+        EngineHost.Step();
+        Assert.Contains(EngineHost.Log, line => line.Contains("Level 1-0 is out of range"));
+        Assert.Equal(Scenes.MainMenu, ActiveScene);
+    }
+
+    [Fact]
+    public void ScreenFaderFadesByProfileNameAndFallsBackToTheDefault()
+    {
+        StartLevel(0.5f);
+        GUITexture fade = Object.FindObjectOfType<ScreenFader>().GetComponentInChildren<GUITexture>(true);
+        ScreenFader.FadeOut("Respawn");
+        EngineHost.RunFor(0.3f);
+        Assert.Equal(Color.white, fade.color);
+        Assert.True(fade.gameObject.activeSelf);
+
+        ScreenFader.FadeIn("NoSuchProfile");
+        EngineHost.Step();
+        Assert.Equal(0f, fade.color.r);
+        EngineHost.RunFor(0.5f);
+        Assert.False(fade.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void CameraFollowsWithinTheLevelBoundsZonesResizeItAndItShakes()
+    {
+        StartLevel(8f);
+        MovePlayer(30f, 2f);
+        Assert.InRange(MainCamera.x, 29f, 31f);
+
+        MovePlayer(44f, 0.1f);
+        Assert.Equal(7f, GameContext.Instance.CameraController.Camera.orthographicSize);
+        MovePlayer(59f, 3f);
+        Assert.Equal(60f - 7f * 16f / 9f, MainCamera.x, 3);
+
+        Object.FindObjectOfType<CameraShake>().Shake();
+        EngineHost.Step(6);
+        Assert.NotEqual(60f - 7f * 16f / 9f, MainCamera.x, 3);
+    }
+
+    [Fact]
+    public void LevelTextAndTutorialHintsReactToThePlayer()
+    {
+        StartLevel(8f);
+        SpriteRenderer hint = GameObject.Find("JumpHint").GetComponent<SpriteRenderer>();
+        Assert.Equal(0.1f, hint.color.a);
+        MovePlayer(14f, 0.1f);
+        Assert.Equal(1f, hint.color.a);
+        MovePlayer(22f, 0.1f);
+        Assert.Equal(0.1f, hint.color.a);
+
+        Assert.NotNull(GameObject.Find("LevelTextLabel"));
+        MovePlayer(8f, 1f);
+        Assert.NotNull(GameObject.Find("LevelTextLabel"));
+        EngineHost.RunFor(1f);
+        Assert.Null(GameObject.Find("LevelTextLabel"));
+    }
+
+    [Fact]
+    public void PlayerReachingTheOpenPortalSavesProgressAndNotifiesTheLevel()
+    {
+        StartLevel(8f);
+        SaveSystem.Session.Set(SaveKeyCollection.GAME_LEVEL_PROGRESS, 0);
+        CollectiblePickup collectible = Object.FindObjectOfType<CollectiblePickup>();
+        EngineHost.SetField(collectible, "collectibleSetID", "RedSet");
+        EngineHost.SetField(collectible, "collectibleID", "Red1");
+        MovePlayer(collectible.transform.position.x, 0.2f);
+        Assert.False(CollectibleSystem.IsCollectibleUnlocked("RedSet", "Red1"));
+        MovePlayer(56f, 0.2f);
+        Assert.Equal(1, SaveSystem.Session.Get(SaveKeyCollection.GAME_LEVEL_PROGRESS, 0));
+        Assert.True(CollectibleSystem.IsCollectibleUnlocked("RedSet", "Red1"));
+        Assert.True(SaveSystem.Session.Get<LevelStats[]>("Game.LevelStats", null)[0].FastestTime < 9f);
+    }
+
+    [Fact]
+    public void EditorHookLoadsALevelWithThePlayerSetup()
+    {
+        GameRun.Start();
+        Scenes.PlayLevelFromEditor(Scenes.FirstLevel);
+        EngineHost.RunFor(1.5f);
+        Assert.Equal(Scenes.FirstLevel, ActiveScene);
+        Assert.True(GameContext.Instance.LevelSetup.LevelPan.IsPanning);
+        Assert.Null(GameObject.Find("SceneAutoLoaderHook"));
+    }
+}
