@@ -73,7 +73,7 @@ public static partial class Scenes
 
     public static SpeedyBlobAI Speedy(Vector2 at)
     {
-        var ai = Blob<SpeedyBlobAI, SpeedyBlobState>("SpeedyBlob", at, AttackColor.YELLOW, 2, BlobClass.Speedy, 6f);
+        var ai = Blob<SpeedyBlobAI, SpeedyBlobState>("SpeedyBlob", at, AttackColor.YELLOW, 4, BlobClass.Speedy, 6f);
         EngineHost.SetField(ai.GetComponent<SpeedyBlobState>(), "speedyBlobAI", ai);
         return ai;
     }
@@ -93,7 +93,7 @@ public static partial class Scenes
 
     public static KnightBlobAI Knight(Vector2 at)
     {
-        return Blob<KnightBlobAI, BlobState>("KnightBlob", at, AttackColor.BLUE, 3, BlobClass.Knight, 4f,
+        return Blob<KnightBlobAI, BlobState>("KnightBlob", at, AttackColor.GREEN, 3, BlobClass.Knight, 4f,
             Clip("isAttacking", 0.1f, "ChargeBegin", 0.5f, "ChargeAttack", 0.9f, "ChargeEnd"),
             Clip("isTurning", 0f, "TurnBegin", 0.3f, "TurnEnd"));
     }
@@ -268,6 +268,11 @@ public static partial class Scenes
         go.AddComponent<Animator>();
         go.AddComponent<Rigidbody2D>().isKinematic = true;
         go.AddComponent<BoxCollider2D>().isTrigger = true;
+        if (typeof(TAI) != typeof(LittleBlobAI) && typeof(TAI) != typeof(UnstableBlobAI))
+        {
+            // Touching a blob hurts; the thrown kinds hurt by their own collision code instead.
+            go.AddComponent<DamageTrigger>();
+        }
         var state = go.AddComponent<TState>();
         EngineHost.SetField(state, "startHealth", health);
         EngineHost.SetField(state, "attackableColor", color);
@@ -294,6 +299,7 @@ public static partial class Scenes
             Clip("IsDead", 0.5f, "KilledAnimationComplete"),
             Loop("IsJumping", 0.3f, 0.3f, "StartJumpingAnimationComplete"));
         ai.GetComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+        ai.transform.localScale = new Vector3(-1f, 1f, 1f);
         var body = ai.GetComponent<Rigidbody2D>();
         body.isKinematic = false;
         body.mass = 2f;

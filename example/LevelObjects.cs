@@ -7,9 +7,11 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The level objects of the first level: the map imported from a Tiled file, rotating obstacles, an
-/// obstacle path, and the extras (FPS display, tool tip, text from a file). Text assets come from
-/// the files under Data/, built into the program.
+/// The level objects of the first level (the map imported from a Tiled file, colour-mask settings,
+/// paint streams, a switch, a tipping platform, rotating obstacles, an obstacle path and the
+/// extras: FPS display, tool tip, text from a file) and the player-setup scene's colour mask,
+/// camera effects and ghost recorder. Text assets come from the files under Data/, built into the
+/// program.
 /// </summary>
 public static partial class Scenes
 {
@@ -54,9 +56,9 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The player-setup scene's part: the colour-mask camera with its plane and fill, the ink bleed
-    /// and grayscale effects of the main camera (and their debug-screen switches), and the ghost
-    /// recorder of the player's runs.
+    /// The player-setup scene's part: the colour-mask camera with its plane and fill, the ink bleed,
+    /// grayscale and warm overlay effects of the main camera (and the debug-screen switches), and
+    /// the ghost recorder of the player's runs.
     /// </summary>
     public static void AddPlayerSetupObjects(GameContext context)
     {
@@ -84,6 +86,10 @@ public static partial class Scenes
         var grayscale = mainCamera.AddComponent<Luminosity.ImageEffects.Grayscale>();
         EngineHost.SetField(grayscale, "shader", new Shader("Hidden/Grayscale"));
         EngineHost.SetField(grayscale, "textureRamp", new Texture2D(256, 1) { name = "GrayscaleRamp" });
+        var overlay = mainCamera.AddComponent<Luminosity.ImageEffects.ScreenOverlay>();
+        EngineHost.SetField(overlay, "shader", new Shader("Hidden/ScreenOverlay"));
+        overlay.Color = new Color(1f, 0.9f, 0.7f);
+        overlay.Intensity = 0.2f;
 
         // The debug screen's effect switches.
         var debug = GameObject.Find("MenuCanvas").GetComponentInChildren<UIDebugScreen>(true);
@@ -107,7 +113,7 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The hazards and switch of the level (east part): a paint stream toggled on and off that a
+    /// The hazards and switch of the level: a paint stream toggled on and off that a
     /// wall cuts short, a stream that restarts after it closes, a switch that closes it, and a
     /// platform that tips when the player stands on it.
     /// </summary>
@@ -125,7 +131,7 @@ public static partial class Scenes
         EngineHost.SetField(restarting.gameObject.AddComponent<AutoRestartPaintStreamAction>(), "restartDelay", 2f);
 
         var switchObject = new GameObject("Switch");
-        switchObject.transform.position = new Vector3(45f, 0.6f, 0f);
+        switchObject.transform.position = new Vector3(-3f, 0.8f, 0f);
         switchObject.AddComponent<BoxCollider2D>().isTrigger = true;
         var stateSwitch = switchObject.AddComponent<ObjectStateSwitch>();
         EngineHost.SetField(stateSwitch, "attackColor", AttackColor.RED);

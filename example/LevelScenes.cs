@@ -26,6 +26,22 @@ public static partial class Scenes
         new GameObject("SceneAutoLoaderHook").AddComponent<SceneAutoLoaderHook>().SceneToLoad = level;
     }
 
+    /// <summary>
+    /// The builds: Full (every world) and Demo (world 1, its first level only). The example is the
+    /// build that the GAME_BUILD_PROFILE variable names, Full by default.
+    /// </summary>
+    private static void SetBuildProfiles(SceneNavigator navigator)
+    {
+        var all = new bool[SceneNavigator.TOTAL_LEVELS];
+        var firstLevel = new bool[SceneNavigator.TOTAL_LEVELS];
+        all.Populate(true);
+        firstLevel[0] = true;
+        EngineHost.SetField(navigator, "buildProfiles", Serialized.ArrayOf(typeof(SceneNavigator), "BuildProfile",
+            Serialized.New(typeof(SceneNavigator), "BuildProfile", "name", "Full", "numberOfWorlds", SceneNavigator.NUMBER_OF_WORLDS, "levelsIncludedInBuild", all),
+            Serialized.New(typeof(SceneNavigator), "BuildProfile", "name", "Demo", "numberOfWorlds", 1, "levelsIncludedInBuild", firstLevel)));
+        EngineHost.SetField(navigator, "selectedBuildProfile", System.Environment.GetEnvironmentVariable("GAME_BUILD_PROFILE") == "Demo" ? 1 : 0);
+    }
+
     private static void BuildLoadingScreen()
     {
         var loader = new GameObject("SceneLoader");
@@ -112,40 +128,17 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// World 1, level 1: 60 by 20 units, the player starting at the left, the portal at the right.
+    /// World 1, level 1: x -5 to 60, the player starting at the left, the portal at the right.
     /// </summary>
     private static void BuildFirstLevel()
     {
         BuildLevelObjects();
-        var setup = new GameObject("LevelSetup").AddComponent<LevelSetup>();
-        EngineHost.SetField(setup, "levelBottomLeft", new Vector2(-5f, -10f));
-        EngineHost.SetField(setup, "levelTopRight", new Vector2(60f, 20f));
-        EngineHost.SetField(setup, "portalDirection", PortalDirection.Left);
-
-        var pan = new GameObject("LevelPan");
-        pan.transform.SetParent(setup.transform);
-        pan.transform.position = new Vector3(52f, 5f, -10f);
-        pan.AddComponent<Camera>().orthographic = true;
-        var panListener = pan.AddComponent<AudioListener>();
-        panListener.enabled = false;
-        var levelPan = pan.AddComponent<CameraPan>();
-        var panEnd = new GameObject("LevelPanEnd");
-        panEnd.transform.SetParent(setup.transform);
-        panEnd.transform.position = new Vector3(4f, 5f, -10f);
-        EngineHost.SetField(levelPan, "audioListener", panListener);
-        EngineHost.SetField(levelPan, "end", panEnd.transform);
-        EngineHost.SetField(levelPan, "panSpeed", 16f);
-        EngineHost.SetField(setup, "levelPan", levelPan);
-
+        var setup = AddLevelSetup(new Vector2(-5f, -10f), new Vector2(60f, 20f), new Vector3(56f, 1f, 0f), PortalDirection.Left);
         var parallax = new GameObject("Parallax").AddComponent<ParallaxBackground>();
         var hills = new GameObject("Hills");
         hills.transform.SetParent(parallax.transform);
         EngineHost.SetField(parallax, "layers", new[] { new ParallaxLayer { name = "Hills", scrollSpeed = new Vector2(0.5f, 0f), objects = new[] { hills.transform } } });
         EngineHost.SetField(setup, "parallaxBackground", parallax);
-
-        var portalSpawnPoint = new GameObject("PortalSpawnPoint");
-        portalSpawnPoint.transform.position = new Vector3(56f, 1f, 0f);
-        EngineHost.SetField(setup, "portalSpawnPoint", portalSpawnPoint.transform);
 
         EngineHost.SetField(Trigger("CameraZone", new Vector2(44f, 2f), new Vector2(8f, 6f)).AddComponent<CameraZone>(), "size", 7f);
 
@@ -165,6 +158,39 @@ public static partial class Scenes
     /// The level's checkpoints, pickups and enemies.
     /// </summary>
     static partial void AddLevelObjects();
+
+    /// <summary>
+    /// A level's LevelSetup: its bounds, the portal's spawn point, and the intro pan from the
+    /// portal back to the start (3 seconds), at the height of the level's middle.
+    /// </summary>
+    public static LevelSetup AddLevelSetup(Vector2 bottomLeft, Vector2 topRight, Vector3 portalSpawn, PortalDirection portalDirection)
+    {
+        var setup = new GameObject("LevelSetup").AddComponent<LevelSetup>();
+        EngineHost.SetField(setup, "levelBottomLeft", bottomLeft);
+        EngineHost.SetField(setup, "levelTopRight", topRight);
+        EngineHost.SetField(setup, "portalDirection", portalDirection);
+        float panY = (bottomLeft.y + topRight.y) / 2f;
+
+        var pan = new GameObject("LevelPan");
+        pan.transform.SetParent(setup.transform);
+        pan.transform.position = new Vector3(portalSpawn.x - 4f, panY, -10f);
+        pan.AddComponent<Camera>().orthographic = true;
+        var panListener = pan.AddComponent<AudioListener>();
+        panListener.enabled = false;
+        var levelPan = pan.AddComponent<CameraPan>();
+        var panEnd = new GameObject("LevelPanEnd");
+        panEnd.transform.SetParent(setup.transform);
+        panEnd.transform.position = new Vector3(bottomLeft.x + 9f, panY, -10f);
+        EngineHost.SetField(levelPan, "audioListener", panListener);
+        EngineHost.SetField(levelPan, "end", panEnd.transform);
+        EngineHost.SetField(levelPan, "panSpeed", (portalSpawn.x - bottomLeft.x - 13f) / 3f);
+        EngineHost.SetField(setup, "levelPan", levelPan);
+
+        var portalSpawnPoint = new GameObject("PortalSpawnPoint");
+        portalSpawnPoint.transform.position = portalSpawn;
+        EngineHost.SetField(setup, "portalSpawnPoint", portalSpawnPoint.transform);
+        return setup;
+    }
 
     private static GameObject Trigger(string name, Vector2 position, Vector2 size)
     {
@@ -277,6 +303,8 @@ public static partial class Scenes
                 GameObject image = GameObject.Find(name);
                 images += image != null ? " [" + image.GetComponent<Image>().sprite.name + "]" : string.Empty;
             }
+            AudioSource voice = GameObject.Find("CutsceneController").GetComponent<AudioSource>();
+            images += voice.isPlaying ? " (voice " + voice.clip.name + ")" : string.Empty;
             System.Console.WriteLine("[Screen] cutscene: " + GameObject.Find("Bust").GetComponent<Image>().sprite.name + ": \"" + GameObject.Find("DialogueText").GetComponent<Text>().text + "\"" + images);
         }
         GameObject camera = GameObject.Find("MainCamera");
@@ -285,6 +313,19 @@ public static partial class Scenes
         {
             Transform view = levelPan != null ? levelPan.transform : camera.transform;
             System.Console.WriteLine("[Screen] " + (levelPan != null ? "level pan" : "camera") + " at (" + view.position.x.ToString("0.#") + ", " + view.position.y.ToString("0.#") + "), size " + view.GetComponent<Camera>().orthographicSize.ToString("0.#"));
+        }
+        foreach (string name in new[] { "LoadingText", "CreditsText", "LevelTextLabel" })
+        {
+            GameObject text = GameObject.Find(name);
+            if (text != null)
+            {
+                System.Console.WriteLine("[Screen] text: " + text.GetComponent<Text>().text + " (alpha " + text.GetComponent<Text>().color.a.ToString("0.00") + ")");
+            }
+        }
+        GameObject hint = GameObject.Find("JumpHint");
+        if (hint != null)
+        {
+            System.Console.WriteLine("[Screen] jump hint alpha " + hint.GetComponent<SpriteRenderer>().color.a.ToString("0.0"));
         }
         GameObject fade = GameObject.Find("FadeTexture");
         if (fade != null)

@@ -147,7 +147,8 @@ public static partial class Scenes
 
     /// <summary>
     /// The first level's ground (x -5 to 60, a pit at 25 to 27.5 over a kill zone), checkpoints, a
-    /// red blob, spikes, and pickups: a paint tube, a heart, a paint-meter refill and a collectible.
+    /// red and a yellow blob, spikes, and pickups: a paint tube, a heart, a paint-meter refill and a
+    /// collectible.
     /// </summary>
     static partial void AddLevelObjects()
     {
@@ -158,13 +159,8 @@ public static partial class Scenes
         PlayerParts.AddCheckpoint("Checkpoint0", 0, new Vector2(0f, 0.8f));
         PlayerParts.AddCheckpoint("Checkpoint1", 1, new Vector2(16f, 0.8f));
 
-        var blob = PlayerParts.Solid("Blob", new Vector2(8f, 0.5f), Vector2.one);
-        blob.tag = "Enemy";
-        blob.AddComponent<Rigidbody2D>();
-        blob.AddComponent<DamageTrigger>();
-        var blobState = blob.AddComponent<BlobState>();
-        EngineHost.SetField(blobState, "startHealth", 3);
-        EngineHost.SetField(blobState, "attackableColor", AttackColor.RED);
+        PlayerParts.AddBlob("Blob", new Vector2(8f, 0.5f), AttackColor.RED);
+        PlayerParts.AddBlob("YellowBlob", new Vector2(35f, 0.5f), AttackColor.YELLOW);
 
         var spikes = PlayerParts.Solid("Spikes", new Vector2(20f, 0.25f), new Vector2(1f, 0.5f));
         spikes.GetComponent<BoxCollider2D>().isTrigger = true;
@@ -233,7 +229,9 @@ public static partial class Scenes
             EngineHost.SetField(victory, "silverStarColor", Color.grey);
             Transform victoryPanel = victory.transform.GetChild(0);
             EngineHost.SetField(victory, "elapsedTime", UIText("ElapsedTime", victoryPanel, string.Empty));
-            EngineHost.SetField(victory, "goldStar", new GameObject("GoldStar").AddComponent<Image>());
+            var goldStar = new GameObject("GoldStar").AddComponent<Image>();
+            goldStar.transform.SetParent(victoryPanel);
+            EngineHost.SetField(victory, "goldStar", goldStar);
             var silverStars = new Image[3];
             for (int i = 0; i < silverStars.Length; i++)
             {
@@ -307,6 +305,21 @@ public static partial class Scenes
             go.transform.position = position;
             go.AddComponent<BoxCollider2D>().size = size;
             return go;
+        }
+
+        // A blob of 3 health that hurts the player on touch, with its health bar.
+        public static void AddBlob(string name, Vector2 position, AttackColor color)
+        {
+            var blob = Solid(name, position, Vector2.one);
+            blob.tag = "Enemy";
+            blob.AddComponent<Rigidbody2D>();
+            blob.AddComponent<DamageTrigger>();
+            var blobState = blob.AddComponent<BlobState>();
+            EngineHost.SetField(blobState, "startHealth", 3);
+            EngineHost.SetField(blobState, "attackableColor", color);
+            var healthBar = new GameObject(name + "HealthBar").AddComponent<Image>();
+            healthBar.transform.SetParent(blob.transform, false);
+            EngineHost.SetField(blobState, "healthBarImage", healthBar);
         }
 
         public static void AddCheckpoint(string name, int index, Vector2 position)
@@ -404,7 +417,35 @@ public static partial class Scenes
         {
             PlayerState state = GameContext.Instance.PlayerState;
             Vector3 position = state.transform.position;
+            GameObject redBar = GameObject.Find("BlobHealthBar");
+            GameObject yellowBar = GameObject.Find("YellowBlobHealthBar");
+            GameObject blobCount = GameObject.Find("EnemyCount");
+            if (redBar != null && yellowBar != null && blobCount != null)
+            {
+                System.Console.WriteLine("[Screen] blobs left: " + blobCount.GetComponent<Text>().text + ", health bars: red blob " + redBar.GetComponent<Image>().fillAmount.ToString("0.00") + ", yellow blob " + yellowBar.GetComponent<Image>().fillAmount.ToString("0.00"));
+            }
             System.Console.WriteLine("[Screen] player: (" + position.x.ToString("0.0") + ", " + position.y.ToString("0.0") + ") health " + state.CurrentHealth + "/" + state.MaxHealth + " colour " + state.AttackColor + " paint " + state.PaintMeter.CurrentPaint + "/" + state.PaintMeter.MaxPaint);
+            GameObject hud = GameObject.Find("UserInterface");
+            if (hud != null)
+            {
+                string hearts = "";
+                foreach (Image heart in hud.GetComponentsInChildren<Image>())
+                {
+                    hearts += heart.name.StartsWith("Heart") ? " " + heart.fillAmount.ToString("0.00") : "";
+                }
+                GameObject paintFill = GameObject.Find("PaintFill");
+                System.Console.WriteLine("[Screen] HUD hearts:" + hearts + (paintFill != null ? " | paint meter " + paintFill.GetComponent<Image>().fillAmount.ToString("0.00") : ""));
+            }
+            GameObject goldStar = GameObject.Find("GoldStar");
+            if (goldStar != null)
+            {
+                string stars = "";
+                for (int i = 0; i < 3; i++)
+                {
+                    stars += GameObject.Find("SilverStar" + i).GetComponent<Image>().color == Color.grey ? " silver" : " -";
+                }
+                System.Console.WriteLine("[Screen] victory stars:" + stars + (goldStar.GetComponent<Image>().color == Color.yellow ? " gold" : " -"));
+            }
         }
     }
 }

@@ -62,6 +62,7 @@ public static class Program
             case "touch":
                 return MenuCommands.Run(words);
             case "path":
+            case "import":
                 return LevelObjectCommands.Run(words);
         }
         return false;

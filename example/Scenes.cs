@@ -54,6 +54,7 @@ public static partial class Scenes
         levels[0] = SceneRef(FirstLevel);
         levels[1] = SceneRef(EnemyLevel);
         EngineHost.SetField(navigator, "levels", Serialized.ArrayOf(typeof(SceneNavigator), "SceneRef", levels));
+        SetBuildProfiles(navigator);
         EngineHost.SetField(navigator, "cutscenes", Serialized.ArrayOf(typeof(SceneNavigator), "Cutscene", Serialized.New(typeof(SceneNavigator), "Cutscene", "cutsceneData", IntroCutscene, "levelIndex", 0)));
     }
 

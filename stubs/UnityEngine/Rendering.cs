@@ -25,44 +25,20 @@ namespace UnityEngine
             set { aspectOverride = value; }
         }
 
-        public int pixelWidth
+        private int pixelWidth
         {
             get { return targetTexture != null ? targetTexture.width : Screen.width; }
         }
 
-        public int pixelHeight
+        private int pixelHeight
         {
             get { return targetTexture != null ? targetTexture.height : Screen.height; }
-        }
-
-        /// <summary>The first enabled camera tagged "MainCamera".</summary>
-        public static Camera main
-        {
-            get
-            {
-                foreach (Camera camera in FindObjectsOfType<Camera>())
-                {
-                    if (camera.isActiveAndEnabled && camera.CompareTag("MainCamera"))
-                    {
-                        return camera;
-                    }
-                }
-                return null;
-            }
         }
 
         // Half the view's height at a distance in front of the camera.
         private float HalfHeightAt(float distance)
         {
             return orthographic ? orthographicSize : distance * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-        }
-
-        /// <summary>Viewport (0..1, z = distance from the camera) to world space.</summary>
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            float halfHeight = HalfHeightAt(position.z);
-            Vector3 local = new Vector3((position.x * 2f - 1f) * halfHeight * aspect, (position.y * 2f - 1f) * halfHeight, position.z);
-            return transform.position + transform.rotation * local;
         }
 
         /// <summary>World space to viewport (0..1, z = distance from the camera).</summary>
@@ -76,7 +52,9 @@ namespace UnityEngine
         /// <summary>Screen pixels (z = distance from the camera) to world space.</summary>
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
-            return ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
+            float halfHeight = HalfHeightAt(position.z);
+            Vector3 local = new Vector3((position.x / pixelWidth * 2f - 1f) * halfHeight * aspect, (position.y / pixelHeight * 2f - 1f) * halfHeight, position.z);
+            return transform.position + transform.rotation * local;
         }
 
         // Called by the host after LateUpdate: each enabled camera renders, then hands its image
@@ -229,41 +207,25 @@ namespace UnityEngine
 
     public enum RenderTextureReadWrite
     {
-        Default = 0,
-        Linear = 1,
-        sRGB = 2
+        Default = 0
     }
 
     public class RenderTexture : Texture
     {
-        private bool created;
-
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
-            this.format = format;
         }
 
-        public int depth { get; set; }
-
-        public RenderTextureFormat format { get; set; }
-
+        /// <summary>Makes the texture ready at once; there is no GPU memory to allocate.</summary>
         public bool Create()
         {
-            created = true;
             return true;
         }
 
         public void Release()
         {
-            created = false;
-        }
-
-        public bool IsCreated()
-        {
-            return created;
         }
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer)

@@ -10,10 +10,11 @@ public class LevelObjectTests
     /// <summary>
     /// Loads the first level from the main menu, past its cutscene, as a player does.
     /// </summary>
-    internal static void StartLevel(int progress = 0)
+    internal static void StartLevel(int progress = 0, bool parallax = true)
     {
         GameRun.Start();
         SaveSystem.Session.Set(SaveKeyCollection.GAME_LEVEL_PROGRESS, progress);
+        SaveKeyCollection.GlobalKeys.useParallax.Value = parallax;
         EnterLevel(() => SceneNavigator.LoadLevel(0));
     }
 
@@ -123,7 +124,7 @@ public class LevelObjectTests
     }
 
     [Fact]
-    public void InkBleedFollowsItsSettingAndGrayscaleIsOnForReachedLevels()
+    public void InkBleedFollowsItsSettingGrayscaleIsOnForReachedLevelsAndOverlayIsDrawn()
     {
         StartLevel();
         var inkBleed = Object.FindObjectOfType<InkBleedEffect>();
@@ -137,6 +138,28 @@ public class LevelObjectTests
         Assert.False(inkBleed.enabled);
 
         Assert.True(Object.FindObjectOfType<Luminosity.ImageEffects.Grayscale>().enabled);
+        var overlay = Object.FindObjectOfType<Luminosity.ImageEffects.ScreenOverlay>();
+        var overlayMaterial = (Material)typeof(Luminosity.ImageEffects.ImageEffect).GetProperty("Material", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(overlay);
+        Assert.Equal(0.2f, overlayMaterial.GetFloat("_Intensity"));
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void ParallaxLayerScrollsWithTheLevelPanOnlyWhenTurnedOn(bool on)
+    {
+        StartLevel(parallax: on);
+        EngineHost.RunFor(3f);
+        float hillsX = GameObject.Find("Hills").transform.localPosition.x;
+        // The pan moves the camera left, so the half-speed layer is pushed right by half of it.
+        if (on)
+        {
+            Assert.InRange(hillsX, 1f, 24f);
+        }
+        else
+        {
+            Assert.Equal(0f, hillsX);
+        }
     }
 
     [Fact]
@@ -159,18 +182,27 @@ public class LevelObjectTests
         Assert.NotEqual(PaintStream.State.Closed, stream.CurrentState);
     }
 
+    private static void Press(KeyCode key, float seconds)
+    {
+        EngineHost.SetKey(key, true);
+        EngineHost.RunFor(seconds);
+        EngineHost.SetKey(key, false);
+        EngineHost.Step();
+    }
+
     [Fact]
-    public void SwitchHitInItsColourTurnsOnAndOffAndClosesTheStreamThatRestarts()
+    public void SwitchHitByTheBrushInItsColourTurnsOnAndOffAndClosesTheStreamThatRestarts()
     {
         StartLevel();
-        EngineHost.RunFor(2f);
+        EngineHost.RunFor(8f);
         var stateSwitch = GameObject.Find("Switch").GetComponent<ObjectStateSwitch>();
         var stream = GameObject.Find("RestartStream").GetComponent<PaintStream>();
         Assert.Equal(PaintStream.State.Opened, stream.CurrentState);
 
-        stateSwitch.Interact(AttackColor.BLUE);
-        Assert.False(stateSwitch.IsActive);
-        stateSwitch.Interact(AttackColor.RED);
+        // The red player walks left to the red switch and swings the brush.
+        Press(KeyCode.LeftArrow, 0.3f);
+        Press(KeyCode.J, 0.02f);
+        EngineHost.RunFor(0.1f);
         Assert.True(stateSwitch.IsActive);
         Assert.Equal(PaintStream.State.Closing, stream.CurrentState);
         EngineHost.RunFor(1.5f);
@@ -178,7 +210,8 @@ public class LevelObjectTests
         EngineHost.RunFor(2f);
         Assert.NotEqual(PaintStream.State.Closed, stream.CurrentState);
 
-        stateSwitch.Interact(AttackColor.RED);
+        Press(KeyCode.J, 0.02f);
+        EngineHost.RunFor(0.1f);
         Assert.False(stateSwitch.IsActive);
     }
 

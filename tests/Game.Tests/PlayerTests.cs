@@ -149,7 +149,7 @@ public class PlayerTests
         Assert.Equal(1, player.PaintMeter.CurrentPaint);
         EngineHost.RunFor(1f);
         Assert.Equal(0, Blob.CurrentHealth);
-        Assert.Equal("0x", GameObject.Find("EnemyCount").GetComponent<Text>().text);
+        Assert.Equal("1x", GameObject.Find("EnemyCount").GetComponent<Text>().text);
     }
 
     [Fact]

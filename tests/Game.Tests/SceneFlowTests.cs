@@ -70,6 +70,8 @@ public class SceneFlowTests
         StartLevel(1.5f);
         Assert.All(Object.FindObjectsOfType<InputController>(), c => Assert.Equal(InputState.LevelPan, c.State));
         Assert.Null(GameObject.Find("MainCamera"));
+        GameContext.Instance.LevelSetup.LevelPan.StartPan();
+        Assert.Contains(EngineHost.Log, line => line.Contains("can't start a level pan while another pan is in progress"));
 
         EngineHost.RunFor(3.5f);
         Assert.Equal("World 1 - Level 1", Shown("WorldInfoLabel"));
@@ -106,6 +108,8 @@ public class SceneFlowTests
         Assert.True(typed.Length > 5 && "The blobs drained every colour from the town.".StartsWith(typed));
         Assert.NotNull(GameObject.Find("ActionRight"));
         Assert.Null(GameObject.Find("ActionLeft"));
+        AudioSource voice = GameObject.Find("CutsceneController").GetComponent<AudioSource>();
+        Assert.True(voice.isPlaying);
 
         Click("NextButton");
         EngineHost.RunFor(0.1f);
@@ -115,6 +119,7 @@ public class SceneFlowTests
         Assert.Equal("Grab your brush. Red, yellow, blue!", Shown("DialogueText"));
         Assert.Null(GameObject.Find("ActionRight"));
         Assert.NotNull(GameObject.Find("ActionLeft"));
+        Assert.False(voice.isPlaying);
 
         Click("NextButton");
         Assert.Equal(Scenes.LoadingScreen, ActiveScene);
@@ -141,6 +146,21 @@ public class SceneFlowTests
         SceneManager.LoadScene(Scenes.Cutscene);
         EngineHost.Step(2);
         Assert.Equal(Scenes.LoadingScreen, ActiveScene);
+    }
+
+    [Fact]
+    public void MissingLevelOrMissingLevelAfterACutsceneGoesToTheMainMenu()
+    {
+        GameRun.Start();
+        SceneNavigator.LoadLevel(5);
+        EngineHost.Step();
+        Assert.Contains(EngineHost.Log, line => line.Contains("Level 0-5 is missing, going to main menu"));
+        Assert.Equal(Scenes.MainMenu, ActiveScene);
+
+        SceneManager.LoadScene(Scenes.Cutscene);
+        EngineHost.Step(3);
+        Assert.Contains(EngineHost.Log, line => line.Contains("Level after cutscene not specified"));
+        Assert.Equal(Scenes.MainMenu, ActiveScene);
     }
 
     [Fact]
@@ -175,14 +195,21 @@ public class SceneFlowTests
     }
 
     [Fact]
-    public void BuildProfileLimitsTheWorlds()
+    public void DemoBuildHasOneWorldAndEndsAfterItsLevel()
     {
-        GameRun.Start();
-        var navigator = Object.FindObjectOfType<SceneNavigator>();
-        var included = Enumerable.Range(0, SceneNavigator.TOTAL_LEVELS).Select(i => i < SceneNavigator.LEVELS_PER_WORLD).ToArray();
-        EngineHost.SetField(navigator, "buildProfiles", Serialized.ArrayOf(typeof(SceneNavigator), "BuildProfile",
-            Serialized.New(typeof(SceneNavigator), "BuildProfile", "name", "Demo", "numberOfWorlds", 1, "levelsIncludedInBuild", included)));
+        System.Environment.SetEnvironmentVariable("GAME_BUILD_PROFILE", "Demo");
+        try
+        {
+            StartLevel(1.5f);
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("GAME_BUILD_PROFILE", null);
+        }
         Assert.Equal(1, SceneNavigator.NumberOfPlayableWorlds);
+        GameContext.Instance.LevelState.GoToNextLevel();
+        EngineHost.Step();
+        Assert.Equal(Scenes.Credits, ActiveScene);
 
         SceneNavigator.LoadLevel(1, 0);
         EngineHost.Step();
