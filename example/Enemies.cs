@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using PathFinding;
 using UnityEngine;
@@ -29,10 +30,9 @@ public static partial class Scenes
     /// </summary>
     private static void BuildEnemyLevel()
     {
+        AddLevelSetup(new Vector2(-5f, -10f), new Vector2(16f + 16 * Bay, 20f), new Vector3(12f + 16 * Bay, 1f, 0f), PortalDirection.Left);
         Ground("GroundWest", new Vector2(-5f, -1f), new Vector2(8f, 0f));
         PlayerParts.AddCheckpoint("Checkpoint0", 0, new Vector2(0f, 0.8f));
-        var portalSpawnPoint = new GameObject("PortalSpawnPoint");
-        portalSpawnPoint.transform.position = new Vector3(8f + 16 * Bay + 4f, 2f, 0f);
         PlaceEnemies(8f, 0f);
     }
 
@@ -429,17 +429,33 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// What the screen shows of the enemies: each blob's state, position, colour and health, and
-    /// the blob count.
+    /// What the screen shows of the enemies near the player: each blob's state, place, colour and
+    /// health, and the projectiles and dropped paint tubes in flight or on the ground.
     /// </summary>
     public static void PrintEnemies()
     {
-        foreach (BlobAI blob in UnityEngine.Object.FindObjectsOfType<BlobAI>())
+        if (!GameContext.Exists || GameContext.Instance.PlayerState == null)
+        {
+            return;
+        }
+        float x = GameContext.Instance.PlayerState.transform.position.x;
+        foreach (BlobAI blob in UnityEngine.Object.FindObjectsOfType<BlobAI>().Where(b => Mathf.Abs(b.transform.position.x - x) < 16f))
         {
             var state = blob.GetComponent<BlobState>();
-            Console.WriteLine("[Screen] " + blob.name + ": " + blob.BlobStateTYPE + " at (" + blob.transform.position.x.ToString("0.0") + ", " + blob.transform.position.y.ToString("0.0") + ") "
-                + state.AttackableColor + " health " + state.CurrentHealth);
+            Console.WriteLine("[Screen] " + blob.name + ": " + blob.BlobStateTYPE + " at " + Place(blob) + " " + state.AttackableColor + " health " + state.CurrentHealth);
         }
+        var things = UnityEngine.Object.FindObjectsOfType<EnemyPaintball>().Cast<Component>().Concat(UnityEngine.Object.FindObjectsOfType<EnemyLaserball>())
+            .Concat(UnityEngine.Object.FindObjectsOfType<EnemyBoomerang>()).Concat(UnityEngine.Object.FindObjectsOfType<EnemyDropPaintTube>())
+            .Where(c => Mathf.Abs(c.transform.position.x - x) < 16f).Select(c => c.name.Replace("(Clone)", "") + " " + Place(c)).ToArray();
+        if (things.Length > 0)
+        {
+            Console.WriteLine("[Screen] " + string.Join(", ", things));
+        }
+    }
+
+    private static string Place(Component c)
+    {
+        return "(" + c.transform.position.x.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + ", " + c.transform.position.y.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + ")";
     }
 }
 

@@ -126,6 +126,11 @@ public static partial class Scenes
         var jumpArrow = PlayerParts.UIRect("JumpArrow", touchControls, new Vector2(1500f, 260f), new Vector2(120f, 120f));
         jumpArrow.gameObject.AddComponent<Button>().onClick.AddListener(mobile.Jump);
         EngineHost.SetField(controls, "jumpArrow", jumpArrow);
+        // On the colour buttons a tap brushes, a long press shoots and a red-yellow-blue slide
+        // casts the rainbow.
+        PlayerParts.Transition(controls, "onQuickPress", mobile.MeleeAttack);
+        PlayerParts.Transition(controls, "onLongPress", mobile.RangedAttack);
+        PlayerParts.Transition(controls, "onRainbowSlide", mobile.RainbowAttack);
         var selector = input.AddComponent<InputSelector>();
         EngineHost.SetField(selector, "inputControllers", new InputController[] { standalone, mobile });
 
@@ -482,5 +487,23 @@ public class PlayerAnimatorHost : MonoBehaviour
                 break;
             }
         }
+    }
+}
+
+/// <summary>
+/// The player's device: "platform NAME" (a RuntimePlatform, e.g. Android) is the platform the
+/// next loaded level's input selector sees, so the touch controls run instead of the keyboard.
+/// </summary>
+public static class PlayerCommands
+{
+    public static bool Run(string[] words)
+    {
+        RuntimePlatform platform;
+        if (words.Length == 2 && System.Enum.TryParse(words[1], true, out platform))
+        {
+            EngineHost.Platform = platform;
+            return true;
+        }
+        return false;
     }
 }

@@ -61,6 +61,8 @@ public static class Program
             case "nav":
             case "touch":
                 return MenuCommands.Run(words);
+            case "platform":
+                return PlayerCommands.Run(words);
             case "path":
             case "import":
                 return LevelObjectCommands.Run(words);
@@ -73,6 +75,7 @@ public static class Program
         Console.WriteLine("[Screen] scene: " + SceneManager.GetActiveScene().name);
         Scenes.PrintLevelStatus();
         Scenes.PrintPlayerStatus();
+        Scenes.PrintEnemies();
         Console.WriteLine(AudioCommands.Status());
         string menus = MenuCommands.Status();
         if (menus.Length > 0)

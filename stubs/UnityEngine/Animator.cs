@@ -1,4 +1,4 @@
-// Stand-in of the Unity engine: Animator (parameters), AnimatorStateInfo, StateMachineBehaviour.
+// Stand-in of the Unity engine: Animator (trigger and bool parameters, speed), AnimatorStateInfo, StateMachineBehaviour.
 // Clips and controllers are assets, so the state machine itself is the host's part: the host
 // plays a state through the host-facing members marked below (not Unity API).
 using System.Collections.Generic;
@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         private readonly HashSet<string> triggers = new HashSet<string>();
         private StateMachineBehaviour[] stateBehaviours = new StateMachineBehaviour[0];
         private AnimatorStateInfo stateInfo;
@@ -26,35 +26,13 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value)
         {
-            parameters[name] = value;
+            bools[name] = value;
         }
 
         public bool GetBool(string name)
         {
-            object value;
-            return parameters.TryGetValue(name, out value) && value is bool b && b;
-        }
-
-        public void SetFloat(string name, float value)
-        {
-            parameters[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            object value;
-            return parameters.TryGetValue(name, out value) && value is float f ? f : 0f;
-        }
-
-        public void SetInteger(string name, int value)
-        {
-            parameters[name] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            object value;
-            return parameters.TryGetValue(name, out value) && value is int i ? i : 0;
+            bool value;
+            return bools.TryGetValue(name, out value) && value;
         }
 
         // ---------------- Host-facing (not Unity API): the controller asset's part ----------------
@@ -73,7 +51,7 @@ namespace UnityEngine
         {
             ExitState();
             CurrentState = name;
-            stateInfo = new AnimatorStateInfo(name, length, 0f);
+            stateInfo = new AnimatorStateInfo(length, 0f);
             stateBehaviours = behaviours ?? new StateMachineBehaviour[0];
             foreach (StateMachineBehaviour behaviour in stateBehaviours)
             {
@@ -89,7 +67,7 @@ namespace UnityEngine
                 return;
             }
             float advance = stateInfo.length > 0f ? seconds * speed / stateInfo.length : 1f;
-            stateInfo = new AnimatorStateInfo(CurrentState, stateInfo.length, stateInfo.normalizedTime + advance);
+            stateInfo = new AnimatorStateInfo(stateInfo.length, stateInfo.normalizedTime + advance);
             foreach (StateMachineBehaviour behaviour in stateBehaviours)
             {
                 behaviour.OnStateUpdate(this, stateInfo, 0);
@@ -122,7 +100,7 @@ namespace UnityEngine
         private readonly float clipLength;
         private readonly float time;
 
-        internal AnimatorStateInfo(string name, float length, float normalizedTime)
+        internal AnimatorStateInfo(float length, float normalizedTime)
         {
             clipLength = length;
             time = normalizedTime;

@@ -8,10 +8,7 @@ namespace UnityEngine
 {
     public static class Physics2D
     {
-        /// <summary>Layers that casts see by default: all but "Ignore Raycast".</summary>
-        public const int DefaultRaycastLayers = ~(1 << 2);
-
-        public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
+        internal static readonly Vector2 gravity = new Vector2(0f, -9.81f);
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
@@ -102,7 +99,7 @@ namespace UnityEngine
         /// <summary>A kinematic body moves by its velocity only: no gravity, no forces, never stopped by colliders.</summary>
         public bool isKinematic { get; set; }
 
-        public Vector2 position
+        internal Vector2 position
         {
             get { return transform.position; }
             set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
@@ -134,7 +131,7 @@ namespace UnityEngine
         public PhysicsMaterial2D sharedMaterial { get; set; }
 
         /// <summary>The Rigidbody2D on this object or the nearest parent with one.</summary>
-        public Rigidbody2D attachedRigidbody
+        internal Rigidbody2D attachedRigidbody
         {
             get
             {
@@ -224,8 +221,6 @@ namespace UnityEngine
 
     public struct ContactPoint2D
     {
-        public Vector2 point { get; internal set; }
-
         /// <summary>Points from the other collider towards the receiving one.</summary>
         public Vector2 normal { get; internal set; }
     }
@@ -234,8 +229,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-
-        public Collider2D otherCollider { get; internal set; }
 
         public ContactPoint2D[] contacts { get; internal set; }
 
@@ -511,8 +504,8 @@ namespace UnityEngine
             Vector2 normal = hi.x - lo.x < hi.y - lo.y
                 ? new Vector2(a.center.x >= b.center.x ? 1f : -1f, 0f)
                 : new Vector2(0f, a.center.y >= b.center.y ? 1f : -1f);
-            ContactPoint2D contact = new ContactPoint2D { point = (lo + hi) * 0.5f, normal = normal };
-            return new Collision2D { collider = other, otherCollider = self, contacts = new[] { contact } };
+            ContactPoint2D contact = new ContactPoint2D { normal = normal };
+            return new Collision2D { collider = other, contacts = new[] { contact } };
         }
 
         // To the collider's object, and to its body's object when that is another one.

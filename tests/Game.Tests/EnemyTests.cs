@@ -43,7 +43,12 @@ public class EnemyTests
         return done();
     }
 
-    private static string BlobCount() => GameObject.Find("EnemyCount").GetComponent<Text>().text;
+    // The HUD shows once the level's intro pan is over.
+    private static string BlobCount()
+    {
+        Until(() => GameObject.Find("EnemyCount") != null, 7f);
+        return GameObject.Find("EnemyCount").GetComponent<Text>().text;
+    }
 
     [Fact]
     public void MediumBlobPatrolsAndDiesToThePlayersBrushDroppingTubesAndLeavingTheCount()

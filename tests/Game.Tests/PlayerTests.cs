@@ -7,13 +7,13 @@ using Xunit;
 [Collection("Engine")]
 public class PlayerTests
 {
-    // The first level from the start, past its cutscene and intro pan; session values set first.
-    private static PlayerState StartLevel(string sessionKey = null, int value = 0)
+    // The first level from the start, past its cutscene and intro pan; setup runs before the load.
+    private static PlayerState StartLevel(System.Action setup = null)
     {
         GameRun.Start();
-        if (sessionKey != null)
+        if (setup != null)
         {
-            SaveSystem.Session.Set(sessionKey, value);
+            setup();
         }
         SceneNavigator.LoadLevel(0);
         return EnterLevel();
@@ -94,6 +94,20 @@ public class PlayerTests
     }
 
     [Fact]
+    public void TouchArrowWalksAndTheJumpButtonJumpsOnMobile()
+    {
+        PlayerState player = StartLevel(() => EngineHost.Platform = RuntimePlatform.Android);
+        EngineHost.SetTouch(0, new Vector2(300f, 160f), TouchPhase.Began);
+        EngineHost.RunFor(1f);
+        EngineHost.SetTouch(0, new Vector2(300f, 160f), TouchPhase.Ended);
+        EngineHost.RunFor(0.5f);
+        Assert.InRange(player.transform.position.x, 4f, 6f);
+        Click("JumpArrow");
+        EngineHost.RunFor(0.2f);
+        Assert.True(player.transform.position.y > 1.5f);
+    }
+
+    [Fact]
     public void ColourChangesByCycleDirectAndTouchButtons()
     {
         PlayerState player = StartLevel();
@@ -128,7 +142,7 @@ public class PlayerTests
     [Fact]
     public void MeleeDamagePerkRaisesTheBrushDamage()
     {
-        StartLevel("Perks.MeleeDamageBonus", 100);
+        StartLevel(() => SaveSystem.Session.Set("Perks.MeleeDamageBonus", 100));
         WalkToBlob();
         Press(KeyCode.J);
         EngineHost.RunFor(0.5f);
@@ -153,7 +167,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void RainbowNeedsAFullMeterAndHurtsAnyColour()
+    public void RainbowNeedsAFullMeterAndHurtsAnyColourFromKeyOrSlide()
     {
         PlayerState player = StartLevel();
         Press(KeyCode.Alpha2);
@@ -163,14 +177,14 @@ public class PlayerTests
         Assert.Equal(3, Blob.CurrentHealth);
 
         player.PaintMeter.Add(10);
-        Press(KeyCode.L);
+        Assert.True(EventSystem.current.Drag(MenuCommands.FindActive("ColorRedButton"), new Vector2(280f, 0f)));
         EngineHost.RunFor(1f);
         Assert.Equal(0, player.PaintMeter.CurrentPaint);
         Assert.Equal(0, Blob.CurrentHealth);
     }
 
     [Fact]
-    public void BumpAndKnockDownLowerHealthOnTheHud()
+    public void BumpLowersHealthOnTheHudAndKnockDownPushesBack()
     {
         PlayerState player = StartLevel();
         WalkToBlob();
@@ -195,6 +209,18 @@ public class PlayerTests
         Assert.True(player.IsAlive);
         Assert.Equal(3, player.CurrentHealth);
         Assert.InRange(player.transform.position.x, 15.9f, 16.1f);
+    }
+
+    [Fact]
+    public void RunningOutOfHealthAlsoRespawns()
+    {
+        PlayerState player = StartLevel();
+        Hold(KeyCode.RightArrow, 0.6f);
+        player.DealDamage(3);
+        Assert.False(player.IsAlive);
+        EngineHost.RunFor(2f);
+        Assert.Equal(3, player.CurrentHealth);
+        Assert.Equal(0f, player.transform.position.x, 1);
     }
 
     [Fact]
@@ -238,7 +264,7 @@ public class PlayerTests
     [Fact]
     public void ExtraHeartsPerkRaisesMaxHealth()
     {
-        Assert.Equal(5, StartLevel("Perks.ExtraHearts", 2).MaxHealth);
+        Assert.Equal(5, StartLevel(() => SaveSystem.Session.Set("Perks.ExtraHearts", 2)).MaxHealth);
     }
 
     [Fact]
