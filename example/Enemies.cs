@@ -6,6 +6,7 @@ using System.Reflection;
 using PathFinding;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 using A = PathFinding.Node.AIAction;
 
 /// <summary>
@@ -25,34 +26,35 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// World 1, level 2: the player starts at x 0; one of each enemy stands in a bay of its own,
-    /// 24 units wide, from x 8 eastwards; the portal is past the last bay.
+    /// World 1, level 2: the player starts at x 0; the spitter boss has the bay west of the start,
+    /// and one of each other enemy stands in a bay of its own, 24 units wide, from x 8 eastwards,
+    /// with a checkpoint where each bay begins; the portal is past the last bay.
     /// </summary>
     private static void BuildEnemyLevel()
     {
-        AddLevelSetup(new Vector2(-5f, -10f), new Vector2(16f + 16 * Bay, 20f), new Vector3(12f + 16 * Bay, 1f, 0f), PortalDirection.Left);
-        Ground("GroundWest", new Vector2(-5f, -1f), new Vector2(8f, 0f));
+        AddLevelSetup(new Vector2(-5f - Bay - 4f, -10f), new Vector2(16f + 15 * Bay, 20f), new Vector3(12f + 15 * Bay, 1f, 0f), PortalDirection.Left);
+        Ground("GroundWest", new Vector2(-5f - Bay, -1f), new Vector2(8f, 0f));
+        Spitter(new Vector2(-5f - Bay / 2f, 0f));
         PlayerParts.AddCheckpoint("Checkpoint0", 0, new Vector2(0f, 0.8f));
         PlaceEnemies(8f, 0f);
+        for (int i = 1; i < 15; i++)
+        {
+            PlayerParts.AddCheckpoint("Checkpoint" + i, i, new Vector2(8f + i * Bay + 1f, 0.8f));
+        }
     }
 
     /// <summary>
-    /// Places one of each enemy, bay after bay to the right of x, on ground whose top is at y.
+    /// Places one of each enemy but the spitter, bay after bay to the right of x, on ground whose top
+    /// is at y.
     /// </summary>
-    public static void PlaceEnemies(float x, float y)
+    private static void PlaceEnemies(float x, float y)
     {
-        Ground("EnemyGround", new Vector2(x, y - 1f), new Vector2(x + 16 * Bay + 8f, y));
-        Func<Vector2, BlobAI>[] kinds = { Medium, Large, Speedy, Bludgeon, Cloud, Knight, Bat, Butterfly, Giant, Legion, Unstable, Psychedelic, Little, Mover, Multiplier, Spitter };
+        Ground("EnemyGround", new Vector2(x, y - 1f), new Vector2(x + 15 * Bay + 8f, y));
+        Func<Vector2, BlobAI>[] kinds = { Medium, Large, Speedy, Bludgeon, Cloud, Knight, Bat, Butterfly, Giant, Legion, Unstable, Psychedelic, Little, Mover, Multiplier };
         for (int i = 0; i < kinds.Length; i++)
         {
             kinds[i](new Vector2(x + i * Bay + Bay / 2f, y));
         }
-    }
-
-    /// <summary>The middle of the bay of the enemy kind at that index of the list above, in the enemy level.</summary>
-    public static Vector2 BayOf(int index)
-    {
-        return new Vector2(8f + index * Bay + Bay / 2f, 0f);
     }
 
     // ---------------- The blob kinds (at = the middle of the bay, on the ground) ----------------
@@ -73,9 +75,7 @@ public static partial class Scenes
 
     public static SpeedyBlobAI Speedy(Vector2 at)
     {
-        var ai = Blob<SpeedyBlobAI, SpeedyBlobState>("SpeedyBlob", at, AttackColor.YELLOW, 4, BlobClass.Speedy, 6f);
-        EngineHost.SetField(ai.GetComponent<SpeedyBlobState>(), "speedyBlobAI", ai);
-        return ai;
+        return Blob<SpeedyBlobAI, SpeedyBlobState>("SpeedyBlob", at, AttackColor.YELLOW, 4, BlobClass.Speedy, 6f);
     }
 
     public static BludgeonBlobAI Bludgeon(Vector2 at)
@@ -181,7 +181,7 @@ public static partial class Scenes
 
     public static LittleBlobAI Little(Vector2 at)
     {
-        return Blob<LittleBlobAI, LittleBlobState>("LittleBlob", at, AttackColor.YELLOW, 1, BlobClass.Little, 0f);
+        return Blob<LittleBlobAI, LittleBlobState>("LittleBlob", at, AttackColor.GREEN, 1, BlobClass.Little, 0f);
     }
 
     public static TheMover Mover(Vector2 at)
@@ -196,7 +196,7 @@ public static partial class Scenes
 
     /// <summary>
     /// The boss that spits little blobs (unstable ones below 11 health), walking, jumping and falling
-    /// along A* paths over a platform of its bay.
+    /// along A* paths over the platform of its bay.
     /// </summary>
     public static TheMultiplier Multiplier(Vector2 at)
     {
@@ -292,6 +292,7 @@ public static partial class Scenes
         return ai;
     }
 
+    /// <summary>A boss, 6 units left of the bay's middle, facing right: a dynamic body with a solid collider under its trigger.</summary>
     private static T Boss<T>(string name, Vector2 at, EnemyAnimator.Clip attack) where T : BlobAI
     {
         var ai = Blob<T, BlobState>(name, at + new Vector2(-6f, 1f), AttackColor.RED, 30, BlobClass.Boss, 0f, attack,
@@ -304,7 +305,8 @@ public static partial class Scenes
         body.isKinematic = false;
         body.mass = 2f;
         ai.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(1.8f, 2f);
-        EngineHost.SetField(ai, "patrolWaypoints", Marks(name + "Patrol", ai.transform.position, 8f));
+        // It patrols between the bay's two floor ends, the outer nodes of its graph.
+        EngineHost.SetField(ai, "patrolWaypoints", Marks(name + "Patrol", at + Vector2.up, 10f));
         EngineHost.SetField(ai, "pursuitLimit", Marks(name + "Limit", ai.transform.position, 11f));
         return ai;
     }
@@ -375,7 +377,7 @@ public static partial class Scenes
         return paintTube;
     }
 
-    public static void Ground(string name, Vector2 min, Vector2 max)
+    private static void Ground(string name, Vector2 min, Vector2 max)
     {
         var go = new GameObject(name);
         go.layer = GroundLayer;
@@ -439,6 +441,11 @@ public static partial class Scenes
             return;
         }
         float x = GameContext.Instance.PlayerState.transform.position.x;
+        GameObject count = GameObject.Find("EnemyCount");
+        if (count != null && SceneManager.GetActiveScene().name == EnemyLevel)
+        {
+            Console.WriteLine("[Screen] blobs left: " + count.GetComponent<UnityEngine.UI.Text>().text);
+        }
         foreach (BlobAI blob in UnityEngine.Object.FindObjectsOfType<BlobAI>().Where(b => Mathf.Abs(b.transform.position.x - x) < 16f))
         {
             var state = blob.GetComponent<BlobState>();

@@ -53,4 +53,14 @@ public class PathFindingTests
         Assert.Null(Find(controller, Vector2.zero, new Vector2(4, 0)));
         Assert.Equal(Pathfinder.PathResult.NoPath, Pathfinder.Instance.Result);
     }
+
+    [Fact]
+    public void PostProcessingDropsWalkWaypointsThatCanBeSkipped()
+    {
+        var controller = Graph(new[] { new Vector2(0, 0), new Vector2(4, 0), new Vector2(8, 0) }, (0, 1, A.Walk), (1, 2, A.Walk));
+
+        var path = Pathfinder.Instance.FindPath(controller, new Vector2(1, 0), new Vector2(8, 0), Pathfinder.Instance.OptimizedEuclideanDistance, 0, true);
+
+        Assert.Equal(new[] { 4f, 8f }, path.Select(c => c.toNode.position.x));
+    }
 }
