@@ -33,6 +33,9 @@ public static partial class Scenes
     private static void BuildEnemyLevel()
     {
         AddLevelSetup(new Vector2(-5f - Bay - 4f, -10f), new Vector2(16f + 15 * Bay, 20f), new Vector3(12f + 15 * Bay, 1f, 0f), PortalDirection.Left);
+        var settings = new GameObject("ColorMaskSettings").AddComponent<ColorMaskSettings>();
+        EngineHost.SetField(settings, "levelBottomLeft", new Vector2(-5f - Bay - 4f, -10f));
+        EngineHost.SetField(settings, "levelTopRight", new Vector2(16f + 15 * Bay, 20f));
         Ground("GroundWest", new Vector2(-5f - Bay, -1f), new Vector2(8f, 0f));
         Spitter(new Vector2(-5f - Bay / 2f, 0f));
         PlayerParts.AddCheckpoint("Checkpoint0", 0, new Vector2(0f, 0.8f));

@@ -36,6 +36,7 @@ public class EnemyBoomerang : TPA_MonoBehaviour
         this.animator = GetComponent<Animator>();
         this.rigidBody = GetComponent<Rigidbody2D>();
         this.colliderB = GetComponent<Collider2D>();
+        this.colorHandler = GetComponent<IBlobColorHandler>();
     }
 
     /** custom methods **/
