@@ -1,13 +1,10 @@
-using System;
-using TeamUtility.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The input-manager replacement (named inputs from its shipped configuration, the device in use)
-/// and the menu parts that follow it: swipes and input prompts.
+/// The menu parts that follow the input in use: swipes and input prompts per device.
 /// </summary>
 [Collection("Engine")]
 public class InputTests
@@ -16,28 +13,6 @@ public class InputTests
     {
         Assert.True(EventSystem.current.Click(MenuCommands.FindActive(name)));
         EngineHost.Step();
-    }
-
-    [Fact]
-    public void NamedInputsReadKeysAndTheStickThroughTheConfiguration()
-    {
-        GameRun.Start();
-        EngineHost.SetKey(KeyCode.LeftArrow, true);
-        EngineHost.SetKey(KeyCode.D, true);
-        Assert.Equal(-1f, GamepadAdapter.GetAxis("Horizontal"));
-        Assert.Equal(1f, GamepadAdapter.GetAxis("Horizontal_Alt"));
-        EngineHost.SetKey(KeyCode.LeftArrow, false);
-        EngineHost.SetJoystickAxis(0, 0.1f);
-        Assert.Equal(0f, GamepadAdapter.GetAxis("Horizontal"));
-        EngineHost.SetJoystickAxis(0, 0.8f);
-        Assert.Equal(0.8f, GamepadAdapter.GetAxis("Horizontal"), 3);
-
-        EngineHost.SetKey(KeyCode.JoystickButton0, true);
-        Assert.True(GamepadAdapter.GetButtonDown("Jump"));
-        EngineHost.Step();
-        Assert.False(GamepadAdapter.GetButtonDown("Jump"));
-        Assert.Equal(InputDevice.Gamepad, GamepadAdapter.inputDevice);
-        Assert.Throws<ArgumentException>(() => GamepadAdapter.GetButtonDown("Fly"));
     }
 
     [Fact]

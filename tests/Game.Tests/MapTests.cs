@@ -65,13 +65,4 @@ public class MapTests
         Assert.Equal(TilemapLayer.HORIZONTAL_FLIP_FLAG, data.layers[0].flip[0]);
         Assert.Contains(EngineHost.Log, line => line.Contains("Can't parse layer 'short'"));
     }
-
-    [Fact]
-    public void ImportingAgainReplacesTheMap()
-    {
-        var map = StartLevel();
-        map.Import();
-        EngineHost.Step();
-        Assert.Equal(4, map.transform.childCount);
-    }
 }

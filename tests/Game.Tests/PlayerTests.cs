@@ -298,6 +298,7 @@ public class PlayerTests
         Click("ConfirmQuitButton");
         EngineHost.RunFor(1.5f);
         Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
+        Assert.False(GameContext.Exists);
     }
 
     [Fact]
@@ -310,6 +311,7 @@ public class PlayerTests
         LevelStats stats = SaveSystem.Session.Get<LevelStats[]>("Game.LevelStats", null)[0];
         Assert.Equal(LevelStats.SILVER_STAR_TWO | LevelStats.SILVER_STAR_THREE, stats.UnlockedStars);
         Assert.InRange(stats.FastestTime, 1f, 5f);
+        Assert.Equal(1, SaveSystem.Session.Get(SaveKeyCollection.GAME_LEVEL_PROGRESS, 0));
         Assert.EndsWith("Fastest: " + stats.FastestTime.ToString("0.0"), GameObject.Find("ElapsedTime").GetComponent<Text>().text);
 
         Click("NextLevelButton");

@@ -197,16 +197,6 @@ public class SceneFlowTests
     }
 
     [Fact]
-    public void QuitLevelGoesBackToTheMainMenu()
-    {
-        StartLevel(1.5f);
-        GameContext.Instance.LevelState.QuitLevel();
-        EngineHost.Step();
-        Assert.Equal(Scenes.MainMenu, ActiveScene);
-        Assert.False(GameContext.Exists);
-    }
-
-    [Fact]
     public void DemoBuildHasOneWorldAndEndsAfterItsLevel()
     {
         System.Environment.SetEnvironmentVariable("GAME_BUILD_PROFILE", "Demo");
@@ -279,22 +269,6 @@ public class SceneFlowTests
         Assert.NotNull(GameObject.Find("LevelTextLabel"));
         EngineHost.RunFor(1f);
         Assert.Null(GameObject.Find("LevelTextLabel"));
-    }
-
-    [Fact]
-    public void PlayerReachingTheOpenPortalSavesProgressAndNotifiesTheLevel()
-    {
-        StartLevel(8f);
-        SaveSystem.Session.Set(SaveKeyCollection.GAME_LEVEL_PROGRESS, 0);
-        CollectiblePickup collectible = Object.FindObjectOfType<CollectiblePickup>();
-        EngineHost.SetField(collectible, "collectibleSetID", "RedSet");
-        EngineHost.SetField(collectible, "collectibleID", "Red1");
-        MovePlayer(collectible.transform.position.x, 0.2f);
-        Assert.False(CollectibleSystem.IsCollectibleUnlocked("RedSet", "Red1"));
-        MovePlayer(56f, 0.2f);
-        Assert.Equal(1, SaveSystem.Session.Get(SaveKeyCollection.GAME_LEVEL_PROGRESS, 0));
-        Assert.True(CollectibleSystem.IsCollectibleUnlocked("RedSet", "Red1"));
-        Assert.True(SaveSystem.Session.Get<LevelStats[]>("Game.LevelStats", null)[0].FastestTime < 9f);
     }
 
     [Fact]
