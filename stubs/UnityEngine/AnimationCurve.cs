@@ -45,8 +45,6 @@ namespace UnityEngine
         /// <summary>The number of keys.</summary>
         public int length { get { return KeysOrEmpty.Length; } }
 
-        public Keyframe this[int index] { get { return KeysOrEmpty[index]; } }
-
         public WrapMode preWrapMode
         {
             get { return m_PreWrapMode; }

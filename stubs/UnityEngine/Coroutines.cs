@@ -23,55 +23,6 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Waits while keepWaiting is true; checked once a frame after Update.</summary>
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current
-        {
-            get { return null; }
-        }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public virtual void Reset()
-        {
-        }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private double waitUntil = -1;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-        }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (waitUntil < 0)
-                {
-                    waitUntil = Time.unscaledTimeAsDouble + waitTime;
-                }
-                if (Time.unscaledTimeAsDouble < waitUntil - 1e-6)
-                {
-                    return true;
-                }
-                waitUntil = -1;
-                return false;
-            }
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
@@ -108,17 +59,6 @@ namespace UnityEngine
             running.Add(coroutine);
             Advance(coroutine);
             return coroutine;
-        }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine coroutine in running.ToArray())
-            {
-                if (ReferenceEquals(coroutine.owner, owner) && ReferenceEquals(coroutine.routine, routine))
-                {
-                    Finish(coroutine, false);
-                }
-            }
         }
 
         internal static void Stop(Coroutine coroutine)

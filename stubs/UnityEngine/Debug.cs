@@ -25,22 +25,12 @@ namespace UnityEngine
             Write("[Warning] ", message);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            Write("[Warning] ", message);
-        }
-
         public static void LogWarningFormat(string format, params object[] args)
         {
             Write("[Warning] ", string.Format(format, args));
         }
 
         public static void LogError(object message)
-        {
-            Write("[Error] ", message);
-        }
-
-        public static void LogError(object message, Object context)
         {
             Write("[Error] ", message);
         }
@@ -61,11 +51,6 @@ namespace UnityEngine
             EngineHost.Log.Add(line);
             Console.Out.WriteLine(line);
             Console.Out.WriteLine(exception.StackTrace);
-        }
-
-        public static void LogException(Exception exception, Object context)
-        {
-            LogException(exception);
         }
 
         private static void Write(string prefix, object message)

@@ -13,7 +13,6 @@ namespace UnityEngine
         private static readonly List<Component> pendingStart = new List<Component>();
         private static readonly List<Object> pendingDestroy = new List<Object>();
         private static readonly List<KeyValuePair<Object, double>> delayedDestroy = new List<KeyValuePair<Object, double>>();
-        private static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         private static readonly List<Component> deferred = new List<Component>();
         private static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
         private static int deferDepth;
@@ -105,11 +104,6 @@ namespace UnityEngine
             Input.SetJoystickAxis(axis, value);
         }
 
-        public static void SetMousePosition(Vector2 position)
-        {
-            Input.mousePosition = position;
-        }
-
         /// <summary>A finger touches (Began), moves (Moved) or lifts (Ended) at a screen point.</summary>
         public static void SetTouch(int fingerId, Vector2 position, TouchPhase phase)
         {
@@ -139,7 +133,6 @@ namespace UnityEngine
                 RunPendingStarts();
                 CallOnAll("Update");
                 Coroutines.ResumeAfterUpdate();
-                ProcessInvokes();
                 RunPendingStarts();
                 CallOnAll("LateUpdate");
                 Camera.RenderAll();
@@ -210,7 +203,6 @@ namespace UnityEngine
             pendingStart.Clear();
             pendingDestroy.Clear();
             delayedDestroy.Clear();
-            invokes.Clear();
             deferred.Clear();
             resources.Clear();
             deferDepth = 0;
@@ -584,61 +576,6 @@ namespace UnityEngine
                     component.isDestroyed = true;
                 }
                 destroyedSinceCompaction++;
-            }
-        }
-
-        // ---------------- Invoke ----------------
-
-        private sealed class InvokeEntry
-        {
-            public MonoBehaviour Target;
-            public string Method;
-            public double Due;
-            public float Repeat;
-        }
-
-        internal static void AddInvoke(MonoBehaviour target, string methodName, float time, float repeatRate)
-        {
-            invokes.Add(new InvokeEntry { Target = target, Method = methodName, Due = Time.timeAsDouble + time, Repeat = repeatRate });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour target, string methodName)
-        {
-            invokes.RemoveAll(e => ReferenceEquals(e.Target, target) && (methodName == null || e.Method == methodName));
-        }
-
-        private static void ProcessInvokes()
-        {
-            foreach (InvokeEntry entry in invokes.ToArray())
-            {
-                if (!invokes.Contains(entry))
-                {
-                    continue;
-                }
-                if (entry.Target.isDestroyed)
-                {
-                    invokes.Remove(entry);
-                    continue;
-                }
-                if (Time.timeAsDouble < entry.Due - 1e-6)
-                {
-                    continue;
-                }
-                if (entry.Repeat > 0f)
-                {
-                    entry.Due += entry.Repeat;
-                }
-                else
-                {
-                    invokes.Remove(entry);
-                }
-                MethodInfo method = MessageLookup.Find(entry.Target.GetType(), entry.Method);
-                if (method == null)
-                {
-                    Debug.LogError("Trying to Invoke method: " + entry.Target.GetType().Name + "." + entry.Method + " couldn't be called.");
-                    continue;
-                }
-                MessageLookup.Invoke(method, entry.Target, null);
             }
         }
     }

@@ -15,12 +15,6 @@ namespace UnityEngine
 
         private int m_Mask;
 
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
-
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 
         public static implicit operator LayerMask(int intVal)
@@ -39,29 +33,6 @@ namespace UnityEngine
                     return i;
             }
             return -1;
-        }
-
-        /// <summary>The name of the layer, or an empty string for an unnamed or invalid layer.</summary>
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= layerNames.Length)
-                return string.Empty;
-            return layerNames[layer];
-        }
-
-        /// <summary>A mask with the bits of every named layer set; unknown names are skipped.</summary>
-        public static int GetMask(params string[] layerNames)
-        {
-            if (layerNames == null)
-                throw new ArgumentNullException(nameof(layerNames));
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer != -1)
-                    mask |= 1 << layer;
-            }
-            return mask;
         }
 
         private static string[] CreateLayerNames()

@@ -198,12 +198,6 @@ namespace UnityEngine
     {
         private Vector2[] edgePoints = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
 
-        public Vector2[] points
-        {
-            get { return (Vector2[])edgePoints.Clone(); }
-            set { edgePoints = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
-        }
-
         internal override Vector2[] LocalCorners()
         {
             if (edgePoints.Length == 0)

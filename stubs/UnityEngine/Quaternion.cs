@@ -36,7 +36,6 @@ namespace UnityEngine
         public Vector3 eulerAngles
         {
             get { return ToEuler(this); }
-            set { this = Euler(value); }
         }
 
         public static Quaternion Euler(float x, float y, float z)
@@ -50,15 +49,6 @@ namespace UnityEngine
         public static Quaternion Euler(Vector3 euler)
         {
             return Euler(euler.x, euler.y, euler.z);
-        }
-
-        /// <summary>Rotation of angle degrees around axis.</summary>
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
-        {
-            Vector3 n = axis.normalized;
-            if (n.sqrMagnitude == 0f)
-                return identity;
-            return AxisRotation(angle, n.x, n.y, n.z);
         }
 
         private static Quaternion AxisRotation(float degrees, float ax, float ay, float az)
@@ -134,12 +124,6 @@ namespace UnityEngine
             if (n == 0f)
                 return rotation;
             return new Quaternion(-rotation.x / n, -rotation.y / n, -rotation.z / n, rotation.w / n);
-        }
-
-        /// <summary>Spherical interpolation with t clamped to [0, 1].</summary>
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            return SlerpUnclamped(a, b, Mathf.Clamp01(t));
         }
 
         private static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)

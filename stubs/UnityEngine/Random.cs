@@ -2,19 +2,13 @@
 namespace UnityEngine
 {
     /// <summary>
-    /// Random numbers from one shared System.Random; InitState gives a repeatable sequence.
+    /// Random numbers from one shared System.Random.
     /// </summary>
     public static class Random
     {
         private const int FloatSteps = 1 << 24;
 
         private static System.Random generator = new System.Random();
-
-        /// <summary>Restarts the sequence from seed.</summary>
-        public static void InitState(int seed)
-        {
-            generator = new System.Random(seed);
-        }
 
         /// <summary>A float in [0, 1], both ends included.</summary>
         public static float value

@@ -26,93 +26,46 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size)
-            : this(position.x, position.y, size.x, size.y)
-        {
-        }
-
-        public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-
-        [JsonIgnore]
-        public Vector2 position
-        {
-            get { return new Vector2(x, y); }
-            set { x = value.x; y = value.y; }
-        }
-
         [JsonIgnore]
         public Vector2 size
         {
             get { return new Vector2(width, height); }
-            set { width = value.x; height = value.y; }
         }
 
         [JsonIgnore]
         public Vector2 center
         {
             get { return new Vector2(x + width / 2f, y + height / 2f); }
-            set { x = value.x - width / 2f; y = value.y - height / 2f; }
         }
 
-        [JsonIgnore]
-        public Vector2 min
-        {
-            get { return new Vector2(xMin, yMin); }
-            set { xMin = value.x; yMin = value.y; }
-        }
-
-        [JsonIgnore]
-        public Vector2 max
-        {
-            get { return new Vector2(xMax, yMax); }
-            set { xMax = value.x; yMax = value.y; }
-        }
-
-        /// <summary>Left edge; setting it keeps the right edge where it is.</summary>
         [JsonIgnore]
         public float xMin
         {
             get { return Math.Min(x, x + width); }
-            set { float oldXMax = xMax; x = value; width = oldXMax - x; }
         }
 
-        /// <summary>Bottom edge; setting it keeps the top edge where it is.</summary>
         [JsonIgnore]
         public float yMin
         {
             get { return Math.Min(y, y + height); }
-            set { float oldYMax = yMax; y = value; height = oldYMax - y; }
         }
 
         [JsonIgnore]
         public float xMax
         {
             get { return Math.Max(x, x + width); }
-            set { width = value - x; }
         }
 
         [JsonIgnore]
         public float yMax
         {
             get { return Math.Max(y, y + height); }
-            set { height = value - y; }
         }
 
         /// <summary>True when the point is inside (min edges included, max edges excluded).</summary>
         public bool Contains(Vector2 point)
         {
             return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            return Contains(new Vector2(point.x, point.y));
-        }
-
-        /// <summary>True when the two rectangles share some area.</summary>
-        public bool Overlaps(Rect other)
-        {
-            return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
         }
 
         public static bool operator ==(Rect a, Rect b)

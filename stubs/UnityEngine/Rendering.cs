@@ -122,11 +122,6 @@ namespace UnityEngine
                 }
                 return sharedMaterial;
             }
-            set
-            {
-                sharedMaterial = value;
-                instanceMaterial = value;
-            }
         }
 
         public string sortingLayerName { get; set; } = "Default";

@@ -13,9 +13,7 @@ namespace UnityEngine.SceneManagement
     internal sealed class SceneRecord
     {
         internal string name;
-        internal int buildIndex;
         internal int handle;
-        internal bool isLoaded;
     }
 
     public struct Scene
@@ -30,16 +28,6 @@ namespace UnityEngine.SceneManagement
         public string name
         {
             get { return record == null ? null : record.name; }
-        }
-
-        public int buildIndex
-        {
-            get { return record == null ? -1 : record.buildIndex; }
-        }
-
-        public bool isLoaded
-        {
-            get { return record != null && record.isLoaded; }
         }
 
         public static bool operator ==(Scene a, Scene b)
@@ -72,7 +60,6 @@ namespace UnityEngine.SceneManagement
             public AsyncOperation Operation;
         }
 
-        private static readonly List<string> buildOrder = new List<string>();
         private static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
         private static readonly List<SceneRecord> loaded = new List<SceneRecord>();
         private static readonly List<PendingLoad> pending = new List<PendingLoad>();
@@ -130,10 +117,6 @@ namespace UnityEngine.SceneManagement
 
         internal static void Register(string name, Action build)
         {
-            if (!builders.ContainsKey(name))
-            {
-                buildOrder.Add(name);
-            }
             builders[name] = build;
         }
 
@@ -164,14 +147,10 @@ namespace UnityEngine.SceneManagement
                         EngineHost.DestroyNow(go);
                     }
                 }
-                foreach (SceneRecord old in loaded)
-                {
-                    old.isLoaded = false;
-                }
                 loaded.Clear();
                 activeScene = null;
             }
-            SceneRecord record = new SceneRecord { name = name, buildIndex = buildOrder.IndexOf(name), handle = ++nextHandle };
+            SceneRecord record = new SceneRecord { name = name, handle = ++nextHandle };
             loaded.Add(record);
             if (activeScene == null)
             {
@@ -187,7 +166,6 @@ namespace UnityEngine.SceneManagement
             finally
             {
                 buildingScene = previousBuilding;
-                record.isLoaded = true;
                 EngineHost.EndDeferral();
             }
             if (operation != null)
@@ -207,7 +185,7 @@ namespace UnityEngine.SceneManagement
         {
             if (activeScene == null)
             {
-                activeScene = new SceneRecord { name = "Untitled", buildIndex = -1, handle = ++nextHandle, isLoaded = true };
+                activeScene = new SceneRecord { name = "Untitled", handle = ++nextHandle };
                 loaded.Add(activeScene);
             }
             return activeScene;
@@ -217,14 +195,13 @@ namespace UnityEngine.SceneManagement
         {
             if (dontDestroyOnLoadScene == null)
             {
-                dontDestroyOnLoadScene = new SceneRecord { name = "DontDestroyOnLoad", buildIndex = -1, handle = ++nextHandle, isLoaded = true };
+                dontDestroyOnLoadScene = new SceneRecord { name = "DontDestroyOnLoad", handle = ++nextHandle };
             }
             go.RootObject.sceneRecord = dontDestroyOnLoadScene;
         }
 
         internal static void Reset()
         {
-            buildOrder.Clear();
             builders.Clear();
             loaded.Clear();
             pending.Clear();

@@ -4,12 +4,6 @@ namespace UnityEngine
     /// <summary>What an AnimationCurve gives for times before its first or after its last key.</summary>
     public enum WrapMode
     {
-        /// <summary>The curve's own default, which clamps.</summary>
-        Default = 0,
-        /// <summary>Holds the value of the end key.</summary>
-        Once = 1,
-        /// <summary>Holds the value of the end key.</summary>
-        Clamp = 1,
         /// <summary>Repeats the curve from its first key.</summary>
         Loop = 2,
         /// <summary>Plays the curve forwards, then backwards, and so on.</summary>

@@ -28,9 +28,7 @@ namespace UnityEngine.EventSystems
     {
         public enum InputButton
         {
-            Left = 0,
-            Right = 1,
-            Middle = 2
+            Left = 0
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
@@ -136,10 +134,6 @@ namespace UnityEngine.EventSystems
         }
 
         protected virtual void OnEnable()
-        {
-        }
-
-        protected virtual void Start()
         {
         }
 

@@ -10,8 +10,6 @@ namespace UnityEngine.EventSystems
     {
         private static readonly List<EventSystem> systems = new List<EventSystem>();
 
-        [SerializeField] private GameObject m_FirstSelected;
-
         [NonSerialized] private GameObject selected;
         [NonSerialized] private bool selecting;
         [NonSerialized] private readonly Dictionary<int, PointerEventData> pointers = new Dictionary<int, PointerEventData>();
@@ -24,27 +22,11 @@ namespace UnityEngine.EventSystems
                 systems.RemoveAll(s => s == null);
                 return systems.Count > 0 ? systems[0] : null;
             }
-            set
-            {
-                systems.Remove(value);
-                systems.Insert(0, value);
-            }
-        }
-
-        public GameObject firstSelectedGameObject
-        {
-            get { return m_FirstSelected; }
-            set { m_FirstSelected = value; }
         }
 
         public GameObject currentSelectedGameObject
         {
             get { return selected; }
-        }
-
-        public bool alreadySelecting
-        {
-            get { return selecting; }
         }
 
         public void SetSelectedGameObject(GameObject selected)
@@ -79,15 +61,6 @@ namespace UnityEngine.EventSystems
         {
             systems.Remove(this);
             base.OnDisable();
-        }
-
-        protected override void Start()
-        {
-            base.Start();
-            if (m_FirstSelected != null && selected == null)
-            {
-                SetSelectedGameObject(m_FirstSelected);
-            }
         }
 
         // The input module's part: touches and the left mouse button become pointer events.

@@ -15,21 +15,12 @@ namespace UnityEngine.UI
             None = 0,
             Horizontal = 1,
             Vertical = 2,
-            Automatic = 3,
-            Explicit = 4
+            Automatic = 3
         }
 
         [SerializeField] private Mode m_Mode;
-        [SerializeField] private Selectable m_SelectOnUp;
-        [SerializeField] private Selectable m_SelectOnDown;
-        [SerializeField] private Selectable m_SelectOnLeft;
-        [SerializeField] private Selectable m_SelectOnRight;
 
         public Mode mode { get { return m_Mode; } set { m_Mode = value; } }
-        public Selectable selectOnUp { get { return m_SelectOnUp; } set { m_SelectOnUp = value; } }
-        public Selectable selectOnDown { get { return m_SelectOnDown; } set { m_SelectOnDown = value; } }
-        public Selectable selectOnLeft { get { return m_SelectOnLeft; } set { m_SelectOnLeft = value; } }
-        public Selectable selectOnRight { get { return m_SelectOnRight; } set { m_SelectOnRight = value; } }
 
         public static Navigation defaultNavigation
         {
@@ -57,16 +48,9 @@ namespace UnityEngine.UI
             set { m_Interactable = value; }
         }
 
-        public Graphic targetGraphic
-        {
-            get { return m_TargetGraphic; }
-            set { m_TargetGraphic = value; }
-        }
-
         public Image image
         {
             get { return m_TargetGraphic as Image; }
-            set { m_TargetGraphic = value; }
         }
 
         protected override void Awake()
@@ -117,37 +101,21 @@ namespace UnityEngine.UI
 
         public virtual Selectable FindSelectableOnLeft()
         {
-            if (m_Navigation.mode == Navigation.Mode.Explicit)
-            {
-                return m_Navigation.selectOnLeft;
-            }
             return (m_Navigation.mode & Navigation.Mode.Horizontal) != 0 ? FindSelectable(Vector3.left) : null;
         }
 
         public virtual Selectable FindSelectableOnRight()
         {
-            if (m_Navigation.mode == Navigation.Mode.Explicit)
-            {
-                return m_Navigation.selectOnRight;
-            }
             return (m_Navigation.mode & Navigation.Mode.Horizontal) != 0 ? FindSelectable(Vector3.right) : null;
         }
 
         public virtual Selectable FindSelectableOnUp()
         {
-            if (m_Navigation.mode == Navigation.Mode.Explicit)
-            {
-                return m_Navigation.selectOnUp;
-            }
             return (m_Navigation.mode & Navigation.Mode.Vertical) != 0 ? FindSelectable(Vector3.up) : null;
         }
 
         public virtual Selectable FindSelectableOnDown()
         {
-            if (m_Navigation.mode == Navigation.Mode.Explicit)
-            {
-                return m_Navigation.selectOnDown;
-            }
             return (m_Navigation.mode & Navigation.Mode.Vertical) != 0 ? FindSelectable(Vector3.down) : null;
         }
 
@@ -273,7 +241,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return m_OnClick; }
-            set { m_OnClick = value; }
         }
 
         private void Press()
@@ -312,24 +279,6 @@ namespace UnityEngine.UI
         [SerializeField] private float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; Set(m_Value, false); }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; Set(m_Value, false); }
-        }
-
-        public bool wholeNumbers
-        {
-            get { return m_WholeNumbers; }
-            set { m_WholeNumbers = value; Set(m_Value, false); }
-        }
-
         /// <summary>Clamped to the range (rounded for whole numbers); a change raises onValueChanged.</summary>
         public virtual float value
         {
@@ -340,7 +289,6 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged
         {
             get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
         }
 
         private void Set(float input, bool sendCallback)
