@@ -173,7 +173,10 @@ public static partial class Scenes
     /// <summary>Cycles its colour; a hit of another colour blows it up, hurting a player close by.</summary>
     public static UnstableBlobAI Unstable(Vector2 at)
     {
-        return Blob<UnstableBlobAI, UnstableBlobState>("UnstableBlob", at, AttackColor.RED, 1, BlobClass.Unstable, 0f);
+        var ai = Blob<UnstableBlobAI, UnstableBlobState>("UnstableBlob", at, AttackColor.RED, 1, BlobClass.Unstable, 0f);
+        // The blast shakes the camera of the player-setup scene.
+        EngineHost.SetField(ai.GetComponent<UnstableBlobState>(), "onBlobWrongAttacked", Event(() => UnityEngine.Object.FindObjectOfType<CameraShake>().Shake()));
+        return ai;
     }
 
     public static PsychedelicBlobAI Psychedelic(Vector2 at)
