@@ -174,8 +174,8 @@ public static partial class Scenes
     public static UnstableBlobAI Unstable(Vector2 at)
     {
         var ai = Blob<UnstableBlobAI, UnstableBlobState>("UnstableBlob", at, AttackColor.RED, 1, BlobClass.Unstable, 0f);
-        // The blast shakes the camera of the player-setup scene.
-        EngineHost.SetField(ai.GetComponent<UnstableBlobState>(), "onBlobWrongAttacked", Event(() => UnityEngine.Object.FindObjectOfType<CameraShake>().Shake()));
+        // The blast shakes the camera of the player-setup scene (none is active during the intro pan).
+        EngineHost.SetField(ai.GetComponent<UnstableBlobState>(), "onBlobWrongAttacked", Event(() => UnityEngine.Object.FindObjectOfType<CameraShake>()?.Shake()));
         return ai;
     }
 
