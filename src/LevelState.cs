@@ -156,6 +156,8 @@ public class LevelState : PRINEFEN_MonoBehaviour {
 	}
 
 	public void SaveProgress() {
+		// The run is over: stopping Update keeps completionTime at the time recorded here.
+		enabled = false;
 		var loadedLevelIndex = SceneNavigator.GlobalLoadedLevelIndex;
 
 		if(loadedLevelIndex >= 0) {

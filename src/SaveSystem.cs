@@ -123,8 +123,7 @@ public class SaveSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// Replaces the session in memory only. The version stamp is not re-added here, and the file
-    /// changes only on the next SaveSession.
+    /// Replaces the session in memory only. The file changes only on the next SaveSession.
     /// </summary>
     public static void CreateNewSession()
     {
@@ -136,7 +135,8 @@ public class SaveSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// Empties the session and writes its defaults, for a new session and a cleared one alike.
+    /// Empties the session and writes its defaults and the current version stamp, for a new session
+    /// and a cleared one alike.
     /// </summary>
     public static void ClearSession()
     {
@@ -149,6 +149,7 @@ public class SaveSystem : MonoBehaviour
         SaveSystem.Session.Set ("Game.LevelStats", levelStats);
         SaveSystem.Session.Set ("Game.LevelProgress", 0);
         SaveSystem.Session.Set ("Game.TotalStars", 0);
+        SaveSystem.Session.Set (SaveKeyCollection.GAME_VERSION, ProjectSettings.GameVersion);
     }
 
     public static void SaveSession()

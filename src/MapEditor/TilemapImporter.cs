@@ -177,7 +177,13 @@ namespace MapEditor
                 vertices.Add(new Vector3(x, y - tileSizeY, 0f));
                 for (int vertex = 0; vertex < 4; vertex++)
                 {
-                    uvs.Add(tileset.GetUV(tileIndex, vertex));
+                    // Each corner takes the UV of the tile corner the flips bring there: vertical
+                    // swaps top and bottom, horizontal left and right, diagonal (applied first by
+                    // Tiled, so undone last) the top-right and bottom-left.
+                    int corner = (layer.flip[i] & TilemapLayer.VERTICAL_FILP_FLAG) != 0 ? 3 - vertex : vertex;
+                    corner = (layer.flip[i] & TilemapLayer.HORIZONTAL_FLIP_FLAG) != 0 ? corner ^ 1 : corner;
+                    corner = (layer.flip[i] & TilemapLayer.DIAGONAL_FLIP_FLAG) != 0 && corner % 2 == 1 ? 4 - corner : corner;
+                    uvs.Add(tileset.GetUV(tileIndex, corner));
                 }
                 triangles.AddRange(new[] { first, first + 1, first + 2, first, first + 2, first + 3 });
             }

@@ -37,8 +37,8 @@ namespace MapEditor
 		///<param name="tilemapData">The TMX text asset</param>
 		public TilemapData Load( TextAsset tilemapData)
 		{
-			// Created before the try so a failed parse still returns an object, with its layers
-			// and collision layers emptied.
+			// Created before the try so a failed parse still returns an object, with its layers,
+			// collision layers and paint tubes emptied.
 			TilemapData data = new TilemapData();
 
 			try
@@ -85,6 +85,7 @@ namespace MapEditor
 				// rather than a partial one.
 				data.layers.Clear();
 				data.collisionLayers.Clear();
+				data.paintTubes.Clear();
 				Debug.LogException(e);
 			}
 

@@ -277,6 +277,11 @@ namespace UnityEngine
                 }
                 return copy;
             }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(HashSet<>))
+            {
+                // A set (the Animator's triggers) is copied too, so clones do not share it.
+                return Activator.CreateInstance(type, value);
+            }
             if (IsPlainClass(type))
             {
                 if (depth >= MaxDepth)

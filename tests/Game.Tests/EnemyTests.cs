@@ -195,6 +195,19 @@ public class EnemyTests
     }
 
     [Fact]
+    public void EachBoomerangPlaysOnlyItsOwnDeath()
+    {
+        var blob = Level<GiantBlobAI>();
+        blob.FireBoomerang();
+        blob.FireBoomerang();
+        blob.FireBoomerang();
+        var boomerangs = Object.FindObjectsOfType<EnemyBoomerang>();
+        boomerangs[1].DestroySelf();
+        EngineHost.RunFor(0.5f);
+        Assert.Equal(new[] { false, true, false }, boomerangs.Select(b => b == null));
+    }
+
+    [Fact]
     public void LegionBlobSplitsIntoMinionsThatJumpAtThePlayerAndGoAsOne()
     {
         var blob = Level<LegionBlobAI>(2f);

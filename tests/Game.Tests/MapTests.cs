@@ -54,6 +54,33 @@ public class MapTests
     }
 
     [Fact]
+    public void MapThatFailsAfterItsPaintTubesIsEmptyToo()
+    {
+        var map = StartLevel();
+        EngineHost.SetField(map, "tilemapAsset", new TextAsset(
+            "<map width='2' height='1' tilewidth='16' tileheight='16'>" +
+            "<objectgroup name='paint_pickup'><object x='0' y='0' width='16' height='16'/></objectgroup>" +
+            "<objectgroup name='collision'><object width='16' height='16'/></objectgroup></map>"));
+        map.Import();
+        Assert.Equal(0, map.transform.childCount);
+    }
+
+    [Fact]
+    public void FlippedTilesGetFlippedUVs()
+    {
+        var map = StartLevel();
+        // Tile 1 flipped horizontally, vertically and diagonally; its UVs run TL (0,1), TR (0.25,1), BR (0.25,0.5), BL (0,0.5).
+        EngineHost.SetField(map, "tilemapAsset", new TextAsset(
+            "<map width='3' height='1' tilewidth='16' tileheight='16'>" +
+            "<layer name='ground' width='3' height='1'><data>2147483649,1073741825,536870913</data></layer></map>"));
+        map.Import();
+        Vector2[] uv = map.transform.Find("ground").GetComponent<MeshFilter>().sharedMesh.uv;
+        Assert.Equal(new Vector2(0.25f, 1f), uv[0]);
+        Assert.Equal(new Vector2(0f, 0.5f), uv[4]);
+        Assert.Equal(new Vector2(0f, 0.5f), uv[9]);
+    }
+
+    [Fact]
     public void LayerOfTheWrongSizeIsSkippedWithAnError()
     {
         var data = new TilemapLoaderXML().Load(new TextAsset(

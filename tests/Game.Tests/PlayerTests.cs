@@ -312,7 +312,8 @@ public class PlayerTests
         Assert.Equal(LevelStats.SILVER_STAR_TWO | LevelStats.SILVER_STAR_THREE, stats.UnlockedStars);
         Assert.InRange(stats.FastestTime, 1f, 5f);
         Assert.Equal(1, SaveSystem.Session.Get(SaveKeyCollection.GAME_LEVEL_PROGRESS, 0));
-        Assert.EndsWith("Fastest: " + stats.FastestTime.ToString("0.0"), GameObject.Find("ElapsedTime").GetComponent<Text>().text);
+        // The shown time is the recorded one, not one that ran on through the popup's delay.
+        Assert.Equal(string.Format("{0}\nSeconds\n\nFastest: {0}", stats.FastestTime.ToString("0.0")), GameObject.Find("ElapsedTime").GetComponent<Text>().text);
 
         Click("NextLevelButton");
         EngineHost.RunFor(1.5f);
@@ -342,6 +343,7 @@ public class PlayerTests
         Assert.Equal(80, SaveSystem.Session.Get<int>("Game.LevelProgress", 0));
         Click("DeleteSaveDataButton");
         Assert.Equal(0, SaveSystem.Session.Get<int>("Game.LevelProgress", 0));
+        Assert.Equal(Luminosity.ProjectSettings.GameVersion, SaveSystem.Session.Get(SaveKeyCollection.GAME_VERSION, Luminosity.Version.Zero));
         Click("CloseDebugButton");
         Assert.Equal(1f, Time.timeScale);
     }
