@@ -68,14 +68,14 @@ public static partial class Scenes
 
         EngineHost.SetField(manager, "m_musicPlayer", musicPlayer);
         EngineHost.SetField(manager, "m_soundEffectPlayer", soundPlayer);
-        EngineHost.SetField(manager, "m_dontDestroyOnLoad", true);
+        managerObject.AddComponent<AudioMaster.DontDestroyOnLoad>();
 
         var gamePlaylist = new GameObject("GamePlaylist").AddComponent<DynamicPlaylist>();
         gamePlaylist.transform.SetParent(managerObject.transform);
         EngineHost.SetField(gamePlaylist, "m_musicTracks", new[] { Music("World1", 6f, 1f, true, false), Music("Credits", 5f, 1f, false, false) });
         var gameSounds = new GameObject("GameSounds").AddComponent<DynamicSoundGroup>();
         gameSounds.transform.SetParent(managerObject.transform);
-        EngineHost.SetField(gameSounds, "m_audioTracks", new[] { Sound("Chime", 2f, 0.5f, 0.1f) });
+        EngineHost.SetField(gameSounds, "m_audioTracks", new[] { Sound("Chime", 2f, 0.5f, 0.1f), Sound("PaintBallFlight", 1f, 0.6f, 0.1f) });
     }
 
     /// <summary>
@@ -101,7 +101,7 @@ public static partial class Scenes
 /// <summary>
 /// The start's audio commands, as game code calls the AudioManager:
 /// music NAME; sfx NAME [at X Y | on OBJECT]; sfx pause|resume|stop|fade SECONDS (the last
-/// sound's handle); volume music|sfx VALUE (the Options keys, as the options screen sets them).
+/// sound's handle).
 /// </summary>
 public static class AudioCommands
 {
@@ -116,12 +116,6 @@ public static class AudioCommands
         if (words[0] == "music")
         {
             AudioManager.PlayMusic(words[1]);
-            return true;
-        }
-        if (words[0] == "volume" && words.Length == 3)
-        {
-            var key = words[1] == "music" ? SaveKeyCollection.GlobalKeys.musicVolume : SaveKeyCollection.GlobalKeys.sfxVolume;
-            key.Value = Number(words[2]);
             return true;
         }
         if (words[0] != "sfx")

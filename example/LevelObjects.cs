@@ -92,7 +92,7 @@ public static partial class Scenes
         overlay.Intensity = 0.2f;
 
         // The debug screen's effect switches.
-        var debug = GameObject.Find("MenuCanvas").GetComponentInChildren<UIDebugScreen>(true);
+        var debug = GameObject.Find("GameMenuCanvas").GetComponentInChildren<UIDebugScreen>(true);
         var inkBleedButton = PlayerParts.MenuButton("InkBleedEffectButton", debug, 7, null);
         inkBleedButton.gameObject.AddComponent<Text>();
         inkBleedButton.onClick.AddListener(debug.ToggleInkBleedEffect);
@@ -113,21 +113,23 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The hazards and switch of the level: a paint stream toggled on and off that a
-    /// wall cuts short, a stream that restarts after it closes, a switch that closes it, and a
-    /// platform that tips when the player stands on it.
+    /// The hazards and switch of the level, east of the yellow blob on the ground (top y 0): a
+    /// platform over the player's head (x 38.5 to 41.5, top 2.2) that tips when the player jumps
+    /// onto it and stands, a blue paint stream at the player's height (x 45 to 48) toggled on and
+    /// off that a wall low enough to jump over cuts short, a red stream (x 51 to 54) that restarts
+    /// after it closes, and a switch at x -3 that closes it.
     /// </summary>
     private static void BuildHazards()
     {
         var wall = new GameObject("StreamWall");
-        wall.transform.position = new Vector3(50.5f, 6f, 0f);
+        wall.transform.position = new Vector3(47.5f, 0.75f, 0f);
         wall.layer = GroundLayer;
-        wall.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 2f);
-        var toggled = PaintStream("PaintStream", new Vector3(48f, 6f, 0f), AttackColor.BLUE, true);
+        wall.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 1.5f);
+        var toggled = PaintStream("PaintStream", new Vector3(45f, 0.8f, 0f), AttackColor.BLUE, true);
         EngineHost.SetField(toggled.gameObject.AddComponent<AutoTogglePaintStreamAction>(), "onDuration", 3f);
         EngineHost.SetField(toggled.GetComponent<AutoTogglePaintStreamAction>(), "offDuration", 1f);
 
-        var restarting = PaintStream("RestartStream", new Vector3(40f, 8f, 0f), AttackColor.RED, true);
+        var restarting = PaintStream("RestartStream", new Vector3(51f, 0.8f, 0f), AttackColor.RED, true);
         EngineHost.SetField(restarting.gameObject.AddComponent<AutoRestartPaintStreamAction>(), "restartDelay", 2f);
 
         var switchObject = new GameObject("Switch");
@@ -145,7 +147,7 @@ public static partial class Scenes
         EngineHost.SetField(stateSwitch, "onDeactivate", onDeactivate);
 
         var platform = new GameObject("TippingPlatform");
-        platform.transform.position = new Vector3(36f, 3f, 0f);
+        platform.transform.position = new Vector3(40f, 1.95f, 0f);
         platform.layer = GroundLayer;
         platform.AddComponent<BoxCollider2D>().size = new Vector2(3f, 0.5f);
         var rotating = platform.AddComponent<RotatingPlatform>();
@@ -155,13 +157,15 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// A paint stream pointing right: nozzle, tip, and three one-unit segments that hurt the
-    /// player; its animator's clips are played by PaintStreamAnimatorHost.
+    /// A paint stream pointing right: nozzle (a trigger the brush closes the stream through), tip,
+    /// and three one-unit segments that hurt the player; its animator's clips are played by
+    /// PaintStreamAnimatorHost.
     /// </summary>
     private static PaintStream PaintStream(string name, Vector3 position, AttackColor color, bool openOnStart)
     {
         var go = new GameObject(name);
         go.transform.position = position;
+        go.AddComponent<BoxCollider2D>().isTrigger = true;
         var animator = go.AddComponent<Animator>();
         go.AddComponent<PaintStreamAnimatorHost>().Animator = animator;
         var stream = go.AddComponent<PaintStream>();
@@ -198,6 +202,8 @@ public static partial class Scenes
     /// <summary>
     /// The map as the editor imports it: a TilemapImporter with the map file and the tileset (read
     /// from its Tiled file), imported into tile meshes, colliders and paint tubes as the scene wakes.
+    /// The paint tubes are the GenericPaintTube prefab: a trigger with the pickup, as the level's
+    /// own tube, and its body (the sprite) as a child.
     /// </summary>
     public static TilemapImporter BuildMap(string mapFile)
     {
@@ -205,7 +211,15 @@ public static partial class Scenes
         {
             EngineHost.RegisterResource("error_tile", new Sprite("error_tile"));
             var tube = EngineHost.NewPrefab("GenericPaintTube");
-            tube.AddComponent<SpriteRenderer>();
+            tube.AddComponent<BoxCollider2D>().isTrigger = true;
+            var body = new GameObject("GenericPaintTubeBody");
+            body.transform.SetParent(tube.transform, false);
+            body.AddComponent<SpriteRenderer>();
+            var pickup = tube.AddComponent<GenericPaintTube>();
+            EngineHost.SetField(pickup, "body", body.transform);
+            EngineHost.SetField(pickup, "value", 3);
+            EngineHost.SetField(pickup, "respawnTime", 5f);
+            EngineHost.SetField(pickup, "minPlayerDistanceToRespawn", 3f);
             EngineHost.RegisterResource("GenericPaintTube", tube);
         }
         var importer = new GameObject("Map").AddComponent<TilemapImporter>();
@@ -240,11 +254,16 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// A text asset from a file under Data/ (built into the program), named after the file.
+    /// A text asset from a file under Data/ (built into the program), named after the file; null
+    /// when there is no such file, as a missing asset is to the game.
     /// </summary>
     public static TextAsset DataAsset(string fileName)
     {
-        using (Stream stream = typeof(Scenes).Assembly.GetManifestResourceStream("Data/" + fileName))
+        Stream stream = typeof(Scenes).Assembly.GetManifestResourceStream("Data/" + fileName);
+        if (stream == null)
+        {
+            return null;
+        }
         using (var reader = new StreamReader(stream))
         {
             var asset = new TextAsset(reader.ReadToEnd());
@@ -275,7 +294,7 @@ public static partial class Scenes
 public class PaintStreamAnimatorHost : MonoBehaviour
 {
     public Animator Animator;
-    public float ClipLength = 0.25f;
+    private const float ClipLength = 0.25f;
 
     private bool open;
     private float clipTime = -1f;
@@ -319,7 +338,7 @@ public static class LevelObjectCommands
 {
     public static bool Run(string[] words)
     {
-        if (words[0] == "import" && words.Length > 1)
+        if (words[0] == "import" && words.Length > 1 && GameObject.Find("Map") != null)
         {
             var map = GameObject.Find("Map").GetComponent<MapEditor.TilemapImporter>();
             EngineHost.SetField(map, "tilemapAsset", Scenes.DataAsset(words[1]));

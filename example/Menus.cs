@@ -59,6 +59,9 @@ public static partial class Scenes
 
         var popup = State<UILevelSelectPopup>(root, "LevelPopup", "UILevelSelectPopup", MenuStackFlags.DrawOnly, out Transform popupPanel);
         var levelSelect = BuildLevelSelect(root, machine, popup);
+        var playGame = play.gameObject.AddComponent<PlayGameOnClick>();
+        Set(playGame, "mainScreen", homePanel.gameObject);
+        Set(playGame, "levelSelectScreen", levelSelect.transform.GetChild(0).gameObject);
         Set(popup, "goldStarColor", new Color(1f, 0.84f, 0f));
         Set(popup, "silverStarColor", new Color(0.75f, 0.75f, 0.75f));
         Set(popup, "levelTitle", Label(popupPanel, "LevelTitle", 0, 150, ""));
@@ -70,7 +73,7 @@ public static partial class Scenes
         Set(popup, "firstSelected", popupPlay.gameObject);
         Set(popup, "onGoBack", Call(machine.PopState));
 
-        BuildOptions(root, machine);
+        BuildOptions(root, machine, MenuStackFlags.None, () => machine.ChangeState("UIHomeScreen"), TouchControls(root));
         BuildExtras(root, machine);
 
         var quit = State<UIQuitGamePopup>(root, "QuitPopup", "UIQuitGamePopup", MenuStackFlags.DrawOnly, out Transform quitPanel);
@@ -124,9 +127,11 @@ public static partial class Scenes
         return screen;
     }
 
-    private static void BuildOptions(Transform root, MenuStateMachine machine)
+    // The options screen and its layout editor, which lays out the given touch controls; the main
+    // menu changes to it, the pause screen pushes it.
+    private static void BuildOptions(Transform root, MenuStateMachine machine, MenuStackFlags flags, UnityAction goBack, UIControls userInterface)
     {
-        var options = State<UIOptionsScreen>(root, "OptionsScreen", "UIOptionsScreen", MenuStackFlags.None, out Transform panel);
+        var options = State<UIOptionsScreen>(root, "OptionsScreen", "UIOptionsScreen", flags, out Transform panel);
         var overlay = Rect(root, "OptionsOverlay", 0, 0, 1920, 1080).gameObject.AddComponent<Image>();
         overlay.color = new Color(0f, 0f, 0f, 0.5f);
         overlay.raycastTarget = false;
@@ -142,14 +147,14 @@ public static partial class Scenes
         Button(panel, "LayoutButton", 0, -350, "Touch layout", () => machine.PushState("UILayoutEditor"));
         Button(panel, "OptionsBack", 300, -350, "Back", options.GoBack);
         Set(options, "firstSelected", resolution.gameObject);
-        Set(options, "onGoBack", Call(() => machine.ChangeState("UIHomeScreen")));
+        Set(options, "onGoBack", Call(goBack));
         BackOnEscape(panel, options.GoBack);
 
         var editor = State<UILayoutEditor>(root, "LayoutEditorScreen", "UILayoutEditor", MenuStackFlags.HideAndDontUpdate, out Transform editorPanel);
-        Set(editor, "userInterface", TouchControls(root));
-        Set(editor, "leftArrow", DragImage(editorPanel, "LeftArrowHandle", new Vector2(0f, 0f), new Vector2(150f, 150f)));
-        Set(editor, "rightArrow", DragImage(editorPanel, "RightArrowHandle", new Vector2(0f, 0f), new Vector2(400f, 150f)));
-        Set(editor, "jumpArrow", DragImage(editorPanel, "JumpArrowHandle", new Vector2(1f, 0f), new Vector2(-150f, 150f)));
+        Set(editor, "userInterface", userInterface);
+        Set(editor, "leftArrow", DragImage(editorPanel, "LeftArrowHandle", 0));
+        Set(editor, "rightArrow", DragImage(editorPanel, "RightArrowHandle", 1));
+        Set(editor, "jumpArrow", DragImage(editorPanel, "JumpArrowHandle", 2));
         Set(editor, "uiScale", Slider(editorPanel, "UIScaleSlider", 300, "UI scale"));
         Button(editorPanel, "SnapButton", -300, 0, "Snap", () => editor.SetSnapSize(10f));
         Button(editorPanel, "SaveLayoutButton", -100, 0, "Save", editor.SaveLayout);
@@ -167,26 +172,32 @@ public static partial class Scenes
         RectTransform panel = Rect(controlsObject, "TouchControlsPanel", 0, 0, 1920, 1080);
         panel.gameObject.SetActive(false);
         Set(controls, "rootPanel", panel.gameObject);
-        Set(controls, "leftArrow", Anchored(Rect(panel, "LeftArrow", 0, 0, 160, 160), new Vector2(0f, 0f), new Vector2(150f, 150f)));
-        Set(controls, "rightArrow", Anchored(Rect(panel, "RightArrow", 0, 0, 160, 160), new Vector2(0f, 0f), new Vector2(400f, 150f)));
-        Set(controls, "jumpArrow", Anchored(Rect(panel, "JumpArrow", 0, 0, 160, 160), new Vector2(1f, 0f), new Vector2(-150f, 150f)));
+        Set(controls, "leftArrow", ArrowRect(panel, "LeftArrow", 0));
+        Set(controls, "rightArrow", ArrowRect(panel, "RightArrow", 1));
+        Set(controls, "jumpArrow", ArrowRect(panel, "JumpArrow", 2));
         return controls;
     }
 
-    private static UIDragImage DragImage(Transform parent, string name, Vector2 anchor, Vector2 position)
+    private static UIDragImage DragImage(Transform parent, string name, int arrow)
     {
-        RectTransform rect = Anchored(Rect(parent, name, 0, 0, 160, 160), anchor, position);
+        RectTransform rect = ArrowRect(parent, name, arrow);
         rect.gameObject.AddComponent<Image>();
         var drag = rect.gameObject.AddComponent<UIDragImage>();
-        Set(drag, "defaultPosition", position);
+        Set(drag, "defaultPosition", ArrowPlaces[arrow]);
         return drag;
     }
 
-    private static RectTransform Anchored(RectTransform rect, Vector2 anchor, Vector2 position)
+    // The touch arrows (0 left, 1 right, 2 jump): the in-game controls and the layout editor's
+    // handles share their anchors and default places, so a saved layout means the same in both.
+    private static readonly Vector2[] ArrowAnchors = { new Vector2(0f, 0f), new Vector2(0f, 0f), new Vector2(1f, 0f) };
+    private static readonly Vector2[] ArrowPlaces = { new Vector2(150f, 150f), new Vector2(400f, 150f), new Vector2(-150f, 150f) };
+
+    private static RectTransform ArrowRect(Transform parent, string name, int arrow)
     {
-        rect.anchorMin = anchor;
-        rect.anchorMax = anchor;
-        rect.anchoredPosition = position;
+        RectTransform rect = Rect(parent, name, 0, 0, 160, 160);
+        rect.anchorMin = ArrowAnchors[arrow];
+        rect.anchorMax = ArrowAnchors[arrow];
+        rect.anchoredPosition = ArrowPlaces[arrow];
         return rect;
     }
 
@@ -195,10 +206,27 @@ public static partial class Scenes
         var extras = State<UIExtrasScreen>(root, "ExtrasScreen", "UIExtrasScreen", MenuStackFlags.None, out Transform panel);
         Button credits = Button(panel, "CreditsButton", 0, 100, "Credits", () => machine.PushState("UICreditsScreen"));
         Button(panel, "EncyclopediaButton", 0, 0, "Encyclopedia", () => machine.PushState("UIEncyclopediaScreen"));
-        Button(panel, "ExtrasBack", 0, -100, "Back", extras.ShowMainMenuScreen);
+        Button(panel, "DebugButton", 0, -100, "Debug", extras.ShowDebugScreen);
+        Button(panel, "ExtrasBack", 0, -200, "Back", extras.ShowMainMenuScreen);
         Set(extras, "firstSelected", credits.gameObject);
+        Set(extras, "onShowDebugScreen", Call(() => machine.PushState("UIDebugScreen")));
         Set(extras, "onShowMainMenuScreen", Call(() => machine.ChangeState("UIHomeScreen")));
         BackOnEscape(panel, extras.ShowMainMenuScreen);
+
+        // The debug screen of the main menu: no level, so no level or player buttons. A toggle's
+        // own Text shows its setting.
+        var debug = State<UIDebugScreen>(root, "DebugScreen", "UIDebugScreen", MenuStackFlags.HideAndDontUpdate, out Transform debugPanel);
+        Button godMode = Button(debugPanel, "GodModeButton", 0, 200, "", debug.ToggleGodMode);
+        Set(debug, "godModeButton", godMode);
+        godMode.gameObject.AddComponent<Text>();
+        Button version = Button(debugPanel, "VersionButton", 0, 100, "", debug.ToggleVersionString);
+        Set(debug, "versionButton", version);
+        version.gameObject.AddComponent<Text>();
+        Button(debugPanel, "UnlockLevelsButton", 0, 0, "Unlock All Levels", debug.UnlockAllLevels);
+        Button(debugPanel, "DeleteSaveDataButton", 0, -100, "Delete Save Data", debug.DeleteSaveData);
+        Button(debugPanel, "CloseDebugButton", 0, -200, "Close", debug.Close);
+        Set(debug, "firstSelected", godMode.gameObject);
+        Set(debug, "onClose", Call(machine.PopState));
 
         var creditsScreen = State<UICreditsScreen>(root, "CreditsScreen", "UICreditsScreen", MenuStackFlags.HideAndDontUpdate, out Transform creditsPanel);
         Set(creditsScreen, "creditsFile", new TextAsset("Design, code, art and music: the team. Thanks for playing!"));

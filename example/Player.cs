@@ -99,7 +99,7 @@ public static partial class Scenes
         string[] colours = { "Red", "Yellow", "Blue" };
         for (int i = 0; i < colours.Length; i++)
         {
-            var button = PlayerParts.UIRect("Color" + colours[i] + "Button", root, new Vector2(1500f + 140f * i, 100f), new Vector2(120f, 120f));
+            var button = PlayerParts.UIRect("Color" + colours[i] + "Button", root, new Vector2(1500f + 140f * i, 300f), new Vector2(120f, 120f));
             button.gameObject.AddComponent<Image>();
             var trigger = button.gameObject.AddComponent<ColourButtonEventTrigger>();
             EngineHost.SetField(trigger, "uiControls", controls);
@@ -118,12 +118,14 @@ public static partial class Scenes
         EngineHost.SetField(mobile, "supportedPlatforms", new[] { RuntimePlatform.Android, RuntimePlatform.IPhonePlayer });
         var touchControls = PlayerParts.UIRect("TouchControls", root, Vector2.zero, new Vector2(1920f, 1080f));
         var pauseButton = PlayerParts.UIRect("PauseButton", root, new Vector2(1820f, 980f), new Vector2(100f, 100f));
+        pauseButton.gameObject.AddComponent<Image>();
         pauseButton.gameObject.AddComponent<Button>().onClick.AddListener(mobile.OpenPauseMenu);
         EngineHost.SetField(mobile, "controls", touchControls.gameObject);
         EngineHost.SetField(mobile, "pauseButton", pauseButton.gameObject);
-        EngineHost.SetField(controls, "leftArrow", PlayerParts.Arrow("LeftArrow", touchControls, 100f, DirectionalArrow.Direction.Left, mobile));
-        EngineHost.SetField(controls, "rightArrow", PlayerParts.Arrow("RightArrow", touchControls, 260f, DirectionalArrow.Direction.Right, mobile));
-        var jumpArrow = PlayerParts.UIRect("JumpArrow", touchControls, new Vector2(1500f, 260f), new Vector2(120f, 120f));
+        EngineHost.SetField(controls, "leftArrow", PlayerParts.Arrow("LeftArrow", touchControls, 0, DirectionalArrow.Direction.Left, mobile));
+        EngineHost.SetField(controls, "rightArrow", PlayerParts.Arrow("RightArrow", touchControls, 1, DirectionalArrow.Direction.Right, mobile));
+        var jumpArrow = ArrowRect(touchControls, "JumpArrow", 2);
+        jumpArrow.gameObject.AddComponent<Image>();
         jumpArrow.gameObject.AddComponent<Button>().onClick.AddListener(mobile.Jump);
         EngineHost.SetField(controls, "jumpArrow", jumpArrow);
         // On the colour buttons a tap brushes, a long press shoots and a red-yellow-blue slide
@@ -133,13 +135,6 @@ public static partial class Scenes
         PlayerParts.Transition(controls, "onRainbowSlide", mobile.RainbowAttack);
         var selector = input.AddComponent<InputSelector>();
         EngineHost.SetField(selector, "inputControllers", new InputController[] { standalone, mobile });
-
-        // The camera follows the player.
-        var mainCamera = GameObject.Find("MainCamera");
-        if (context.CameraController == null && mainCamera != null)
-        {
-            EngineHost.SetField(context, "cameraController", mainCamera.AddComponent<CameraController>());
-        }
 
         PlayerParts.AddGameMenus(context, levelState, selector, controls, standalone, mobile);
 
@@ -182,14 +177,9 @@ public static partial class Scenes
         var collectible = PlayerParts.AddPickup<CollectiblePickup>("Collectible", new Vector2(32f, 0.5f));
         EngineHost.SetField(collectible, "collectibleSetID", "RedSet");
         EngineHost.SetField(collectible, "collectibleID", "Red1");
-    }
-
-    /// <summary>
-    /// A checkpoint (trigger, sprite) of the given index; the player spawns at index 0.
-    /// </summary>
-    private static void AddCheckpoint(string name, int index, Vector2 position)
-    {
-        PlayerParts.AddCheckpoint(name, index, position);
+        var secondCollectible = PlayerParts.AddPickup<CollectiblePickup>("Collectible2", new Vector2(23f, 0.5f));
+        EngineHost.SetField(secondCollectible, "collectibleSetID", "RedSet");
+        EngineHost.SetField(secondCollectible, "collectibleID", "Red2");
     }
 
     // The scene-building helpers of the player's part.
@@ -206,7 +196,7 @@ public static partial class Scenes
                 new GameObject("GamepadAdapter").AddComponent<GamepadAdapter>();
             }
             var menus = new GameObject("GameMenus").AddComponent<MenuStateMachine>();
-            var canvas = new GameObject("MenuCanvas");
+            var canvas = new GameObject("GameMenuCanvas");
             canvas.AddComponent<Canvas>();
 
             var pause = MenuScreen<UIPauseScreen>("UIPauseScreen", canvas.transform, MenuStackFlags.None);
@@ -216,7 +206,10 @@ public static partial class Scenes
             MenuButton("ResumeButton", pause, 0, "Resume").onClick.AddListener(pause.Resume);
             MenuButton("RestartButton", pause, 1, "Restart").onClick.AddListener(pause.Restart);
             MenuButton("QuitLevelButton", pause, 2, "Quit Level").onClick.AddListener(pause.QuitLevel);
+            MenuButton("PauseOptionsButton", pause, 3, "Options").onClick.AddListener(pause.ShowOptionsScreen);
             Transition(pause, "onResume", menus.PopState);
+            Transition(pause, "onShowOptionsScreen", () => menus.PushState("UIOptionsScreen"));
+            BuildOptions(canvas.transform, menus, MenuStackFlags.HideAndDontUpdate, menus.PopState, controls);
             Transition(pause, "onQuitLevel", () => menus.PushState("UIQuitLevelPopup"));
 
             var quit = MenuScreen<UIQuitLevelPopup>("UIQuitLevelPopup", canvas.transform, MenuStackFlags.DrawOnly);
@@ -263,9 +256,13 @@ public static partial class Scenes
             MenuButton("RestoreHealthButton", debug, 4, "Heal").onClick.AddListener(debug.RestoreHealth);
             MenuButton("KillAllEnemiesButton", debug, 5, "Kill All Enemies").onClick.AddListener(debug.KillAllEnemies);
             MenuButton("CloseDebugButton", debug, 6, "Close").onClick.AddListener(debug.Close);
+            var version = MenuButton("VersionButton", debug, 9, null);
+            version.gameObject.AddComponent<Text>();
+            version.onClick.AddListener(debug.ToggleVersionString);
+            EngineHost.SetField(debug, "versionButton", version);
             Transition(debug, "onClose", menus.PopState);
 
-            EngineHost.SetField(menus, "states", new MenuState[] { pause, quit, victory, debug });
+            EngineHost.SetField(menus, "states", canvas.GetComponentsInChildren<MenuState>(true));
             Transition(standalone, "onOpenPauseMenu", () => menus.PushState("UIPauseScreen"));
             Transition(standalone, "onOpenDebugScreen", () => menus.PushState("UIDebugScreen"));
             Transition(mobile, "onOpenPauseMenu", () => menus.PushState("UIPauseScreen"));
@@ -363,6 +360,11 @@ public static partial class Scenes
             collider.isTrigger = true;
             collider.enabled = false;
             EngineHost.SetField(ball, "groundLayer", (LayerMask)(1 << GroundLayer));
+            // Its flight sounds where it flies.
+            var flightSound = prefab.AddComponent<PlaySoundEffect3DAction>();
+            EngineHost.SetField(flightSound, "soundEffectTrackName", "PaintBallFlight");
+            EngineHost.SetField(flightSound, "playOnStart", true);
+            EngineHost.SetField(flightSound, "followTransform", true);
             return prefab;
         }
 
@@ -396,9 +398,9 @@ public static partial class Scenes
         }
 
         // A touch arrow that adds its direction to the move input while held.
-        public static RectTransform Arrow(string name, Transform parent, float x, DirectionalArrow.Direction direction, MobileInputController mobile)
+        public static RectTransform Arrow(string name, Transform parent, int place, DirectionalArrow.Direction direction, MobileInputController mobile)
         {
-            var rect = UIRect(name, parent, new Vector2(x, 100f), new Vector2(120f, 120f));
+            var rect = ArrowRect(parent, name, place);
             rect.gameObject.AddComponent<Image>();
             var arrow = rect.gameObject.AddComponent<DirectionalArrow>();
             float move = direction == DirectionalArrow.Direction.Left ? -1f : 1f;

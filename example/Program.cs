@@ -52,7 +52,6 @@ public static class Program
                 return true;
             case "music":
             case "sfx":
-            case "volume":
                 return AudioCommands.Run(words);
             case "click":
             case "drag":

@@ -321,7 +321,8 @@ namespace UnityEngine
             {
                 component.awakened = true;
                 SerializedFields.FillDefaults(component);
-                if (component is MonoBehaviour)
+                // A canvas, the one engine component with an Awake of its own, fits the screen there.
+                if (component is MonoBehaviour || component is Canvas)
                 {
                     MessageLookup.Send(component, "Awake");
                 }

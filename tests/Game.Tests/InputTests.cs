@@ -19,6 +19,7 @@ public class InputTests
     public void LongSwipesPageWorldsShortOnesDoNot()
     {
         GameRun.Start();
+        SaveSystem.Session.Set("Game.LevelProgress", 1);
         MenuTestsClick("PlayButton");
         Swipe(1500, 1350);
         Assert.Equal("World 1: Red Hills", MenuCommands.FindActive("WorldTitle").GetComponent<Text>().text);

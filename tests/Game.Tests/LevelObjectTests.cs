@@ -180,6 +180,23 @@ public class LevelObjectTests
         Assert.Null(GameObject.Find("PaintStreamSegment0"));
         EngineHost.RunFor(1.5f);
         Assert.NotEqual(PaintStream.State.Closed, stream.CurrentState);
+
+        // Opened the next time (the player has control by then), it hurts the player walking into
+        // it on the ground; the player steps back, turns blue and brushes its nozzle: it closes.
+        var player = GameContext.Instance.PlayerController.transform;
+        var state = GameContext.Instance.PlayerState;
+        player.position = new Vector3(42.5f, 0.8f, 0f);
+        EngineHost.RunFor(4.3f);
+        Assert.Equal(PaintStream.State.Opened, stream.CurrentState);
+        Press(KeyCode.RightArrow, 0.45f);
+        Assert.Equal(state.MaxHealth - 1, state.CurrentHealth);
+        Press(KeyCode.LeftArrow, 0.25f);
+        Press(KeyCode.Alpha2, 0.02f);
+        Press(KeyCode.RightArrow, 0.02f);
+        Assert.Equal(PaintStream.State.Opened, stream.CurrentState);
+        Press(KeyCode.J, 0.02f);
+        EngineHost.RunFor(0.1f);
+        Assert.Equal(PaintStream.State.Closing, stream.CurrentState);
     }
 
     private static void Press(KeyCode key, float seconds)
@@ -213,16 +230,34 @@ public class LevelObjectTests
         Press(KeyCode.J, 0.02f);
         EngineHost.RunFor(0.1f);
         Assert.False(stateSwitch.IsActive);
+
+        // Reopened, the stream on the ground is brushed shut by the red player at its nozzle too.
+        GameContext.Instance.PlayerController.transform.position = new Vector3(49.6f, 0.8f, 0f);
+        EngineHost.RunFor(4f);
+        Assert.Equal(PaintStream.State.Opened, stream.CurrentState);
+        Press(KeyCode.RightArrow, 0.02f);
+        Press(KeyCode.J, 0.02f);
+        EngineHost.RunFor(0.1f);
+        Assert.Equal(PaintStream.State.Closing, stream.CurrentState);
     }
 
     [Fact]
     public void PlatformTipsAwayFromThePlayerAndComesBack()
     {
         StartLevel();
-        EngineHost.RunFor(4f);
+        EngineHost.RunFor(8f);
         var player = GameContext.Instance.PlayerController.transform;
-        player.position = new Vector3(35.5f, 4.2f, 0f);
         var platform = GameObject.Find("TippingPlatform").transform;
+        // From the ground west of it the player jumps onto the platform's left half and stands.
+        player.position = new Vector3(37f, 0.8f, 0f);
+        EngineHost.SetKey(KeyCode.RightArrow, true);
+        Press(KeyCode.Space, 0.02f);
+        EngineHost.RunFor(0.42f);
+        EngineHost.SetKey(KeyCode.RightArrow, false);
+        EngineHost.RunFor(0.2f);
+        Assert.InRange(player.position.x, 38f, 40f);
+        Assert.Equal(platform.GetComponent<BoxCollider2D>().bounds.max.y + 0.8f, player.position.y, 2);
+        Assert.Equal(0f, platform.eulerAngles.z, 1);
         EngineHost.RunFor(1.2f);
         Assert.Equal(90f, platform.eulerAngles.z, 1);
         player.position = new Vector3(0f, 0.8f, 0f);

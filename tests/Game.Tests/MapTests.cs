@@ -39,6 +39,16 @@ public class MapTests
         Assert.Equal("Ground", floor[0].sharedMaterial.name);
         Assert.Equal(LayerMask.NameToLayer("Water"), map.transform.Find("collision_water").gameObject.layer);
         Assert.True((new Vector3(41.32f, 14.36f, 0f) - map.transform.Find("GenericPaintTube(Clone)").position).magnitude < 1e-4f);
+
+        // The tube is the GenericPaintTube pickup: touched by the player, it pays out its paint.
+        var tube = map.transform.Find("GenericPaintTube(Clone)");
+        Assert.NotNull(tube.GetComponent<GenericPaintTube>());
+        var paint = GameContext.Instance.PlayerState.PaintMeter;
+        int before = paint.CurrentPaint;
+        GameContext.Instance.PlayerController.transform.position = tube.position;
+        EngineHost.Step(2);
+        Assert.Equal(before + 3, paint.CurrentPaint);
+        Assert.False(tube.GetChild(0).gameObject.activeSelf);
     }
 
     [Fact]
@@ -51,6 +61,12 @@ public class MapTests
         Assert.Equal(0, map.transform.childCount);
         Assert.Equal(0, map.MapWidth);
         Assert.Contains(EngineHost.Log, line => line.Contains("XmlException"));
+
+        // A missing file is no asset to the game: its loader logs the failed read as well.
+        Assert.DoesNotContain(EngineHost.Log, line => line.Contains("NullReferenceException"));
+        Assert.True(LevelObjectCommands.Run(new[] { "import", "nosuch.tmx" }));
+        Assert.Null(map.TilemapAsset);
+        Assert.Contains(EngineHost.Log, line => line.Contains("NullReferenceException"));
     }
 
     [Fact]

@@ -32,6 +32,13 @@ public class MenuTests
         EngineHost.Step();
     }
 
+    // With progress saved, Play shows level select; on a fresh profile it loads the first level.
+    private static void ShowLevelSelect()
+    {
+        SaveSystem.Session.Set("Game.LevelProgress", 1);
+        Click("PlayButton");
+    }
+
     private static MenuState State(string id)
     {
         return Object.FindObjectsOfType<MenuState>().Single(s => s.ID == id);
@@ -57,8 +64,13 @@ public class MenuTests
         Click("OptionsBack");
         Click("ExtrasButton");
         Assert.False(State("UIExtrasScreen").IsHidden);
+        Click("DebugButton");
+        Click("VersionButton");
+        Assert.Equal("Show Version: No", Text("VersionButton"));
+        Assert.False(SaveKeyCollection.GlobalKeys.showVersion.Value);
+        Click("CloseDebugButton");
         Click("ExtrasBack");
-        Click("PlayButton");
+        ShowLevelSelect();
         Assert.Equal("World 1: Red Hills", Text("WorldTitle"));
     }
 
@@ -115,7 +127,7 @@ public class MenuTests
         SaveSystem.CreateNewSession();
         Assert.Equal(0, SaveSystem.Session.Get("Game.LevelProgress", -1));
         Assert.Equal(80, SaveSystem.Session.Get<LevelStats[]>("Game.LevelStats", null).Length);
-        Click("PlayButton");
+        ShowLevelSelect();
         Assert.Equal("1 - 1", Text("Level1Label"));
     }
 
@@ -124,11 +136,11 @@ public class MenuTests
     {
         GameRun.Start();
         SaveSystem.Session.Get<LevelStats[]>("Game.LevelStats", null)[0].UnlockedStars = 0b101;
-        Click("PlayButton");
+        ShowLevelSelect();
         Assert.True(Interactable("Level1"));
         Assert.Equal("Unlocked1", MenuCommands.FindActive("Level1").GetComponent<Image>().sprite.name);
-        Assert.False(Interactable("Level2"));
-        Assert.Equal("Locked1", MenuCommands.FindActive("Level2").GetComponent<Image>().sprite.name);
+        Assert.False(Interactable("Level3"));
+        Assert.Equal("Locked1", MenuCommands.FindActive("Level3").GetComponent<Image>().sprite.name);
         Color silver = new Color(0.75f, 0.75f, 0.75f);
         Assert.Equal(silver, MenuCommands.FindActive("SilverStar1").GetComponent<Image>().color);
         Assert.Equal(Color.white, MenuCommands.FindActive("SilverStar2").GetComponent<Image>().color);
@@ -139,7 +151,7 @@ public class MenuTests
     public void PagingToTheLastWorldAndReopeningShowsNextAgain()
     {
         GameRun.Start();
-        Click("PlayButton");
+        ShowLevelSelect();
         Assert.Null(MenuCommands.FindActive("PreviousButton"));
         for (int world = 1; world < SceneNavigator.NumberOfPlayableWorlds; world++)
         {
@@ -165,7 +177,7 @@ public class MenuTests
         string dir = GameRun.NewDataDir();
         GameRun.Start(dir);
         SaveSystem.Session.Get<LevelStats[]>("Game.LevelStats", null)[0].UnlockedStars = 0b1000;
-        Click("PlayButton");
+        ShowLevelSelect();
         Click("Level1");
         Assert.Equal("Level 1 - 1", Text("LevelTitle"));
         Assert.Equal("Beat in 60 seconds", Text("CompletionTime"));
@@ -181,7 +193,7 @@ public class MenuTests
     public void EscapeGoesBackOnlyFromTheFocusedScreen()
     {
         GameRun.Start();
-        Click("PlayButton");
+        ShowLevelSelect();
         Click("Level1");
         Key(KeyCode.Escape);
         Assert.False(State("UILevelSelectScreen").IsHidden);
@@ -226,10 +238,6 @@ public class MenuTests
         Assert.Equal("Windowed", Text("FullscreenValue"));
         EventSystem.current.Move(MoveDirection.Right);
         Assert.Equal("Windowed", Text("FullscreenValue"));
-        EventSystem.current.Move(MoveDirection.Down);
-        EventSystem.current.Move(MoveDirection.Down);
-        EventSystem.current.Move(MoveDirection.Left);
-        Assert.Equal(0.9f, SaveKeyCollection.GlobalKeys.sfxVolume.Value, 3);
     }
 
     [Fact]

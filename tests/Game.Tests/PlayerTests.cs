@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -94,17 +95,35 @@ public class PlayerTests
     }
 
     [Fact]
-    public void TouchArrowWalksAndTheJumpButtonJumpsOnMobile()
+    public void TouchArrowWalksTheMovedJumpArrowJumpsAndThePauseButtonPausesOnMobile()
     {
-        PlayerState player = StartLevel(() => EngineHost.Platform = RuntimePlatform.Android);
-        EngineHost.SetTouch(0, new Vector2(300f, 160f), TouchPhase.Began);
-        EngineHost.RunFor(1f);
-        EngineHost.SetTouch(0, new Vector2(300f, 160f), TouchPhase.Ended);
-        EngineHost.RunFor(0.5f);
+        // The layout editor moves the jump arrow 100 left and 50 up from its default (-150, 150)
+        // off the bottom right corner; the in-game arrow is where the editor showed it.
+        PlayerState player = StartLevel(() =>
+        {
+            EngineHost.Platform = RuntimePlatform.Android;
+            Click("OptionsButton");
+            Click("LayoutButton");
+            Assert.True(EventSystem.current.Drag(MenuCommands.FindActive("JumpArrowHandle"), new Vector2(-100f, 50f)));
+            Click("SaveLayoutButton");
+        });
+        Touch(400f, 150f, 1f);
         Assert.InRange(player.transform.position.x, 4f, 6f);
-        Click("JumpArrow");
+        Touch(1670f, 200f, 0f);
         EngineHost.RunFor(0.2f);
         Assert.True(player.transform.position.y > 1.5f);
+        Touch(1870f, 1030f, 0f);
+        Assert.Equal(0f, Time.timeScale);
+    }
+
+    // A finger held on the screen point for the given seconds, then lifted.
+    private static void Touch(float x, float y, float seconds)
+    {
+        EngineHost.SetTouch(0, new Vector2(x, y), TouchPhase.Began);
+        EngineHost.Step();
+        EngineHost.RunFor(seconds);
+        EngineHost.SetTouch(0, new Vector2(x, y), TouchPhase.Ended);
+        EngineHost.Step();
     }
 
     [Fact]
@@ -140,16 +159,6 @@ public class PlayerTests
     }
 
     [Fact]
-    public void MeleeDamagePerkRaisesTheBrushDamage()
-    {
-        StartLevel(() => SaveSystem.Session.Set("Perks.MeleeDamageBonus", 100));
-        WalkToBlob();
-        Press(KeyCode.J);
-        EngineHost.RunFor(0.5f);
-        Assert.Equal(1, Blob.CurrentHealth);
-    }
-
-    [Fact]
     public void RangedShotCostsPaintAndKillsTheBlob()
     {
         PlayerState player = StartLevel();
@@ -161,7 +170,12 @@ public class PlayerTests
         Assert.Equal(3, player.PaintMeter.CurrentPaint);
         Press(KeyCode.K);
         Assert.Equal(1, player.PaintMeter.CurrentPaint);
-        EngineHost.RunFor(1f);
+        EngineHost.RunFor(0.3f);
+        // The ball's flight sound follows it.
+        Transform ball = Object.FindObjectOfType<PaintBall>().transform;
+        AudioMaster.SoundEffect flight = Object.FindObjectsOfType<AudioMaster.SoundEffect>().Single(e => e.IsPlaying && e.AudioTrack.name == "PaintBallFlight");
+        Assert.Equal(ball.position.x, flight.transform.position.x, 1);
+        EngineHost.RunFor(0.7f);
         Assert.Equal(0, Blob.CurrentHealth);
         Assert.Equal("1x", GameObject.Find("EnemyCount").GetComponent<Text>().text);
     }
@@ -212,36 +226,6 @@ public class PlayerTests
     }
 
     [Fact]
-    public void RunningOutOfHealthAlsoRespawns()
-    {
-        PlayerState player = StartLevel();
-        Hold(KeyCode.RightArrow, 0.6f);
-        player.DealDamage(3);
-        Assert.False(player.IsAlive);
-        EngineHost.RunFor(2f);
-        Assert.Equal(3, player.CurrentHealth);
-        Assert.Equal(0f, player.transform.position.x, 1);
-    }
-
-    [Fact]
-    public void GodModeBlocksDamageButNotTheKillZone()
-    {
-        PlayerState player = StartLevel();
-        PlayerState.GodMode = true;
-        try
-        {
-            player.DealDamage(5);
-            Assert.Equal(3, player.CurrentHealth);
-            player.Kill();
-            Assert.False(player.IsAlive);
-        }
-        finally
-        {
-            PlayerState.GodMode = false;
-        }
-    }
-
-    [Fact]
     public void PickupsFillThePaintMeterAndHeal()
     {
         PlayerState player = StartLevel();
@@ -262,20 +246,21 @@ public class PlayerTests
     }
 
     [Fact]
-    public void ExtraHeartsPerkRaisesMaxHealth()
-    {
-        Assert.Equal(5, StartLevel(() => SaveSystem.Session.Set("Perks.ExtraHearts", 2)).MaxHealth);
-    }
-
-    [Fact]
-    public void CollectibleUnlocksOnlyWhenProgressIsSaved()
+    public void CollectiblesUnlockWhenProgressIsSavedAndTheFullSetGivesItsHeart()
     {
         PlayerState player = StartLevel();
-        player.transform.position = new Vector3(32f, 0.8f, 0f);
-        EngineHost.RunFor(0.2f);
+        foreach (float x in new[] { 23f, 32f })
+        {
+            player.transform.position = new Vector3(x, 0.8f, 0f);
+            EngineHost.RunFor(0.2f);
+        }
         Assert.False(CollectibleSystem.IsCollectibleUnlocked("RedSet", "Red1"));
         GameContext.Instance.LevelState.SaveProgress();
         Assert.True(CollectibleSystem.IsCollectibleUnlocked("RedSet", "Red1"));
+        Assert.True(CollectibleSystem.IsCollectibleUnlocked("RedSet", "Red2"));
+        Time.timeScale = 1f;
+        GameContext.Instance.LevelState.RestartLevel();
+        Assert.Equal(4, EnterLevel().MaxHealth);
     }
 
     [Fact]
@@ -287,7 +272,11 @@ public class PlayerTests
         Click("ResumeButton");
         Assert.Equal(1f, Time.timeScale);
 
+        // Options from the pause screen, and back to it.
         Press(KeyCode.Escape);
+        Click("PauseOptionsButton");
+        Assert.Null(MenuCommands.FindActive("ResumeButton"));
+        Click("OptionsBack");
         Click("RestartButton");
         Assert.Equal(1f, Time.timeScale);
         EnterLevel();

@@ -101,10 +101,6 @@ public class SceneFlowTests
     public void PlayGameOnClickGoesStraightToTheFirstLevelWithNoProgress()
     {
         GameRun.Start();
-        var play = GameObject.Find("PlayButton").AddComponent<PlayGameOnClick>();
-        EngineHost.SetField(play, "mainScreen", GameObject.Find("HomePanel"));
-        EngineHost.SetField(play, "levelSelectScreen", Object.FindObjectOfType<UILevelSelectScreen>().transform.GetChild(0).gameObject);
-        EngineHost.Step();
         Click("PlayButton");
         Assert.Equal(Scenes.Cutscene, ActiveScene);
     }
