@@ -5,9 +5,8 @@ namespace UnityEngine
 {
     /// <summary>
     /// A curve through keyframes. Between two keys the value follows a cubic Hermite spline
-    /// using the out-tangent of the first key and the in-tangent of the second; an infinite
-    /// tangent makes the segment hold the first key's value (a step). Outside the keys the
-    /// pre- and post-wrap modes apply: clamp, loop or ping-pong.
+    /// using the out-tangent of the first key and the in-tangent of the second. Outside the
+    /// keys the pre- and post-wrap modes apply: clamp, loop or ping-pong.
     /// </summary>
     [Serializable]
     public class AnimationCurve
@@ -26,10 +25,9 @@ namespace UnityEngine
             m_Keys = new Keyframe[0];
         }
 
-        /// <summary>A copy of the keys, sorted by time. Setting sorts a copy of the given keys.</summary>
+        /// <summary>Setting sorts a copy of the given keys by time.</summary>
         public Keyframe[] keys
         {
-            get { return (Keyframe[])KeysOrEmpty.Clone(); }
             set
             {
                 var copy = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
@@ -112,8 +110,6 @@ namespace UnityEngine
             float dt = k1.time - k0.time;
             if (dt <= 0f)
                 return k1.value;
-            if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent))
-                return k0.value;
 
             float s = (time - k0.time) / dt;
             float s2 = s * s;

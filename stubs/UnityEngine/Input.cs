@@ -17,7 +17,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -103,7 +102,6 @@ namespace UnityEngine
         {
             int index = touchList.FindIndex(t => t.fingerId == fingerId);
             Touch touch = index >= 0 ? touchList[index] : new Touch { fingerId = fingerId, position = position };
-            touch.deltaPosition = position - touch.position;
             touch.position = position;
             touch.phase = index >= 0 && touch.phase == TouchPhase.Began && phase == TouchPhase.Moved ? TouchPhase.Began : phase;
             if (index >= 0)
@@ -126,7 +124,6 @@ namespace UnityEngine
             {
                 Touch touch = touchList[i];
                 touch.phase = TouchPhase.Stationary;
-                touch.deltaPosition = Vector2.zero;
                 touchList[i] = touch;
             }
         }

@@ -16,16 +16,11 @@ namespace UnityEngine
         private float m_OutTangent;
 
         public Keyframe(float time, float value)
-            : this(time, value, 0f, 0f)
-        {
-        }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
         {
             m_Time = time;
             m_Value = value;
-            m_InTangent = inTangent;
-            m_OutTangent = outTangent;
+            m_InTangent = 0f;
+            m_OutTangent = 0f;
         }
 
         public float time { get { return m_Time; } }

@@ -49,14 +49,6 @@ namespace UnityEngine
             return new Vector3(local.x / (halfHeight * aspect) * 0.5f + 0.5f, local.y / halfHeight * 0.5f + 0.5f, local.z);
         }
 
-        /// <summary>Screen pixels (z = distance from the camera) to world space.</summary>
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            float halfHeight = HalfHeightAt(position.z);
-            Vector3 local = new Vector3((position.x / pixelWidth * 2f - 1f) * halfHeight * aspect, (position.y / pixelHeight * 2f - 1f) * halfHeight, position.z);
-            return transform.position + transform.rotation * local;
-        }
-
         // Called by the host after LateUpdate: each enabled camera renders, then hands its image
         // through the OnRenderImage(source, destination) of its enabled scripts in order; the last
         // one writes to the camera's target (null is the screen).

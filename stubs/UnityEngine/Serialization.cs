@@ -299,7 +299,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Object.Instantiate: clones GameObject trees, components and other engine objects.</summary>
+    /// <summary>Object.Instantiate: clones GameObject trees, components and ScriptableObjects.</summary>
     internal static class Cloner
     {
         internal static Object Instantiate(Object original, Transform parent, bool place, Vector3 position, Quaternion rotation)
@@ -314,10 +314,6 @@ namespace UnityEngine
             }
             if (original is Component component)
             {
-                if (component is Transform)
-                {
-                    return CloneTree(component.gameObject, place, position, rotation).transform;
-                }
                 GameObject cloneRoot = CloneTree(component.gameObject, place, position, rotation, out Dictionary<Object, Object> map);
                 return map.TryGetValue(component, out Object mapped) ? mapped : cloneRoot;
             }
@@ -331,19 +327,7 @@ namespace UnityEngine
                 EngineHost.CallScriptableObjectCreated(copy);
                 return copy;
             }
-            // Other engine objects (materials, meshes, ...): a field-by-field copy.
-            Object other;
-            try
-            {
-                other = (Object)Activator.CreateInstance(original.GetType(), true);
-            }
-            catch (MissingMethodException)
-            {
-                other = (Object)RuntimeHelpers.GetUninitializedObject(original.GetType());
-            }
-            SerializedFields.CopyFields(original, other, null);
-            other.name = original.name + "(Clone)";
-            return other;
+            throw new NotSupportedException("The stand-in instantiates only GameObjects, components and ScriptableObjects, not " + original.GetType().Name + ".");
         }
 
         private static GameObject CloneTree(GameObject original, bool place, Vector3 position, Quaternion rotation)

@@ -16,11 +16,8 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public bool used { get; private set; }
-
         public void Use()
         {
-            used = true;
         }
     }
 
@@ -35,17 +32,13 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public int pointerId { get; set; } = -1;
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
         public InputButton button { get; set; }
-        public int clickCount { get; set; }
         public bool dragging { get; set; }
         public bool eligibleForClick { get; set; }
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
-        public GameObject rawPointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
 
         /// <summary>Null: the stand-in's canvases are screen-space overlays.</summary>
@@ -58,7 +51,6 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public Vector2 moveVector { get; set; }
         public MoveDirection moveDir { get; set; }
     }
 

@@ -63,7 +63,7 @@ namespace UnityEngine.EventSystems
             base.OnDisable();
         }
 
-        // The input module's part: touches and the left mouse button become pointer events.
+        // The input module's part: touches become pointer events.
         private void Update()
         {
             Touch[] touches = Input.touches;
@@ -81,21 +81,6 @@ namespace UnityEngine.EventSystems
                 {
                     PointerMove(touch.fingerId, touch.position);
                     PointerUp(touch.fingerId, true);
-                }
-            }
-            if (touches.Length == 0)
-            {
-                if (Input.GetMouseButtonDown(0))
-                {
-                    PointerDown(-1, Input.mousePosition);
-                }
-                else if (pointers.ContainsKey(-1))
-                {
-                    PointerMove(-1, Input.mousePosition);
-                }
-                if (Input.GetMouseButtonUp(0))
-                {
-                    PointerUp(-1, false);
                 }
             }
         }
@@ -140,7 +125,6 @@ namespace UnityEngine.EventSystems
         {
             AxisEventData data = new AxisEventData(this);
             data.moveDir = direction;
-            data.moveVector = direction == MoveDirection.Left ? Vector2.left : direction == MoveDirection.Right ? Vector2.right : direction == MoveDirection.Up ? Vector2.up : Vector2.down;
             ExecuteEvents.Execute<IMoveHandler>(selected, h => h.OnMove(data));
         }
 
@@ -161,9 +145,7 @@ namespace UnityEngine.EventSystems
         private void Press(int id, Vector2 position, GameObject over)
         {
             PointerEventData data = new PointerEventData(this);
-            data.pointerId = id;
             data.position = position;
-            data.pressPosition = position;
             data.eligibleForClick = true;
             pointers[id] = data;
             SetPointerEnter(data, over);
@@ -177,8 +159,6 @@ namespace UnityEngine.EventSystems
                 pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
             }
             data.pointerPress = pressed;
-            data.rawPointerPress = over;
-            data.clickCount = 1;
             data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(over);
         }
 
@@ -238,7 +218,6 @@ namespace UnityEngine.EventSystems
             }
             data.dragging = false;
             data.pointerPress = null;
-            data.rawPointerPress = null;
             data.pointerDrag = null;
             if (isTouch)
             {

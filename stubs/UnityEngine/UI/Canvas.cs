@@ -190,30 +190,24 @@ namespace UnityEngine
 
     public static class RectTransformUtility
     {
-        /// <summary>The point on the rectangle's plane under the screen point; with no camera
-        /// (an overlay canvas) screen and world coordinates are the same.</summary>
+        /// <summary>The point on the rectangle's plane under the screen point; the stand-in's
+        /// canvases are overlays (the camera is null), so screen and world coordinates are the same.</summary>
         public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
         {
-            worldPoint = ScreenToWorld(rect, screenPoint, cam);
+            worldPoint = ScreenToWorld(rect, screenPoint);
             return true;
         }
 
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
-            Vector3 local = rect.InverseTransformPoint(ScreenToWorld(rect, screenPoint, cam));
+            Vector3 local = rect.InverseTransformPoint(ScreenToWorld(rect, screenPoint));
             localPoint = new Vector2(local.x, local.y);
             return true;
         }
 
-        internal static Vector3 ScreenToWorld(RectTransform rect, Vector2 screenPoint, Camera cam = null)
+        internal static Vector3 ScreenToWorld(RectTransform rect, Vector2 screenPoint)
         {
-            float planeZ = rect.position.z;
-            if (cam == null)
-            {
-                return new Vector3(screenPoint.x, screenPoint.y, planeZ);
-            }
-            Vector3 world = cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, planeZ - cam.transform.position.z));
-            return new Vector3(world.x, world.y, planeZ);
+            return new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
         }
 
 
