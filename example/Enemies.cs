@@ -39,6 +39,13 @@ public static partial class Scenes
         Ground("GroundWest", new Vector2(-5f - Bay, -1f), new Vector2(8f, 0f));
         Spitter(new Vector2(-5f - Bay / 2f, 0f));
         PlayerParts.AddCheckpoint("Checkpoint0", 0, new Vector2(0f, 0.8f));
+        // The blue painter's three paintings, between the start and the first bay.
+        for (int i = 1; i <= 3; i++)
+        {
+            var painting = PlayerParts.AddPickup<CollectiblePickup>("BlueCollectible" + i, new Vector2(1f + 2f * i, 0.5f));
+            EngineHost.SetField(painting, "collectibleSetID", "BlueSet");
+            EngineHost.SetField(painting, "collectibleID", "Blue" + i);
+        }
         PlaceEnemies(8f, 0f);
         for (int i = 1; i < 15; i++)
         {
@@ -104,7 +111,7 @@ public static partial class Scenes
     /// <summary>Flies 3 units up; a solid child collider with a BlobFallTrigger lands it when shot down.</summary>
     public static BatBlobAI Bat(Vector2 at)
     {
-        var ai = Blob<BatBlobAI, BatBlobState>("BatBlob", at + Vector2.up * 3f, AttackColor.RED, 2, BlobClass.Bat, 4f,
+        var ai = Blob<BatBlobAI, BatBlobState>("BatBlob", at + Vector2.up * 3f, AttackColor.RED, 4, BlobClass.Bat, 4f,
             Clip("isAttacking", 0.3f, "FirePaintball", 0.6f, "OnAttackingAnimationCompleted"),
             Clip("isTakingOff", 0.5f, "OnTakeOffAnimationCompleted"));
         EngineHost.SetField(ai, "laserball", Projectile<EnemyLaserball>("EnemyLaserball"));
@@ -117,7 +124,7 @@ public static partial class Scenes
 
     public static ButterflyBlobAI Butterfly(Vector2 at)
     {
-        var ai = Blob<ButterflyBlobAI, ButterflyBlobState>("ButterflyBlob", at + Vector2.up * 3f, AttackColor.YELLOW, 2, BlobClass.Butterfly, 4f,
+        var ai = Blob<ButterflyBlobAI, ButterflyBlobState>("ButterflyBlob", at + Vector2.up * 3f, AttackColor.YELLOW, 4, BlobClass.Butterfly, 4f,
             Clip("isTakingOff", 0.5f, "OnTakeOffAnimationCompleted"));
         EngineHost.SetField(ai, "obstaclesMask", (LayerMask)(1 << GroundLayer));
         var state = ai.GetComponent<ButterflyBlobState>();
@@ -210,7 +217,7 @@ public static partial class Scenes
         ai.waypointController = BossWaypoints(at);
         ai.obstaclesMask = ai.groundMask = 1 << GroundLayer;
         ai.mainCollider = ai.GetComponents<BoxCollider2D>()[1];
-        ai.spitBasePositionObject = SpitBase(ai);
+        ai.spitBasePositionObject = SpitBase(ai, 1f);
         ai.littleBlob = Blob<LittleBlobAI, LittleBlobState>(EngineHost.NewPrefab("LittleBlob"), Vector2.zero, AttackColor.RED, 1, BlobClass.Little, 0f);
         ai.unstableBlob = Blob<UnstableBlobAI, UnstableBlobState>(EngineHost.NewPrefab("UnstableBlob"), Vector2.zero, AttackColor.BLUE, 3, BlobClass.Unstable, 0f);
         return ai;
@@ -223,7 +230,8 @@ public static partial class Scenes
         ai.waypointController = BossWaypoints(at);
         ai.obstaclesMask = ai.groundMask = 1 << GroundLayer;
         ai.mainCollider = ai.GetComponents<BoxCollider2D>()[1];
-        ai.spitBasePositionObject = SpitBase(ai);
+        // Its paintballs fly level from the spit base: at a standing player's middle, 0.2 below its own.
+        ai.spitBasePositionObject = SpitBase(ai, -0.2f);
         ai.paintBall = Projectile<EnemyPaintball>("EnemyPaintball");
         return ai;
     }
@@ -292,8 +300,9 @@ public static partial class Scenes
             EngineHost.SetField(ai, "pursuitLimit", Marks(name + "Limit", go.transform.position, 2f * halfSpan));
         }
         var animator = go.AddComponent<EnemyAnimator>();
-        animator.clips.Add(Clip("isHurt", 0.3f, "OnHurtAnimationCompleted"));
-        animator.clips.Add(Clip("isDead", 0.5f, "OnDeadAnimationCompleted"));
+        // The shared hurt and death clips, for the parameters that the kind's own clips don't give.
+        animator.clips.AddRange(new[] { Clip("isHurt", 0.3f, "OnHurtAnimationCompleted"), Clip("isDead", 0.5f, "OnDeadAnimationCompleted") }
+            .Where(shared => clips.All(own => own.parameter != shared.parameter)));
         animator.clips.AddRange(clips);
         return ai;
     }
@@ -329,11 +338,12 @@ public static partial class Scenes
             (0, 1, A.Walk), (1, 0, A.Walk), (1, 2, A.Jump), (2, 1, A.Fall), (2, 3, A.Fall), (3, 2, A.Jump), (3, 4, A.Walk), (4, 3, A.Walk));
     }
 
-    private static GameObject SpitBase(BlobAI boss)
+    /// <summary>The point the boss spits from, up from its middle.</summary>
+    private static GameObject SpitBase(BlobAI boss, float up)
     {
         var spit = new GameObject("SpitBase");
         spit.transform.SetParent(boss.transform);
-        spit.transform.position = boss.transform.position + Vector3.up;
+        spit.transform.position = boss.transform.position + Vector3.up * up;
         return spit;
     }
 
@@ -357,7 +367,8 @@ public static partial class Scenes
         var collider = go.AddComponent<CircleCollider2D>();
         collider.isTrigger = true;
         collider.radius = 0.25f;
-        go.AddComponent<EnemyAnimator>().clips.Add(Clip("isDead", 0.3f, "OnDeadAnimationCompleted"));
+        // The paintball and laserball set "IsDead", the boomerang "isDead".
+        go.AddComponent<EnemyAnimator>().clips.Add(Clip(typeof(T) == typeof(EnemyBoomerang) ? "isDead" : "IsDead", 0.3f, "OnDeadAnimationCompleted"));
         var projectile = go.AddComponent<T>();
         if (typeof(T) != typeof(EnemyBoomerang))
         {
@@ -475,7 +486,9 @@ public static partial class Scenes
 /// <summary>
 /// The animator controller's part for an enemy (clips are assets, not code): when the AI sets a
 /// trigger or turns a bool on, the clip of that name plays and calls its animation events by
-/// SendMessage at their times. A new clip cuts off the one playing, as a transition would.
+/// SendMessage at their times. A new clip cuts off the one playing, as a transition would; but the
+/// death states have no transitions out (but from one into the other): once a death clip plays, no
+/// other clip cuts it off or follows it.
 /// </summary>
 public class EnemyAnimator : MonoBehaviour
 {
@@ -492,6 +505,7 @@ public class EnemyAnimator : MonoBehaviour
 
     private Animator animator;
     private Coroutine playing;
+    private bool dead;
 
     private void Start()
     {
@@ -548,6 +562,12 @@ public class EnemyAnimator : MonoBehaviour
 
     private void Begin(Clip clip)
     {
+        bool death = string.Equals(clip.parameter, "isDead", StringComparison.OrdinalIgnoreCase);
+        if (dead && !death)
+        {
+            return;
+        }
+        dead = death;
         if (playing != null)
         {
             StopCoroutine(playing);

@@ -34,6 +34,13 @@ public class EnemyTests
 
     private static BlobState State(Component blob) => blob.GetComponent<BlobState>();
 
+    /// <summary>Turns the player towards the blob and fires the player's paintball in the blob's colour, as the ranged attack does.</summary>
+    private static void Shoot(BlobAI blob)
+    {
+        Player.transform.localScale = new Vector3(Mathf.Sign(blob.transform.position.x - Player.transform.position.x), 1f, 1f);
+        GameContext.Instance.PlayerController.RangedAttack.Use(Player.transform, State(blob).AttackableColor);
+    }
+
     private static bool Until(System.Func<bool> done, float seconds)
     {
         for (float t = 0f; t < seconds && !done(); t += EngineHost.FrameTime)
@@ -103,13 +110,18 @@ public class EnemyTests
     }
 
     [Fact]
-    public void LargeBlobThrowsPaintballsAtThePlayerItSees()
+    public void LargeBlobThrowsPaintballsAtThePlayerItSeesAndAgainWhenHurtMidThrow()
     {
         var blob = Level<LargeBlobAI>();
         // It patrols left first, then turns right towards the player.
         Player.transform.position = blob.transform.position + new Vector3(3f, 0.3f, 0f);
         EngineHost.RunFor(6f);
         Assert.Equal(2, Player.CurrentHealth);
+        // Hurt during its next throw, it turns to the player and throws again.
+        Assert.True(Until(() => blob.BlobStateTYPE == BlobStateType.Attacking, 5f));
+        State(blob).DealDamage(1, AttackColor.BLUE);
+        Assert.True(Until(() => Player.CurrentHealth == 1, 2f));
+        Assert.True(Until(() => blob.BlobStateTYPE == BlobStateType.Patrolling, 1f));
     }
 
     [Fact]
@@ -159,7 +171,8 @@ public class EnemyTests
         Player.transform.position += Vector3.right * 4f;
         Assert.True(Until(() => blob.BlobStateTYPE == BlobStateType.Patrolling && blob.transform.eulerAngles.z == 0f, 1f));
         float y = blob.transform.position.y;
-        State(blob).Stun(1f, AttackColor.RED);
+        // The player's paintball hurts it and shoots it down.
+        Shoot(blob);
         EngineHost.RunFor(1.5f);
         Assert.Equal(BlobStateType.Stunned, blob.BlobStateTYPE);
         Assert.True(blob.transform.position.y < 1f);
@@ -168,7 +181,7 @@ public class EnemyTests
     }
 
     [Fact]
-    public void ButterflyBlobDivesAtThePlayerAndFliesBack()
+    public void ButterflyBlobDivesAtThePlayerAndFliesBackAndIsShotDownByAPaintball()
     {
         var blob = Level<ButterflyBlobAI>(2f);
         float y = blob.transform.position.y;
@@ -176,6 +189,10 @@ public class EnemyTests
         Assert.True(Player.CurrentHealth < 3);
         Assert.True(Until(() => blob.BlobStateTYPE == BlobStateType.Patrolling, 4f));
         Assert.InRange(blob.transform.position.y, y - 0.5f, y + 0.5f);
+        // The player's paintball hurts it and shoots it down.
+        PlaceNear(blob, 2f);
+        Shoot(blob);
+        Assert.True(Until(() => blob.BlobStateTYPE == BlobStateType.Falling, 1f));
     }
 
     [Fact]
@@ -286,12 +303,22 @@ public class EnemyTests
     }
 
     [Fact]
-    public void TheSpitterSpitsThreePaintballsAtLowHealth()
+    public void TheSpitterSpitsThreePaintballsAtLowHealthAndOnceKilledStaysDead()
     {
         var boss = Level<TheSpitter>();
         Player.transform.position = boss.transform.position + new Vector3(6f, -0.2f, 0f);
         State(boss).DealDamage(18, AttackColor.RED);
         EngineHost.RunFor(3f);
         Assert.Equal(3, Object.FindObjectsOfType<EnemyPaintball>().Length);
+        // Hurt and killed while a paintball's stun runs, it goes chasing and spitting when the stun
+        // ends, but its death plays on and it is removed.
+        var state = State(boss);
+        state.DealDamage(6, state.AttackableColor);
+        state.Stun(1f, state.AttackableColor);
+        EngineHost.RunFor(0.3f);
+        state.DealDamage(3, state.AttackableColor);
+        state.DealDamage(3, state.AttackableColor);
+        EngineHost.RunFor(1.5f);
+        Assert.True(boss == null);
     }
 }
