@@ -23,7 +23,7 @@ public static partial class Scenes
         BuildMap("level_map.tmx");
         BuildHazards();
         var settings = new GameObject("ColorMaskSettings").AddComponent<ColorMaskSettings>();
-        EngineHost.SetField(settings, "levelBottomLeft", new Vector2(-5f, -10f));
+        EngineHost.SetField(settings, "levelBottomLeft", new Vector2(-14f, -10f));
         EngineHost.SetField(settings, "levelTopRight", new Vector2(60f, 10f));
 
         var spinner = new GameObject("Spinner").AddComponent<RotatingObstacleBasic>();
@@ -223,7 +223,7 @@ public static partial class Scenes
             EngineHost.RegisterResource("GenericPaintTube", tube);
         }
         var importer = new GameObject("Map").AddComponent<TilemapImporter>();
-        importer.transform.position = new Vector3(40f, 16f, 0f);
+        importer.transform.position = new Vector3(-13f, 4f, 0f);
         EngineHost.SetField(importer, "tilemapAsset", DataAsset(mapFile));
         EngineHost.SetField(importer, "tileset", LoadTileset("level_tileset.tsx"));
         EngineHost.SetField(importer, "physicsMaterial", new PhysicsMaterial2D { name = "Ground" });

@@ -128,12 +128,12 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// World 1, level 1: x -5 to 60, the player starting at the left, the portal at the right.
+    /// World 1, level 1: x -14 to 60 (the imported map west of the start), the player starting at 0, the portal at the right.
     /// </summary>
     private static void BuildFirstLevel()
     {
         BuildLevelObjects();
-        var setup = AddLevelSetup(new Vector2(-5f, -10f), new Vector2(60f, 20f), new Vector3(56f, 1f, 0f), PortalDirection.Left);
+        var setup = AddLevelSetup(new Vector2(-14f, -10f), new Vector2(60f, 20f), new Vector3(56f, 1f, 0f), PortalDirection.Left);
         var parallax = new GameObject("Parallax").AddComponent<ParallaxBackground>();
         var hills = new GameObject("Hills");
         hills.transform.SetParent(parallax.transform);

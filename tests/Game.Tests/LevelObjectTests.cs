@@ -91,10 +91,10 @@ public class LevelObjectTests
     {
         StartLevel();
         var camera = GameObject.Find("ColorMaskCamera").GetComponent<Camera>();
-        // 65 x 20 units at aspect 1.5: the width decides, 65 / 3.
-        Assert.Equal(65f / 3f, camera.orthographicSize, 3);
-        Assert.Equal(new Vector3(27.5f, 0f, -10f), camera.transform.position);
-        Assert.Equal((260, 173), (camera.targetTexture.width, camera.targetTexture.height));
+        // 74 x 20 units at aspect 1.5: the width decides, 74 / 3.
+        Assert.Equal(74f / 3f, camera.orthographicSize, 3);
+        Assert.Equal(new Vector3(23f, 0f, -10f), camera.transform.position);
+        Assert.Equal((296, 197), (camera.targetTexture.width, camera.targetTexture.height));
         var plane = GameObject.Find("ColorMaskPlane").GetComponent<MeshRenderer>();
         Assert.True(plane.enabled);
         Assert.Same(camera.targetTexture, plane.sharedMaterial.mainTexture);
@@ -106,7 +106,7 @@ public class LevelObjectTests
         Assert.Equal(playerPosition, fill.position);
         Assert.InRange(fill.localScale.x, 38f, 42f);
         EngineHost.RunFor(2f);
-        Assert.Equal(65f, fill.localScale.x);
+        Assert.Equal(74f, fill.localScale.x);
     }
 
     [Theory]

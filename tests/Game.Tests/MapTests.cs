@@ -38,7 +38,7 @@ public class MapTests
         Assert.Equal((new Vector2(4f, -3.5f), new Vector2(8f, 1f)), (floor[0].offset, floor[0].size));
         Assert.Equal("Ground", floor[0].sharedMaterial.name);
         Assert.Equal(LayerMask.NameToLayer("Water"), map.transform.Find("collision_water").gameObject.layer);
-        Assert.True((new Vector3(41.32f, 14.36f, 0f) - map.transform.Find("GenericPaintTube(Clone)").position).magnitude < 1e-4f);
+        Assert.True((new Vector3(-11.68f, 2.36f, 0f) - map.transform.Find("GenericPaintTube(Clone)").position).magnitude < 1e-4f);
 
         // The tube is the GenericPaintTube pickup: touched by the player, it pays out its paint.
         var tube = map.transform.Find("GenericPaintTube(Clone)");
