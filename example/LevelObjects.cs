@@ -343,6 +343,11 @@ public static class LevelObjectCommands
             var map = GameObject.Find("Map").GetComponent<MapEditor.TilemapImporter>();
             EngineHost.SetField(map, "tilemapAsset", Scenes.DataAsset(words[1]));
             map.Import();
+            // The new tubes get the player as the level load gives it to the scene's tubes.
+            foreach (GenericPaintTube tube in map.GetComponentsInChildren<GenericPaintTube>())
+            {
+                tube.SendMessage("OnLevelLoadComplete");
+            }
             return true;
         }
         if (words[0] == "path" && words.Length > 1)

@@ -294,7 +294,7 @@ public static partial class Scenes
         var heart = ScriptableObject.CreateInstance<HealthPerk>();
         Set(heart, "extraHealth", 1);
         var melee = ScriptableObject.CreateInstance<MeleeDamagePerk>();
-        Set(melee, "damageBonus", 25);
+        Set(melee, "damageBonus", 100);
         Set(library, "collectibleSets", new List<CollectibleSet>
         {
             CollectibleSet("Red Painter", "RedSet", heart, "Red1", "Red2"),

@@ -146,15 +146,15 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The first level's ground (x -5 to 60, a pit at 25 to 27.5 over a kill zone), checkpoints, a
-    /// red and a yellow blob, spikes, and pickups: a paint tube, a heart, a paint-meter refill and a
-    /// collectible.
+    /// The first level's ground (x -5 to 60, a pit at 25 to 27.5) over a kill zone wider than the
+    /// level, checkpoints, a red and a yellow blob, spikes, and pickups: a paint tube, a heart, a
+    /// paint-meter refill and a collectible.
     /// </summary>
     static partial void AddLevelObjects()
     {
         PlayerParts.Solid("Ground", new Vector2(10f, -0.5f), new Vector2(30f, 1f)).layer = GroundLayer;
         PlayerParts.Solid("GroundEast", new Vector2(44f, -0.5f), new Vector2(33f, 1f)).layer = GroundLayer;
-        PlayerParts.Solid("KillZone", new Vector2(26f, -8f), new Vector2(60f, 2f)).AddComponent<KillZone>();
+        PlayerParts.Solid("KillZone", new Vector2(23f, -8f), new Vector2(100f, 2f)).AddComponent<KillZone>();
 
         PlayerParts.AddCheckpoint("Checkpoint0", 0, new Vector2(0f, 0.8f));
         PlayerParts.AddCheckpoint("Checkpoint1", 1, new Vector2(16f, 0.8f));
@@ -190,7 +190,7 @@ public static partial class Scenes
         /// </summary>
         public static void AddGameMenus(GameContext context, LevelState levelState, InputSelector selector, UIControls controls, StandaloneInputController standalone, MobileInputController mobile)
         {
-            new GameObject("GameEventSystem").AddComponent<EventSystem>();
+            var events = new GameObject("GameEventSystem").AddComponent<EventSystem>();
             if (!GamepadAdapter.Exists)
             {
                 new GameObject("GamepadAdapter").AddComponent<GamepadAdapter>();
@@ -237,10 +237,13 @@ public static partial class Scenes
                 silverStars[i].transform.SetParent(victoryPanel);
             }
             EngineHost.SetField(victory, "silverStars", silverStars);
-            MenuButton("NextLevelButton", victory, 0, "Next Level").onClick.AddListener(victory.LoadNextLevel);
+            var nextLevel = MenuButton("NextLevelButton", victory, 0, "Next Level");
+            nextLevel.onClick.AddListener(victory.LoadNextLevel);
             MenuButton("RetryButton", victory, 1, "Retry").onClick.AddListener(victory.RetryLevel);
             MenuButton("VictoryQuitButton", victory, 2, "Quit").onClick.AddListener(victory.QuitLevel);
             Transition(victory, "onQuitLevel", () => menus.PushState("UIQuitLevelPopup"));
+            // The victory screen opens without its state's selection, so the scene selects its first button.
+            Transition(victory, "onOpen", () => events.SetSelectedGameObject(nextLevel.gameObject));
 
             var debug = MenuScreen<UIDebugScreen>("UIDebugScreen", canvas.transform, MenuStackFlags.None);
             EngineHost.SetField(debug, "levelState", levelState);
@@ -278,14 +281,19 @@ public static partial class Scenes
             EngineHost.SetField(screen, "id", id);
             EngineHost.SetField(screen, "stackFlags", flags);
             EngineHost.SetField(screen, "rootPanel", panel.gameObject);
+            EngineHost.SetField(screen, "canvasGroup", panel.gameObject.AddComponent<CanvasGroup>());
             return screen;
         }
 
-        // A button on the screen's panel with its label as a child.
+        // A button on the screen's panel with its label as a child; the first row's is selected first.
         public static Button MenuButton(string name, MenuState screen, int row, string label)
         {
             var rect = UIRect(name, screen.transform.GetChild(0), new Vector2(760f, 800f - 110f * row), new Vector2(400f, 100f));
             var button = rect.gameObject.AddComponent<Button>();
+            if (row == 0)
+            {
+                EngineHost.SetField(screen, "firstSelected", button.gameObject);
+            }
             if (label != null)
             {
                 UIText(name + "Label", rect, label);

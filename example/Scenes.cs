@@ -16,6 +16,8 @@ public static partial class Scenes
 
     public static void Register()
     {
+        // The project's layer settings name the ground's layer.
+        EngineHost.NameLayer(GroundLayer, "Ground");
         EngineHost.RegisterScene(MainMenu, BuildMainMenu);
         RegisterLevelScenes();
         RegisterEnemyLevel();

@@ -46,6 +46,12 @@ namespace UnityEngine
             resources[path] = asset;
         }
 
+        /// <summary>Names a layer, as the project's tags and layers settings do.</summary>
+        public static void NameLayer(int layer, string name)
+        {
+            LayerMask.layerNames[layer] = name;
+        }
+
         internal static Object FindResource(string path)
         {
             Object asset;

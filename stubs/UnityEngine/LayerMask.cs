@@ -6,12 +6,12 @@ namespace UnityEngine
     /// <summary>
     /// A bit mask of the 32 layers (bit n set = layer n included); converts to and from int.
     /// Layer names are Unity's built-in ones: 0 Default, 1 TransparentFX, 2 Ignore Raycast,
-    /// 4 Water, 5 UI. The game names none of its own layers in code (it uses layer 22 by number).
+    /// 4 Water, 5 UI, and those the project names (EngineHost.NameLayer).
     /// </summary>
     [Serializable]
     public struct LayerMask
     {
-        private static readonly string[] layerNames = CreateLayerNames();
+        internal static readonly string[] layerNames = CreateLayerNames();
 
         private int m_Mask;
 

@@ -49,6 +49,16 @@ public class MapTests
         EngineHost.Step(2);
         Assert.Equal(before + 3, paint.CurrentPaint);
         Assert.False(tube.GetChild(0).gameObject.activeSelf);
+
+        // A tube of the `import` command comes back once its time is up and the player has gone.
+        LevelObjectCommands.Run(new[] { "import", "level_map.tmx" });
+        tube = map.transform.Find("GenericPaintTube(Clone)");
+        GameContext.Instance.PlayerController.transform.position = tube.position;
+        EngineHost.Step(2);
+        Assert.False(tube.GetChild(0).gameObject.activeSelf);
+        GameContext.Instance.PlayerController.transform.position = Vector3.zero;
+        EngineHost.RunFor(5.5f);
+        Assert.True(tube.GetChild(0).gameObject.activeSelf);
     }
 
     [Fact]

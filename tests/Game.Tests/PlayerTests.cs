@@ -261,15 +261,28 @@ public class PlayerTests
         Time.timeScale = 1f;
         GameContext.Instance.LevelState.RestartLevel();
         Assert.Equal(4, EnterLevel().MaxHealth);
+
+        // The blue set's perk: a brush hit does more than the 1 it did before (3 -> 2).
+        foreach (string id in new[] { "Blue1", "Blue2", "Blue3" })
+        {
+            CollectibleSystem.UnlockCollectible("BlueSet", id);
+        }
+        GameContext.Instance.LevelState.RestartLevel();
+        EnterLevel();
+        WalkToBlob();
+        Press(KeyCode.J);
+        EngineHost.RunFor(0.5f);
+        Assert.Equal(1, Blob.CurrentHealth);
     }
 
     [Fact]
     public void PauseResumeRestartAndQuitToMenu()
     {
         StartLevel();
-        Press(KeyCode.Escape);
+        // By gamepad: its pause button, then confirm on the first button, Resume.
+        Press(KeyCode.JoystickButton7);
         Assert.Equal(0f, Time.timeScale);
-        Click("ResumeButton");
+        EventSystem.current.Submit();
         Assert.Equal(1f, Time.timeScale);
 
         // Options from the pause screen, and back to it.
@@ -284,6 +297,8 @@ public class PlayerTests
 
         Press(KeyCode.Escape);
         Click("QuitLevelButton");
+        // Under the popup the pause screen's buttons are not live.
+        Click("ResumeButton");
         Click("ConfirmQuitButton");
         EngineHost.RunFor(1.5f);
         Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
@@ -304,7 +319,8 @@ public class PlayerTests
         // The shown time is the recorded one, not one that ran on through the popup's delay.
         Assert.Equal(string.Format("{0}\nSeconds\n\nFastest: {0}", stats.FastestTime.ToString("0.0")), GameObject.Find("ElapsedTime").GetComponent<Text>().text);
 
-        Click("NextLevelButton");
+        // The first button, Next Level, is selected for a gamepad's confirm.
+        EventSystem.current.Submit();
         EngineHost.RunFor(1.5f);
         Assert.Equal("World_1_Level_2", SceneManager.GetActiveScene().name);
     }
