@@ -262,7 +262,7 @@ public class PlayerTests
         GameContext.Instance.LevelState.RestartLevel();
         Assert.Equal(4, EnterLevel().MaxHealth);
 
-        // The blue set's perk: a brush hit does more than the 1 it did before (3 -> 2).
+        // The blue set's perk: one brush hit now takes the blob from 3 to 1 (before the set, to 2).
         foreach (string id in new[] { "Blue1", "Blue2", "Blue3" })
         {
             CollectibleSystem.UnlockCollectible("BlueSet", id);
