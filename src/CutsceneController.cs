@@ -294,7 +294,7 @@ public class CutsceneController : TPA_MonoBehaviour
 
     /// <summary>
     /// Fade speed is volume per second. For example, a volume of 0.8 over 0.2 s gives 4 per second.
-    /// The fade stops early once typing ends, leaving the volume partway.
+    /// The fade stops early once the player moves on to the next entry, leaving the volume partway.
     /// </summary>
     private IEnumerator FadeInAudio(AudioClip clip, float volume)
     {
@@ -314,7 +314,7 @@ public class CutsceneController : TPA_MonoBehaviour
         {
             audioSource.volume += fadeSpeed * DeltaTime;
 
-            if (!isAutoTyping)
+            if (goToNextEntry)
             {
                 yield break;
             }
@@ -381,8 +381,10 @@ public class CutsceneController : TPA_MonoBehaviour
                 Context.PlayerState.gameObject.SetActive(false);
             }
         }
-
-        audioListener.enabled = true;
+        else
+        {
+            audioListener.enabled = true;
+        }
 
         // These subscriptions are removed in HandleCutsceneEnd. Each Play without an end adds
         // another set.

@@ -187,9 +187,12 @@ public class MenuStateMachine : MonoBehaviour
     // Clears out all states in the stack
     public void ClearAll ()
     {
-        // Every state gets OnExit from the bottom up, with no focus or hide callbacks.
+        // Every state gets OnExit from the bottom up, with no hide callbacks. A state that lost
+        // focus under an overlay gets it back first, so it has focus when it is entered again.
         for (int i = 0; i < stateStack.Count; i++)
         {
+            if (!stateStack[i].HasFocus)
+                stateStack[i].OnFocusEnter ();
             stateStack[i].OnExit ();
         }
 

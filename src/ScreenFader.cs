@@ -47,6 +47,11 @@ public class ScreenFader : MonoBehaviour
 	private static ScreenFader instance;
 
 	private Dictionary<string, FadeProfile> profileLookup;
+
+	/// <summary>
+	/// Counts the fades started; a fade that is no longer the latest stops, so two never run at once.
+	/// </summary>
+	private int fadeCount;
 	
 	void Awake() 
 	{
@@ -109,6 +114,7 @@ public class ScreenFader : MonoBehaviour
 		if (profile == null)
 			yield break;
 
+		int fade = ++fadeCount;
 		Color colorFadeIn = profile.color;
 		Color colorFadeOut = profile.color;
 		colorFadeIn.a = 0.0f;
@@ -124,7 +130,7 @@ public class ScreenFader : MonoBehaviour
 		// Duration is seconds; 0.5 gives speed 2, so the fade ends after about 0.5 seconds of
 		// frame time.
 		float speed = 1.0f / profile.duration;
-		while (lerp < 1.0f) {
+		while (lerp < 1.0f && fade == fadeCount) {
 			// With ignoreTimescale the fade still runs while the game is paused at time scale 0.
 			lerp += speed * (ignoreTimescale ? Time.unscaledDeltaTime : Time.deltaTime);
 			// The final step may overshoot 1; Color.Lerp clamps, so the end colour is exact.
@@ -159,6 +165,7 @@ public class ScreenFader : MonoBehaviour
 		if (profile == null)
 			yield break;
 
+		int fade = ++fadeCount;
 		Color colorFadeIn = profile.color;
 		Color colorFadeOut = profile.color;
 		colorFadeIn.a = 0.0f;
@@ -171,15 +178,17 @@ public class ScreenFader : MonoBehaviour
 		
 		float lerp = 0.0f;
 		float speed = 1.0f / profile.duration;
-		while (lerp < 1.0f) {
+		while (lerp < 1.0f && fade == fadeCount) {
 			lerp += speed * (ignoreTimescale ? Time.unscaledDeltaTime : Time.deltaTime);
 			fadeGUITexture.color = Color.Lerp(colorFadeOut, colorFadeIn, lerp);
 			yield return null;
 		}
 		
-		// Hidden only when the fade finishes; a fade stopped midway leaves it shown.
-		fadeGUITexture.gameObject.SetActive(false);
-		fadeCamera.gameObject.SetActive(false);
+		// Hidden only when the fade finishes; a fade stopped midway or followed by another leaves it shown.
+		if (fade == fadeCount) {
+			fadeGUITexture.gameObject.SetActive(false);
+			fadeCamera.gameObject.SetActive(false);
+		}
 	}
 	
     // Stop all fading coroutines and turn off the fade.

@@ -56,15 +56,20 @@ public class SwipeArea : MonoBehaviour {
 
     void UpdateTouchInput() {
         for (int i = 0; i < TeamUtility.IO.InputManager.touchCount; ++i) {
-            // A single swipe is tracked at a time; new touches are ignored until the tracked
-            // finger ends.
-            if (!isSwiping && TeamUtility.IO.InputManager.touches[i].phase == TouchPhase.Began) {
+            // A single swipe is tracked at a time and starts only inside this area; new touches are
+            // ignored until the tracked finger ends.
+            if (!isSwiping && TeamUtility.IO.InputManager.touches[i].phase == TouchPhase.Began && RectTransformUtility.RectangleContainsScreenPoint(rectTransform, TeamUtility.IO.InputManager.touches[i].position, null)) {
                 swipeStartPos = TeamUtility.IO.InputManager.touches[i].position;
                 touchID = TeamUtility.IO.InputManager.touches[i].fingerId;
                 isSwiping = true;
             }
             else if (isSwiping && TeamUtility.IO.InputManager.touches[i].phase == TouchPhase.Ended && TeamUtility.IO.InputManager.touches[i].fingerId == touchID) {
                 ProcessSwipe(swipeStartPos, TeamUtility.IO.InputManager.touches[i].position);
+                touchID = -1;
+                isSwiping = false;
+            }
+            else if (isSwiping && TeamUtility.IO.InputManager.touches[i].phase == TouchPhase.Canceled && TeamUtility.IO.InputManager.touches[i].fingerId == touchID) {
+                // A cancelled touch ends the swipe without firing it.
                 touchID = -1;
                 isSwiping = false;
             }

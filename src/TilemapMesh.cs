@@ -134,7 +134,8 @@ public class TilemapMesh : MonoBehaviour
 		}
 		if( mesh != null )
 		{
-			Destroy( mesh );
+			// Destroy is not allowed in edit mode, where this component also runs.
+			DestroyImmediate( mesh );
 			mesh = null;
 		}
 	}
@@ -147,7 +148,8 @@ public class TilemapMesh : MonoBehaviour
 		}
 		if( material != null )
 		{
-			Destroy( material );
+			// Destroy is not allowed in edit mode, where this component also runs.
+			DestroyImmediate( material );
 			material = null;
 		}
 	}

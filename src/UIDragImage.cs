@@ -29,7 +29,7 @@ public class UIDragImage : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
     }
 
     public void SetSnapSize(float snapSize) {
-        this.snapSize = snapSize * 5;
+        this.snapSize = snapSize;
     }
 
     public void SetAnchoredPosition(Vector2 anchoredPosition) {

@@ -58,6 +58,7 @@ namespace AudioMaster
 		{
 			var sfxVolumeKey = SaveKeyCollection.GlobalKeys.sfxVolume;
 			sfxVolumeKey.Changed -= HandleVolumeChanged;
+			m_soundEffectPool.Dispose();
 		}
 
 		#endregion

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -318,7 +319,7 @@ namespace MapEditor
 		private float ParseFloat( string str, float def = 0.0f )
 		{
 			float outFloat;
-			if ( !float.TryParse( str, out outFloat ) )
+			if ( !float.TryParse( str, NumberStyles.Float, CultureInfo.InvariantCulture, out outFloat ) )
 				outFloat = def;
 			return outFloat;
 		}

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using MapEditor;
 using UnityEngine;
@@ -89,6 +90,24 @@ public class MapTests
             "<objectgroup name='collision'><object width='16' height='16'/></objectgroup></map>"));
         map.Import();
         Assert.Equal(0, map.transform.childCount);
+    }
+
+    [Fact]
+    public void DecimalPositionsReadTheSameWhereTheLocaleUsesACommaForDecimals()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var data = new TilemapLoaderXML().Load(new TextAsset(
+                "<map width='2' height='1' tilewidth='16' tileheight='16'>" +
+                "<objectgroup name='paint_pickup'><object x='8.5' y='4' width='16' height='16'/></objectgroup></map>"));
+            Assert.Equal(8.5f / 16f, Assert.Single(data.paintTubes).x);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

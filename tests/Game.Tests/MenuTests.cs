@@ -90,6 +90,14 @@ public class MenuTests
         Assert.True(State("UIQuitGamePopup").IsHidden);
         Assert.True(State("UIHomeScreen").HasFocus);
         Assert.True(Interactable("PlayButton"));
+
+        // The stack cleared under the popup: the home screen has its focus when entered again.
+        Click("QuitButton");
+        var machine = Object.FindObjectOfType<MenuStateMachine>();
+        machine.ChangeState("UIOptionsScreen");
+        machine.ChangeState("UIHomeScreen");
+        Assert.True(State("UIHomeScreen").HasFocus);
+        Assert.True(Interactable("PlayButton"));
     }
 
     [Fact]
@@ -251,7 +259,8 @@ public class MenuTests
         Click("SnapButton");
         Drag("RightArrowHandle", 33, 12);
         Click("SaveLayoutButton");
-        Assert.Equal(new Vector2(450, 150), SaveSystem.GlobalState.Get("UI.RightArrowPosition", Vector2.zero));
+        // The Snap button's grid of 10: (433, 162) snaps to (430, 160).
+        Assert.Equal(new Vector2(430, 160), SaveSystem.GlobalState.Get("UI.RightArrowPosition", Vector2.zero));
         var controls = Object.FindObjectOfType<UIControls>();
         Assert.Equal(new Vector2(183, 162), ((RectTransform)PrivateField(controls, "leftArrow")).anchoredPosition);
 

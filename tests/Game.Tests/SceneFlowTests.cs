@@ -135,6 +135,27 @@ public class SceneFlowTests
         Assert.Equal(Scenes.FirstLevel, ActiveScene);
     }
 
+    // Loads the cutscene scene as the scene navigator leaves it: the cutscene's asset and the level after it.
+    private static void LoadCutsceneScene(string cutscenePath)
+    {
+        GameRun.Start();
+        SaveSystem.TempState.Set("LevelToLoad", Scenes.FirstLevel);
+        SaveSystem.TempState.Set("CutsceneData", cutscenePath);
+        SceneManager.LoadScene(Scenes.Cutscene);
+        EngineHost.Step();
+    }
+
+    [Fact]
+    public void VoiceOfALineShownWithoutTypingFadesInToItsVolume()
+    {
+        LoadCutsceneScene("Cutscenes/World1Intro");
+        var controller = Object.FindObjectOfType<CutsceneController>();
+        EngineHost.SetField(controller, "allowAutoTyping", false);
+        EngineHost.RunFor(0.5f);
+        Assert.Equal("The blobs drained every colour from the town.", Shown("DialogueText"));
+        Assert.Equal(0.8f, controller.GetComponent<AudioSource>().volume, 3);
+    }
+
     [Fact]
     public void SkippedCutsceneGoesOnToTheLevel()
     {
@@ -148,11 +169,8 @@ public class SceneFlowTests
     [Fact]
     public void CutsceneSceneWithNoCutsceneGoesOnToTheLevel()
     {
-        GameRun.Start();
-        SaveSystem.TempState.Set("LevelToLoad", Scenes.FirstLevel);
-        SaveSystem.TempState.Set("CutsceneData", "Cutscenes/Missing");
-        SceneManager.LoadScene(Scenes.Cutscene);
-        EngineHost.Step(2);
+        LoadCutsceneScene("Cutscenes/Missing");
+        EngineHost.Step();
         Assert.Equal(Scenes.LoadingScreen, ActiveScene);
     }
 
@@ -230,6 +248,14 @@ public class SceneFlowTests
         Assert.Equal(0f, fade.color.r);
         EngineHost.RunFor(0.5f);
         Assert.False(fade.gameObject.activeSelf);
+
+        // A fade-out started during a fade-in takes over: the screen ends dark.
+        ScreenFader.FadeIn("Respawn");
+        EngineHost.RunFor(0.1f);
+        ScreenFader.FadeOut("Respawn");
+        EngineHost.RunFor(0.5f);
+        Assert.True(fade.gameObject.activeSelf);
+        Assert.Equal(Color.white, fade.color);
     }
 
     [Fact]

@@ -205,6 +205,11 @@ namespace UnityEngine
             return true;
         }
 
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            return ScreenRectOf(rect).Contains(screenPoint);
+        }
+
         internal static Vector3 ScreenToWorld(RectTransform rect, Vector2 screenPoint)
         {
             return new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
