@@ -61,7 +61,7 @@ public class BatBlobAI : BlobAI {
                     // Faces the saved player position and tilts toward it; 90 * (1 - scale.x) adds
                     // 180 degrees when facing right (scale -1) and nothing when facing left.
                     transform.localScale = new Vector3(Mathf.Sign(transform.position.x - Context.PlayerState.transform.position.x), FACING_LEFT, FACING_LEFT);
-                    transform.eulerAngles = new Vector3(0, 0, 90 * (1 - transform.localScale.x) + Vector2.Angle(Context.PlayerState.transform.position - transform.position, Vector3.left));
+                    transform.eulerAngles = new Vector3(0, 0, 90 * (1 - transform.localScale.x) + Vector2.SignedAngle(Vector3.left, Context.PlayerState.transform.position - transform.position));
                     animator.SetTrigger("isAttacking");
                 }
             } else if (shotsCounter > 0) {
@@ -69,7 +69,7 @@ public class BatBlobAI : BlobAI {
                     blobStateType = BlobStateType.Attacking;
                     playerPositionSaved = Context.PlayerState.transform.position;
                     transform.localScale = new Vector3(Mathf.Sign(transform.position.x - Context.PlayerState.transform.position.x), FACING_LEFT, FACING_LEFT);
-                    transform.eulerAngles = new Vector3(0, 0, 90 * (1 - transform.localScale.x) + Vector2.Angle(Context.PlayerState.transform.position - transform.position, Vector3.left));
+                    transform.eulerAngles = new Vector3(0, 0, 90 * (1 - transform.localScale.x) + Vector2.SignedAngle(Vector3.left, Context.PlayerState.transform.position - transform.position));
                     animator.SetTrigger("isAttacking");
                 }
                 else {

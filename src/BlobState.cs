@@ -161,11 +161,14 @@ public class BlobState : TPA_MonoBehaviour {
 
     protected IEnumerator ExecuteStun(float stunTime)
     {
+        // A later stun takes over, so only the latest one ends the stun.
+        int stun = ++stunCount;
         // Waits one frame so the stun-began listeners run after the frame that caused the stun.
         yield return null;
         onStunBegan.Invoke();
         yield return new WaitForSeconds(stunTime);
-        onStunEnded.Invoke();
+        if (stun == stunCount)
+            onStunEnded.Invoke();
     }
 
     protected virtual void Update() {
@@ -183,6 +186,7 @@ public class BlobState : TPA_MonoBehaviour {
 
 	#region Private Fields
     private int currHealth;
+    private int stunCount;
     private AttackColor primalColor;
 
     protected float changingColorTime;

@@ -63,12 +63,14 @@ public class BludgeonBlobAI : BlobAI {
     public void SwitchToPatrolling() {
         waypointGoal = FindWaypoint();
         movementSpeed = patrollingSpeed;
+        animator.speed = 1f;
         animator.SetBool("isWalking", true);
         blobStateType = BlobStateType.Patrolling;
     }
 
     public void SwitchToAttacking() {
         movementSpeed = 0;
+        animator.speed = 1f;
         animator.SetBool("isWalking", false);
         animator.SetTrigger("isAttacking");
         blobStateType = BlobStateType.Attacking;

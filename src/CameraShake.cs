@@ -49,7 +49,7 @@ public sealed class CameraShake : MonoBehaviour
     {
       elapsedTime += Time.deltaTime;
 
-      if(elapsedTime <= currentProfile.shakeCurve.length)
+      if(elapsedTime <= currentProfile.shakeCurve[currentProfile.shakeCurve.length - 1].time)
       {        
         var shakeAmount = currentProfile.shakeCurve.Evaluate(elapsedTime) * currentProfile.shakeDistance * intensity;
         // The offset is added to the local position every frame. It is not undone here, so the

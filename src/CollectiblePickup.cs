@@ -16,8 +16,8 @@ public class CollectiblePickup : Pickup
 
   private void Start()
   {
-    // The body is hidden on start.
-    Disable();
+    // The body is shown on start.
+    Enable();
     hasBeenCollected = false;
     // The unlock is recorded only at the save-progress notification. Picking the item up alone
     // does not unlock it.

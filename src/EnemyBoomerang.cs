@@ -58,10 +58,12 @@ public class EnemyBoomerang : TPA_MonoBehaviour
             this.transform.localScale = new Vector3(-this.transform.localScale.x, 1f, 1f);
         }
         animator.SetTrigger("isDead");
-        // Removing the body and collider stops further hits while the death animation plays; the
-        // object itself is destroyed in OnDeadAnimationCompleted.
+        // Removing the body and collider stops further hits while the death animation plays, and
+        // turning Update off stops the flight and lifetime; the object itself is destroyed in
+        // OnDeadAnimationCompleted.
         Destroy(this.rigidBody);
         Destroy(this.colliderB);
+        enabled = false;
     }
 
     private void Fire(AttackColor attackColor, int direction, int damage, float throwForce, float boomerangLifeTime)

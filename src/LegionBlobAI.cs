@@ -82,6 +82,8 @@ public class LegionBlobAI : BlobAI
     {
         if(spawnMinionsRelative)
         {
+            // Moved up to this blob's parent, so minions under this blob stay active once it is deactivated.
+            legionMinions.transform.parent = transform.parent;
             legionMinions.transform.position = transform.position;
         } 
         else

@@ -2,6 +2,8 @@ using UnityEngine;
 
 public class LittleBlobAI : BlobAI
 {
+    private int damage = 1;
+
     public override void StunBegan()
     {
         blobStateType = BlobStateType.Stunned;
@@ -31,6 +33,7 @@ public class LittleBlobAI : BlobAI
 
         // set the attack color
         spawned.blobState.AttackableColor = attackableColor;
+        spawned.damage = damage;
 
         spawned.Fire(throwForce);
     }
@@ -49,7 +52,7 @@ public class LittleBlobAI : BlobAI
         // if this object hits the player
         if(collision.transform.tag == "Player")
         {
-            Context.PlayerState.DealDamage(1);
+            Context.PlayerState.DealDamage(damage);
         } else
         {
             // if this object hits the wall

@@ -50,7 +50,7 @@ public class MeleeAttack
     private void OnHitEnemy()
     {
         // The attack sound is cut short when the slash connects.
-        if (attackSoundHandle.IsValid)
+        if (attackSoundHandle != null && attackSoundHandle.IsValid)
         {
             attackSoundHandle.Stop();
         }

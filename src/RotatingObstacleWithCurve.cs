@@ -31,10 +31,10 @@ public class RotatingObstacleWithCurve : MonoBehaviour
   {
     motionTime += speed * Time.deltaTime;
 
-    // Keeps the time within one curve length. Note that length here is the curve's key count, not
-    // its time span.
-    if(motionTime > motionCurve.length)    
-      motionTime -= motionCurve.length;
+    // Keeps the time within the curve's time span, up to its last key.
+    float curveTime = motionCurve[motionCurve.length - 1].time;
+    if(motionTime > curveTime)    
+      motionTime -= curveTime;
     
     var newRotation = transform.eulerAngles;
     // A curve value of 1 is one full turn. For example, 0.25 gives 90 degrees.

@@ -286,6 +286,7 @@ namespace PathFinding
 
          // Initializations
          start.parent = null;
+         start.g = 0;
          // Nodes persist between searches. FinalizePath follows parent links until it reaches
          // null, so the start's parent must be null to end the walk back.
          destination.parent = null;

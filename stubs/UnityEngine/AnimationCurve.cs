@@ -40,6 +40,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The key at index, in time order.</summary>
+        public Keyframe this[int index]
+        {
+            get { return KeysOrEmpty[index]; }
+        }
+
         /// <summary>The number of keys.</summary>
         public int length { get { return KeysOrEmpty.Length; } }
 

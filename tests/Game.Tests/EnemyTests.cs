@@ -222,12 +222,22 @@ public class EnemyTests
         boomerangs[1].DestroySelf();
         EngineHost.RunFor(0.5f);
         Assert.Equal(new[] { false, true, false }, boomerangs.Select(b => b == null));
+
+        // One that hits on its way back plays its whole death, past the end of its lifetime.
+        EngineHost.RunFor(4.4f);
+        boomerangs[0].DestroySelf();
+        EngineHost.RunFor(0.2f);
+        Assert.False(boomerangs[0] == null);
+        EngineHost.RunFor(0.2f);
+        Assert.True(boomerangs[0] == null);
     }
 
     [Fact]
     public void LegionBlobSplitsIntoMinionsThatJumpAtThePlayerAndGoAsOne()
     {
         var blob = Level<LegionBlobAI>(2f);
+        // Minions placed under the legion blob come out when it splits.
+        blob.transform.parent.Find("LegionMinions").SetParent(blob.transform);
         State(blob).DealDamage(1, AttackColor.RED);
         EngineHost.RunFor(3f);
         Assert.False(blob.gameObject.activeSelf);

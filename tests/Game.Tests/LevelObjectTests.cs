@@ -52,6 +52,12 @@ public class LevelObjectTests
         EngineHost.RunFor(1f);
         // Near curve time 1 the curve gives almost a quarter turn.
         Assert.InRange(GameObject.Find("Swinger").transform.eulerAngles.z, 80f, 90f);
+
+        // Two keys 4 s apart: the curve plays through its whole time, not its key count.
+        var swinger = GameObject.Find("Swinger").GetComponent<RotatingObstacleWithCurve>();
+        EngineHost.SetField(swinger, "motionCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(4f, 0.5f)));
+        EngineHost.RunFor(2f);
+        Assert.InRange(swinger.transform.eulerAngles.z, 140f, 175f);
     }
 
     [Fact]

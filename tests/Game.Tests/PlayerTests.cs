@@ -156,6 +156,13 @@ public class PlayerTests
         Press(KeyCode.J);
         EngineHost.RunFor(0.5f);
         Assert.Equal(2, Blob.CurrentHealth);
+
+        // An attack with no sound of its own (none set in the scene) hits as well.
+        EngineHost.SetField(GameContext.Instance.PlayerController.MeleeAttack, "attackSound", string.Empty);
+        Press(KeyCode.J);
+        EngineHost.RunFor(0.5f);
+        Assert.Equal(1, Blob.CurrentHealth);
+        Assert.DoesNotContain(EngineHost.Log, line => line.Contains("NullReferenceException"));
     }
 
     [Fact]
@@ -249,11 +256,14 @@ public class PlayerTests
     public void CollectiblesUnlockWhenProgressIsSavedAndTheFullSetGivesItsHeart()
     {
         PlayerState player = StartLevel();
+        // A painting is shown until it is picked up.
+        Assert.NotNull(GameObject.Find("CollectibleBody"));
         foreach (float x in new[] { 23f, 32f })
         {
             player.transform.position = new Vector3(x, 0.8f, 0f);
             EngineHost.RunFor(0.2f);
         }
+        Assert.Null(GameObject.Find("CollectibleBody"));
         Assert.False(CollectibleSystem.IsCollectibleUnlocked("RedSet", "Red1"));
         GameContext.Instance.LevelState.SaveProgress();
         Assert.True(CollectibleSystem.IsCollectibleUnlocked("RedSet", "Red1"));
