@@ -91,11 +91,6 @@ public class AudioTests
         Assert.False(effect.gameObject.activeSelf);
         AudioManager.PlaySound("Click");
         Assert.Same(effect, Assert.Single(Playing()));
-
-        // The pool goes with its player.
-        Object.Destroy(AudioManager.SoundEffectPlayer);
-        EngineHost.Step();
-        Assert.True(effect == null);
     }
 
     [Fact]

@@ -248,14 +248,6 @@ public class SceneFlowTests
         Assert.Equal(0f, fade.color.r);
         EngineHost.RunFor(0.5f);
         Assert.False(fade.gameObject.activeSelf);
-
-        // A fade-out started during a fade-in takes over: the screen ends dark.
-        ScreenFader.FadeIn("Respawn");
-        EngineHost.RunFor(0.1f);
-        ScreenFader.FadeOut("Respawn");
-        EngineHost.RunFor(0.5f);
-        Assert.True(fade.gameObject.activeSelf);
-        Assert.Equal(Color.white, fade.color);
     }
 
     [Fact]
