@@ -140,15 +140,15 @@ public class SaveSystem : MonoBehaviour
     /// </summary>
     public static void ClearSession()
     {
-        LevelStats[] levelStats = new LevelStats[80];
+        LevelStats[] levelStats = new LevelStats[SceneNavigator.TOTAL_LEVELS];
         // The fresh defaults are infinite best time and 0 stars for each of the 80 levels. These
         // are written back after DeleteAll so the session still has the keys that other code
         // reads.
         levelStats.Populate (new LevelStats (float.PositiveInfinity, 0));
         SaveSystem.Session.DeleteAll ();
-        SaveSystem.Session.Set ("Game.LevelStats", levelStats);
-        SaveSystem.Session.Set ("Game.LevelProgress", 0);
-        SaveSystem.Session.Set ("Game.TotalStars", 0);
+        SaveSystem.Session.Set (SaveKeyCollection.GAME_LEVEL_STATS, levelStats);
+        SaveSystem.Session.Set (SaveKeyCollection.GAME_LEVEL_PROGRESS, 0);
+        SaveSystem.Session.Set (SaveKeyCollection.GAME_TOTAL_STARS, 0);
         SaveSystem.Session.Set (SaveKeyCollection.GAME_VERSION, ProjectSettings.GameVersion);
     }
 
