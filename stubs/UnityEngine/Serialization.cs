@@ -302,7 +302,7 @@ namespace UnityEngine
     /// <summary>Object.Instantiate: clones GameObject trees, components and ScriptableObjects.</summary>
     internal static class Cloner
     {
-        internal static Object Instantiate(Object original, Transform parent, bool place, Vector3 position, Quaternion rotation)
+        internal static Object Instantiate(Object original, bool place, Vector3 position, Quaternion rotation)
         {
             if (original == null)
             {

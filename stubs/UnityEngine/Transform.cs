@@ -238,13 +238,13 @@ namespace UnityEngine
             return new Vector3(Divide(unrotated.x, localScaleValue.x), Divide(unrotated.y, localScaleValue.y), Divide(unrotated.z, localScaleValue.z));
         }
 
-        // Moves along the object's own axes (Space.Self), as Unity's default does.
         /// <summary>Turns by Euler angles (degrees) about the object's own axes.</summary>
         public void Rotate(Vector3 eulers)
         {
             localRotationValue = localRotationValue * Quaternion.Euler(eulers);
         }
 
+        // Moves along the object's own axes (Space.Self), as Unity's default does.
         public void Translate(Vector3 translation)
         {
             position = position + rotation * translation;
