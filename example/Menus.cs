@@ -92,7 +92,7 @@ public static partial class Scenes
         Set(screen, "worldTitle", Label(panel, "WorldTitle", 0, 400, ""));
         Set(screen, "worldYear", Label(panel, "WorldYear", 0, 350, ""));
         Set(screen, "worldDescription", Label(panel, "WorldDescription", 0, 300, ""));
-        var buttons = new LevelSelectButton[10];
+        var buttons = new LevelSelectButton[SceneNavigator.LEVELS_PER_WORLD];
         for (int i = 0; i < buttons.Length; i++)
         {
             Button button = Button(panel, "Level" + (i + 1), -600 + (i % 5) * 300, i < 5 ? 100 : -100, "", null);
@@ -330,7 +330,7 @@ public static partial class Scenes
         var worlds = new object[titles.Length];
         for (int w = 0; w < titles.Length; w++)
         {
-            int[] times = Enumerable.Range(0, 10).Select(l => 60 + 10 * w + 5 * l).ToArray();
+            int[] times = Enumerable.Range(0, SceneNavigator.LEVELS_PER_WORLD).Select(l => 60 + 10 * w + 5 * l).ToArray();
             worlds[w] = Serialized.New(typeof(WorldData), "World", "title", "World " + (w + 1) + ": " + titles[w],
                 "description", "The " + titles[w].ToLowerInvariant() + " wait for colour.", "year", (1500 + 60 * w).ToString(CultureInfo.InvariantCulture),
                 "lockedIcon", new Sprite("Locked" + (w + 1)), "unlockedIcon", new Sprite("Unlocked" + (w + 1)), "levelCompletionTimes", times);

@@ -23,7 +23,7 @@ public class LevelSelectButton : MonoBehaviour
 
 	public void Initialize( int globalLevelIndex, Sprite lockedIcon, Sprite unlockedIcon )
 	{
-		int globalProgress = SaveSystem.Session.Get<int>( "Game.LevelProgress", 0 );
+		int globalProgress = SaveSystem.Session.Get<int>( SaveKeyCollection.GAME_LEVEL_PROGRESS, 0 );
 		// A level unlocks once saved progress reaches its index and its scene exists. Negative
 		// indexes stay locked.
 		bool isUnlocked = globalLevelIndex >= 0 && globalProgress >= globalLevelIndex;
@@ -40,7 +40,7 @@ public class LevelSelectButton : MonoBehaviour
 		button.interactable = isUnlocked;
 		label.text = LevelIndexToLevelTitle( globalLevelIndex );
 
-		var levelStats = SaveSystem.Session.Get<LevelStats[]>( "Game.LevelStats", null );
+		var levelStats = SaveSystem.Session.Get<LevelStats[]>( SaveKeyCollection.GAME_LEVEL_STATS, null );
 		// The saved stats array must have an entry for every index shown.
 		SetUnlockedStars( levelStats[globalLevelIndex].UnlockedStars );
 	}
@@ -58,7 +58,7 @@ public class LevelSelectButton : MonoBehaviour
 		//Only used on specialized levels.
 		if( goldStar != null )
 		{
-			goldStar.color = ( unlockedStars & ( 1 << 3 ) ) == ( 1 << 3 ) ? goldStarColor : Color.white;
+			goldStar.color = ( unlockedStars & LevelStats.GOLD_STAR ) == LevelStats.GOLD_STAR ? goldStarColor : Color.white;
 		}
 	}
 
@@ -73,8 +73,8 @@ public class LevelSelectButton : MonoBehaviour
 	private string LevelIndexToLevelTitle( int globalLevelIndex )
 	{
 		// Ten levels per world, so index 23 shows "3 - 4".
-		int worldIndex = globalLevelIndex / 10;
-		int levelIndex = globalLevelIndex % 10;
+		int worldIndex = globalLevelIndex / SceneNavigator.LEVELS_PER_WORLD;
+		int levelIndex = globalLevelIndex % SceneNavigator.LEVELS_PER_WORLD;
 		return string.Format( "{0} - {1}", worldIndex + 1, levelIndex + 1 );
 	}
 }

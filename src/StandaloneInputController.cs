@@ -68,7 +68,7 @@ public class StandaloneInputController : InputController
         base.OnStart();
 
         // Without a saved setting the debug menu defaults to allowed.
-        canOpenDebugMenu = SaveSystem.GlobalState.Get<bool>("Debug.AllowDebugMenu", true);
+        canOpenDebugMenu = SaveSystem.GlobalState.Get<bool>(SaveKeyCollection.DEBUG_ALLOW_DEBUG_MENU, true);
     }
 
     public override void OnInputDisabled()

@@ -53,14 +53,14 @@ public class UIControls : MonoBehaviour {
     public void InitializeLayout() {
         // Positions saved by the layout editor override the scene defaults; missing keys keep the
         // scene layout.
-        if (SaveSystem.GlobalState.Has("UI.LeftArrowPosition")) {
-            leftArrow.anchoredPosition = SaveSystem.GlobalState.Get<Vector2>("UI.LeftArrowPosition", Vector2.zero);
+        if (SaveSystem.GlobalState.Has(SaveKeyCollection.UI_LEFT_ARROW_POSITION)) {
+            leftArrow.anchoredPosition = SaveSystem.GlobalState.Get<Vector2>(SaveKeyCollection.UI_LEFT_ARROW_POSITION, Vector2.zero);
         }
-        if (SaveSystem.GlobalState.Has("UI.RightArrowPosition")) {
-            rightArrow.anchoredPosition = SaveSystem.GlobalState.Get<Vector2>("UI.RightArrowPosition", Vector2.zero);
+        if (SaveSystem.GlobalState.Has(SaveKeyCollection.UI_RIGHT_ARROW_POSITION)) {
+            rightArrow.anchoredPosition = SaveSystem.GlobalState.Get<Vector2>(SaveKeyCollection.UI_RIGHT_ARROW_POSITION, Vector2.zero);
         }
-        if (SaveSystem.GlobalState.Has("UI.JumpArrowPosition")) {
-            jumpArrow.anchoredPosition = SaveSystem.GlobalState.Get<Vector2>("UI.JumpArrowPosition", Vector2.zero);
+        if (SaveSystem.GlobalState.Has(SaveKeyCollection.UI_JUMP_ARROW_POSITION)) {
+            jumpArrow.anchoredPosition = SaveSystem.GlobalState.Get<Vector2>(SaveKeyCollection.UI_JUMP_ARROW_POSITION, Vector2.zero);
         }
     }
 

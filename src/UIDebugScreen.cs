@@ -131,7 +131,7 @@ public class UIDebugScreen : MenuState
     public void UnlockAllLevels ()
     {
         // A progress value of 80 matches the size of the stats array written by SaveSystem.ClearSession.
-        SaveSystem.Session.Set ("Game.LevelProgress", 80);
+        SaveSystem.Session.Set (SaveKeyCollection.GAME_LEVEL_PROGRESS, SceneNavigator.TOTAL_LEVELS);
     }
 
     // Button: FillPaintMeterButton

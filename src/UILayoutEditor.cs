@@ -32,18 +32,18 @@ public class UILayoutEditor : MenuState
     {
         // Each arrow is handled independently. Arrows with no saved position fall back to their
         // default position.
-        if (SaveSystem.GlobalState.Has ("UI.LeftArrowPosition"))
-            leftArrow.SetAnchoredPosition (SaveSystem.GlobalState.Get<Vector2> ("UI.LeftArrowPosition", Vector2.zero));
+        if (SaveSystem.GlobalState.Has (SaveKeyCollection.UI_LEFT_ARROW_POSITION))
+            leftArrow.SetAnchoredPosition (SaveSystem.GlobalState.Get<Vector2> (SaveKeyCollection.UI_LEFT_ARROW_POSITION, Vector2.zero));
         else
             leftArrow.ResetPosition ();
 
-        if (SaveSystem.GlobalState.Has ("UI.RightArrowPosition"))
-            rightArrow.SetAnchoredPosition (SaveSystem.GlobalState.Get<Vector2> ("UI.RightArrowPosition", Vector2.zero));
+        if (SaveSystem.GlobalState.Has (SaveKeyCollection.UI_RIGHT_ARROW_POSITION))
+            rightArrow.SetAnchoredPosition (SaveSystem.GlobalState.Get<Vector2> (SaveKeyCollection.UI_RIGHT_ARROW_POSITION, Vector2.zero));
         else
             rightArrow.ResetPosition ();
 
-        if (SaveSystem.GlobalState.Has ("UI.JumpArrowPosition"))
-            jumpArrow.SetAnchoredPosition (SaveSystem.GlobalState.Get<Vector2> ("UI.JumpArrowPosition", Vector2.zero));
+        if (SaveSystem.GlobalState.Has (SaveKeyCollection.UI_JUMP_ARROW_POSITION))
+            jumpArrow.SetAnchoredPosition (SaveSystem.GlobalState.Get<Vector2> (SaveKeyCollection.UI_JUMP_ARROW_POSITION, Vector2.zero));
         else
             jumpArrow.ResetPosition ();
     }
@@ -69,11 +69,11 @@ public class UILayoutEditor : MenuState
     public void SaveLayout ()
     {
         // Save the new values in the global profile
-        SaveSystem.GlobalState.Set ("UI.LeftArrowPosition", leftArrow.AnchoredPosition);
+        SaveSystem.GlobalState.Set (SaveKeyCollection.UI_LEFT_ARROW_POSITION, leftArrow.AnchoredPosition);
         // The positions are written before InitializeLayout so that the game UI can pick up the
         // new values.
-        SaveSystem.GlobalState.Set ("UI.RightArrowPosition", rightArrow.AnchoredPosition);
-        SaveSystem.GlobalState.Set ("UI.JumpArrowPosition", jumpArrow.AnchoredPosition);
+        SaveSystem.GlobalState.Set (SaveKeyCollection.UI_RIGHT_ARROW_POSITION, rightArrow.AnchoredPosition);
+        SaveSystem.GlobalState.Set (SaveKeyCollection.UI_JUMP_ARROW_POSITION, jumpArrow.AnchoredPosition);
 
         // Initialize the game UI to the current layout
         userInterface.InitializeLayout ();
@@ -102,7 +102,7 @@ public class UILayoutEditor : MenuState
 	private void Start ()
 	{
         // Setup the ui scale value from the global save profile
-        uiScale.value = SaveSystem.GlobalState.Get<float> ("UI.Scale", 1.0f);
+        uiScale.value = SaveSystem.GlobalState.Get<float> (SaveKeyCollection.UI_SCALE, 1.0f);
 
         // Add a listener to our ui scale slider
         uiScale.onValueChanged.AddListener (

@@ -47,7 +47,7 @@ public class UILevelSelectPopup : MenuState
 
     public void SetLevelIndex (int globalLevelIndex)
     {
-        LevelStats[] levelStats = SaveSystem.Session.Get<LevelStats[]> ("Game.LevelStats", null);
+        LevelStats[] levelStats = SaveSystem.Session.Get<LevelStats[]> (SaveKeyCollection.GAME_LEVEL_STATS, null);
 
         levelIndex = globalLevelIndex;
         SetLevelTitle (LevelIndexToLevelTitle (globalLevelIndex));
@@ -79,7 +79,7 @@ public class UILevelSelectPopup : MenuState
         {
             silverStars[i].color = (unlockedStars & (1 << i)) == (1 << i) ? silverStarColor : Color.white;
         }
-        goldStar.color = (unlockedStars & (1 << 3)) == (1 << 3) ? goldStarColor : Color.white;
+        goldStar.color = (unlockedStars & LevelStats.GOLD_STAR) == LevelStats.GOLD_STAR ? goldStarColor : Color.white;
     }
 
     /// <summary>
@@ -87,8 +87,8 @@ public class UILevelSelectPopup : MenuState
     /// </summary>
     private string LevelIndexToLevelTitle (int globalLevelIndex)
     {
-        int worldIndex = globalLevelIndex / 10;
-        int levelIndex = globalLevelIndex % 10;
+        int worldIndex = globalLevelIndex / SceneNavigator.LEVELS_PER_WORLD;
+        int levelIndex = globalLevelIndex % SceneNavigator.LEVELS_PER_WORLD;
 
         return string.Format ("Level {0} - {1}", worldIndex + 1, levelIndex + 1);
     }

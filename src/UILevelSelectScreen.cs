@@ -145,7 +145,7 @@ public class UILevelSelectScreen : MenuState
         for (int i = 0; i < levelButtons.Length; i++)
         {
             // Initialize this button
-            int levelIndex = i + worldIndex * 10;
+            int levelIndex = i + worldIndex * SceneNavigator.LEVELS_PER_WORLD;
             // This assumes levelButtons holds ten entries. Example: world 2, button 3 becomes
             // global level 23.
             levelButtons[i].Initialize (levelIndex, data.GetLockedIcon(worldIndex), data.GetUnlockedIcon (worldIndex));

@@ -22,7 +22,7 @@ public class UIList : Selectable, IList<string>, IEnumerable {
     [SerializeField] private ValueChangedEvent onValueChanged;
     IEnumerator IEnumerable.GetEnumerator()
     {
-        return (IEnumerator)options.GetEnumerator();
+        return options.GetEnumerator();
     }
 
     public int Value

@@ -67,9 +67,9 @@ public class UIOptionsScreen : MenuState
             bool isFullscreen   = fullscreen.Value == FULLSCREEN;
             if (res.width != Screen.width || res.height != Screen.height || isFullscreen != Screen.fullScreen)
             {
-                SaveSystem.GlobalState.Set ("Options.WindowWidth", res.width);
-                SaveSystem.GlobalState.Set ("Options.WindowHeight", res.height);
-                SaveSystem.GlobalState.Set ("Options.Fullscreen", isFullscreen);
+                SaveSystem.GlobalState.Set (SaveKeyCollection.OPTIONS_WINDOW_WIDTH, res.width);
+                SaveSystem.GlobalState.Set (SaveKeyCollection.OPTIONS_WINDOW_HEIGHT, res.height);
+                SaveSystem.GlobalState.Set (SaveKeyCollection.OPTIONS_FULLSCREEN, isFullscreen);
                 Screen.SetResolution (res.width, res.height, isFullscreen);
             }
 
@@ -78,7 +78,7 @@ public class UIOptionsScreen : MenuState
             {
                 // Values stored here are booleans and sizes in the global profile. They reach disk
                 // only when GoBack calls SaveGlobalState.
-                SaveSystem.GlobalState.Set ("Options.VSync", vSync.Value == VSYNC_ON);
+                SaveSystem.GlobalState.Set (SaveKeyCollection.OPTIONS_VSYNC, vSync.Value == VSYNC_ON);
                 QualitySettings.vSyncCount = vSync.Value;
             }
         }

@@ -67,7 +67,7 @@ public class UIVictoryScreen : MenuState {
 
         // Assumes the session holds a stats array long enough for any non-negative level index;
         // the null default would throw here.
-        LevelStats[] levelStats = SaveSystem.Session.Get<LevelStats[]>("Game.LevelStats", null);
+        LevelStats[] levelStats = SaveSystem.Session.Get<LevelStats[]>(SaveKeyCollection.GAME_LEVEL_STATS, null);
         int currentLevelIndex = SceneNavigator.GlobalLoadedLevelIndex;
 
         // A negative index means no indexed level is loaded, so placeholder text is shown.
@@ -102,7 +102,7 @@ public class UIVictoryScreen : MenuState {
             silverStars[i].color = (unlockedStars & (1 << i)) == (1 << i) ? silverStarColor : Color.white;
         }
 
-        goldStar.color = ((unlockedStars & (1 << 3)) == (1 << 3)) ? goldStarColor : Color.white;
+        goldStar.color = ((unlockedStars & LevelStats.GOLD_STAR) == LevelStats.GOLD_STAR) ? goldStarColor : Color.white;
     }
 
     void Reset() {
