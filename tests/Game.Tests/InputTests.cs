@@ -9,7 +9,7 @@ using Xunit;
 [Collection("Engine")]
 public class InputTests
 {
-    private static void MenuTestsClick(string name)
+    private static void Click(string name)
     {
         Assert.True(EventSystem.current.Click(MenuCommands.FindActive(name)));
         EngineHost.Step();
@@ -20,7 +20,7 @@ public class InputTests
     {
         GameRun.Start();
         SaveSystem.Session.Set("Game.LevelProgress", 1);
-        MenuTestsClick("PlayButton");
+        Click("PlayButton");
         Swipe(1500, 1350);
         Assert.Equal("World 1: Red Hills", MenuCommands.FindActive("WorldTitle").GetComponent<Text>().text);
         Swipe(1500, 900);

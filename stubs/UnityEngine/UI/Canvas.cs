@@ -14,25 +14,25 @@ namespace UnityEngine
         public Vector2 anchorMin
         {
             get { return m_AnchorMin; }
-            set { Keeping(true, () => m_AnchorMin = value); }
+            set { ChangeKeepingAnchoredPositions(true, () => m_AnchorMin = value); }
         }
 
         public Vector2 anchorMax
         {
             get { return m_AnchorMax; }
-            set { Keeping(true, () => m_AnchorMax = value); }
+            set { ChangeKeepingAnchoredPositions(true, () => m_AnchorMax = value); }
         }
 
         public Vector2 sizeDelta
         {
             get { return m_SizeDelta; }
-            set { Keeping(true, () => m_SizeDelta = value); }
+            set { ChangeKeepingAnchoredPositions(true, () => m_SizeDelta = value); }
         }
 
         public Vector2 pivot
         {
             get { return m_Pivot; }
-            set { Keeping(true, () => m_Pivot = value); }
+            set { ChangeKeepingAnchoredPositions(true, () => m_Pivot = value); }
         }
 
         /// <summary>Position of the pivot relative to the anchors' reference point in the parent.</summary>
@@ -76,7 +76,7 @@ namespace UnityEngine
 
         // Changes the rectangle while this one and every rect below keep their anchored positions,
         // as Unity's layout does when a rectangle changes.
-        internal void Keeping(bool self, System.Action change)
+        internal void ChangeKeepingAnchoredPositions(bool self, System.Action change)
         {
             List<KeyValuePair<RectTransform, Vector2>> kept = new List<KeyValuePair<RectTransform, Vector2>>();
             foreach (GameObject go in SelfAndDescendants())
@@ -160,7 +160,7 @@ namespace UnityEngine
                 return;
             }
             float scale = m_ScaleFactor;
-            rectTransform.Keeping(false, () =>
+            rectTransform.ChangeKeepingAnchoredPositions(false, () =>
             {
                 rectTransform.anchorMin = Vector2.zero;
                 rectTransform.anchorMax = Vector2.zero;
