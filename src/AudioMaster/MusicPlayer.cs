@@ -179,11 +179,11 @@ namespace AudioMaster
 		{
 			if (m_muted)
 			{
-				m_audioSource.volume = NO_FADE;
+				m_audioSource.volume = 0.0f;
 			}
 			else
 			{
-				float trackVolume = m_currentTrack != null ? m_currentTrack.volume : FULL_FADE;
+				float trackVolume = m_currentTrack != null ? m_currentTrack.volume : 1.0f;
 				// Example: track 0.8, setting 0.5, fade 0.25 gives 0.8*0.5*0.75 = 0.3.
 				m_audioSource.volume = trackVolume * m_volume * (FULL_FADE - VolumeFade);
 			}
