@@ -21,7 +21,7 @@ public class CollectiblePickup : Pickup
     hasBeenCollected = false;
     // The unlock is recorded only at the save-progress notification. Picking the item up alone
     // does not unlock it.
-    SubscribeNotification("OnSaveProgress", CallbackFired.Default);
+    SubscribeNotification("OnSaveProgress", NotificationID.Default);
   }
 
   protected override void OnPickedUp()

@@ -84,7 +84,7 @@ public class CutsceneController : TPA_MonoBehaviour
     {
         if (inLevelCutscene && skipIfLevelIsCompleted)
         {
-            int levelProgress = SaveSystem.Session.Get<int>("Game.LevelProgress", 0);
+            int levelProgress = SaveSystem.Session.Get<int>(SaveKeyCollection.GAME_LEVEL_PROGRESS, 0);
 
             if (levelProgress <= SceneNavigator.GlobalLoadedLevelIndex)
             {

@@ -161,9 +161,9 @@ public class LevelState : PRINEFEN_MonoBehaviour {
 		var loadedLevelIndex = SceneNavigator.GlobalLoadedLevelIndex;
 
 		if(loadedLevelIndex >= 0) {
-			var levelStats = SaveSystem.Session.Get<LevelStats[]>("Game.LevelStats", null);
-			var levelProgress = SaveSystem.Session.Get<int>("Game.LevelProgress", 0);
-			var totalStars = SaveSystem.Session.Get<int>("Game.TotalStars", 0);
+			var levelStats = SaveSystem.Session.Get<LevelStats[]>(SaveKeyCollection.GAME_LEVEL_STATS, null);
+			var levelProgress = SaveSystem.Session.Get<int>(SaveKeyCollection.GAME_LEVEL_PROGRESS, 0);
+			var totalStars = SaveSystem.Session.Get<int>(SaveKeyCollection.GAME_TOTAL_STARS, 0);
 			var unlockedStars = levelStats[loadedLevelIndex].UnlockedStars;
 
 			// update level stats
@@ -175,11 +175,11 @@ public class LevelState : PRINEFEN_MonoBehaviour {
 				// 1; the total never drops.
 				totalStars = totalStars + Mathf.Max(LevelStats.CountUnlockedStars(unlockedStars) - LevelStats.CountUnlockedStars(levelStats[loadedLevelIndex]), 0);
 				levelStats[loadedLevelIndex].UnlockedStars = unlockedStars;
-				SaveSystem.Session.Set("Game.TotalStars", totalStars);
+				SaveSystem.Session.Set(SaveKeyCollection.GAME_TOTAL_STARS, totalStars);
 			}
 
 			// Saved progress never moves backward.
-			SaveSystem.Session.Set("Game.LevelProgress", Mathf.Max(levelProgress, SceneNavigator.GetNextPlayableLevelIndex(loadedLevelIndex)));
+			SaveSystem.Session.Set(SaveKeyCollection.GAME_LEVEL_PROGRESS, Mathf.Max(levelProgress, SceneNavigator.GetNextPlayableLevelIndex(loadedLevelIndex)));
 			NotificationCenter.Dispatch("OnSaveProgress", false);
 			SaveSystem.SaveSession();
 		}
@@ -197,22 +197,22 @@ public class LevelState : PRINEFEN_MonoBehaviour {
 
 		// check kill all enemies star
 		if(hasPlayerKilledAllBlobs) {
-			newlyUnlockedStars |= 1 << 0;
+			newlyUnlockedStars |= LevelStats.SILVER_STAR_ONE;
 		}
 
 		// check level complete in required time star
 		if(completionTime <= levelCompletionTime) {
-			newlyUnlockedStars |= 1 << 1;
+			newlyUnlockedStars |= LevelStats.SILVER_STAR_TWO;
 		}
 
 		// check perfect run star
 		if(!hasPlayerDied) {
-			newlyUnlockedStars |= 1 << 2;
+			newlyUnlockedStars |= LevelStats.SILVER_STAR_THREE;
 		}
 
 		// check super star if everything else is unlocked
 		if(hasPlayerKilledAllBlobs && completionTime <= levelCompletionTime && !hasPlayerDied) {
-			newlyUnlockedStars |= 1 << 3;
+			newlyUnlockedStars |= LevelStats.GOLD_STAR;
 		}
 	}
 

@@ -30,7 +30,7 @@ public class LevelText : MonoBehaviour
 				isFading = false;
 				// Only the dependants are destroyed; this object and its text stay unless listed
 				// there.
-				DestroyThis();
+				DestroyDependants();
 			}
 		}
 	}
@@ -42,7 +42,7 @@ public class LevelText : MonoBehaviour
 			isFading = true;
 		}
 	}
-	void DestroyThis()
+	void DestroyDependants()
 	{
 		int i = 0;
 		int count = textDependants.Length;

@@ -1,5 +1,3 @@
-global using CallbackFired = NotificationID;
-
 /// <summary>
 /// The notifications a level script subscribes to; Default for any other by name.
 /// </summary>

@@ -15,7 +15,7 @@ public class PlayGameOnClick : MonoBehaviour {
     private void HandleButtonOnClick() {
         // With no saved progress, the first level loads straight away and the level select screen
         // is skipped.
-        int levelProgress = SaveSystem.Session.Get<int>("Game.LevelProgress", 0);
+        int levelProgress = SaveSystem.Session.Get<int>(SaveKeyCollection.GAME_LEVEL_PROGRESS, 0);
 
         if (levelProgress > 0) {
             mainScreen.SetActive(false);

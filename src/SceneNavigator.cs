@@ -206,7 +206,7 @@ public class SceneNavigator : MonoBehaviour {
 			if(levelScene.IsValid)
 			{
 				Cutscene cutscene = instance.cutscenes.Where((scene) => (scene.LevelIndex == globalLevelIndex)).FirstOrDefault();
-				int levelProgress = SaveSystem.Session.Get<int>("Game.LevelProgress", 0);
+				int levelProgress = SaveSystem.Session.Get<int>(SaveKeyCollection.GAME_LEVEL_PROGRESS, 0);
 
 				SaveSystem.TempState.Set("LevelToLoad", levelScene.SceneName);
 

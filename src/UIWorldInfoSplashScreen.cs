@@ -47,8 +47,8 @@ public class UIWorldInfoSplashScreen : TPA_MonoBehaviour {
     protected override void OnLevelLoadComplete()
     {
         // Levels are grouped ten per world; index 23 shows "World 3 - Level 4".
-        int world = SceneNavigator.GlobalLoadedLevelIndex / 10;
-        int level = SceneNavigator.GlobalLoadedLevelIndex % 10;
+        int world = SceneNavigator.GlobalLoadedLevelIndex / SceneNavigator.LEVELS_PER_WORLD;
+        int level = SceneNavigator.GlobalLoadedLevelIndex % SceneNavigator.LEVELS_PER_WORLD;
         worldInfoLabel.text = string.Format("World {0} - Level {1}", world + 1, level + 1);
     }
 }

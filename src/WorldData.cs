@@ -54,7 +54,7 @@ public class WorldData : MonoBehaviour
     /// </summary>
     public int GetLevelCompletionTime (int globalLevelIndex)
     {
-        return worlds[globalLevelIndex / 10].levelCompletionTimes[globalLevelIndex % 10];
+        return worlds[globalLevelIndex / SceneNavigator.LEVELS_PER_WORLD].levelCompletionTimes[globalLevelIndex % SceneNavigator.LEVELS_PER_WORLD];
     }
 
     private void Awake ()
