@@ -100,7 +100,7 @@ public class CollectibleSet
         }
 
         // IDs from every set share one session set, so collectible IDs must be unique across sets.
-        HashSet<string> unlockedCollectibles = SaveSystem.Session.Get<HashSet<string>>("Game.Collectibles", null);
+        HashSet<string> unlockedCollectibles = SaveSystem.Session.Get<HashSet<string>>(SaveKeyCollection.GAME_COLLECTIBLES, null);
 
         NumberOfUnlockedCollectibles = 0;
 
@@ -135,14 +135,14 @@ public class CollectibleSet
 
             if (collectible != null && !collectible.IsUnlocked)
             {
-                HashSet<string> unlockedCollectibles = SaveSystem.Session.Get<HashSet<string>>("Game.Collectibles", null);
+                HashSet<string> unlockedCollectibles = SaveSystem.Session.Get<HashSet<string>>(SaveKeyCollection.GAME_COLLECTIBLES, null);
 
                 if (unlockedCollectibles == null)
                 {
                     unlockedCollectibles = new HashSet<string>();
                     // The new set goes into the session before the ID is added, so the stored set
                     // receives it.
-                    SaveSystem.Session.Set("Game.Collectibles", unlockedCollectibles);
+                    SaveSystem.Session.Set(SaveKeyCollection.GAME_COLLECTIBLES, unlockedCollectibles);
                 }
 
                 unlockedCollectibles.Add(collectible.ID);

@@ -12,7 +12,7 @@ public class FillPaintMeterAction : TPA_MonoBehaviour
     {
         if (onlyIfLevelNotCompleted)
         {
-            int levelProgress = SaveSystem.Session.Get<int>("Game.LevelProgress", 0);
+            int levelProgress = SaveSystem.Session.Get<int>(SaveKeyCollection.GAME_LEVEL_PROGRESS, 0);
 
             // Saved progress past this level means it was already completed, so the pickup is
             // removed.

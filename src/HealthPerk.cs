@@ -14,8 +14,8 @@ public class HealthPerk : Perk
   {
     // Perk bonuses accumulate in the session store. Applying the same perk twice adds its hearts
     // twice.
-    var currExtraHealth = SaveSystem.Session.Get<int>("Perks.ExtraHearts", 0);
-    SaveSystem.Session.Set("Perks.ExtraHearts", currExtraHealth + this.extraHealth);
+    var currExtraHealth = SaveSystem.Session.Get<int>(SaveKeyCollection.PERKS_EXTRA_HEARTS, 0);
+    SaveSystem.Session.Set(SaveKeyCollection.PERKS_EXTRA_HEARTS, currExtraHealth + this.extraHealth);
   }
 
   public override string ToString()

@@ -42,7 +42,7 @@ public class MeleeAttack
     public void OnInitialize()
     {
         // Progress is the larger of the saved value and the current level's global index.
-        currentProgress = SaveSystem.Session.Get<int>("Game.LevelProgress", 0);
+        currentProgress = SaveSystem.Session.Get<int>(SaveKeyCollection.GAME_LEVEL_PROGRESS, 0);
         currentProgress = Mathf.Max(currentProgress, SceneNavigator.GlobalLoadedLevelIndex);
         meleeTrigger.HitEnemy += OnHitEnemy;
     }

@@ -13,8 +13,8 @@ public class MeleeDamagePerk : Perk
   public override void Apply()
   {
     // The percentage bonuses add together. Two +25 perks store 50, and the total can go above 100.
-    var currDamageBonus = SaveSystem.Session.Get<int>("Perks.MeleeDamageBonus", 0);
-    SaveSystem.Session.Set("Perks.MeleeDamageBonus", currDamageBonus + this.damageBonus);
+    var currDamageBonus = SaveSystem.Session.Get<int>(SaveKeyCollection.PERKS_MELEE_DAMAGE, 0);
+    SaveSystem.Session.Set(SaveKeyCollection.PERKS_MELEE_DAMAGE, currDamageBonus + this.damageBonus);
   }
 
   public override string ToString()

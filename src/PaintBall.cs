@@ -25,15 +25,15 @@ public class PaintBall : MonoBehaviour
     private float selfDistructTime = 5.0f;
 
     /// <summary>
-    /// Facing comes from the sign of position.localScale.x: 1 gives 0 degrees, -1 gives -180, so
+    /// Facing comes from the sign of origin.localScale.x: 1 gives 0 degrees, -1 gives -180, so
     /// the ball points left.
     /// </summary>
-    public static void Spawn(GameObject prefab, Transform position, AttackColor attackColor, float stunTime)
+    public static void Spawn(GameObject prefab, Transform origin, AttackColor attackColor, float stunTime)
     {
-        GameObject obj = Instantiate(prefab, position.position, Quaternion.identity) as GameObject;
-        PaintBall o = obj.GetComponent<PaintBall>();
-        o.transform.eulerAngles = new Vector3(0, 0, position.localScale.x * 90 - 90);
-        o.Fire(attackColor, stunTime);
+        GameObject obj = Instantiate(prefab, origin.position, Quaternion.identity);
+        PaintBall paintBall = obj.GetComponent<PaintBall>();
+        paintBall.transform.eulerAngles = new Vector3(0, 0, origin.localScale.x * 90 - 90);
+        paintBall.Fire(attackColor, stunTime);
     }
 
     private void Fire(AttackColor attackColor, float stunTime)

@@ -95,8 +95,8 @@ public class PaintMeter : MonoBehaviour
     private void Start()
     {
         // The restored value is clamped by the setter and may raise Changed before Initialized.
-        CurrentPaint = SaveSystem.TempState.Get<int>("Player.PaintMeter", 0);
-        currentProgress = SaveSystem.Session.Get<int>("Game.LevelProgress", 0);
+        CurrentPaint = SaveSystem.TempState.Get<int>(SaveKeyCollection.PLAYER_PAINT_METER, 0);
+        currentProgress = SaveSystem.Session.Get<int>(SaveKeyCollection.GAME_LEVEL_PROGRESS, 0);
         currentProgress = Mathf.Max(currentProgress, SceneNavigator.GlobalLoadedLevelIndex);
 
         if (Initialized != null)
@@ -110,7 +110,7 @@ public class PaintMeter : MonoBehaviour
         // Skips saving when the save system is already gone, such as during shutdown.
         if (SaveSystem.Exists)
         {
-            SaveSystem.TempState.Set("Player.PaintMeter", CurrentPaint);
+            SaveSystem.TempState.Set(SaveKeyCollection.PLAYER_PAINT_METER, CurrentPaint);
         }
     }
 }

@@ -75,7 +75,7 @@ public class PlayerController : MonoBehaviour
     private void Start()
     {
         meleeAttack.OnInitialize();
-        meleeAttack.SetDamageBonus(SaveSystem.Session.Get<int>("Perks.MeleeDamageBonus", 0));
+        meleeAttack.SetDamageBonus(SaveSystem.Session.Get<int>(SaveKeyCollection.PERKS_MELEE_DAMAGE, 0));
     }
 
     private void FixedUpdate()

@@ -68,14 +68,12 @@ public class PlayerDropPaintTube : Pickup
   private IEnumerator Blink()
   {   
     var originalColor = spriteRenderer.color;
-    var color = spriteRenderer.color;
     bool blink = true;
 
     while(true)
     {     
-      color = blink ? blinkColor : originalColor;
+      spriteRenderer.color = blink ? blinkColor : originalColor;
       blink = !blink;
-      spriteRenderer.color = color;
 
       // The blink speed must be above zero. Each colour is held for 1 / blinkSpeed seconds.
       yield return new WaitForSeconds(1.0f / blinkSpeed);

@@ -57,7 +57,7 @@ public class PlayerState : MonoBehaviour
     private void Awake()
     {
         playerController = GetComponent<PlayerController>();
-        MaxHealth = maxHealth + SaveSystem.Session.Get<int>("Perks.ExtraHearts", 0);
+        MaxHealth = maxHealth + SaveSystem.Session.Get<int>(SaveKeyCollection.PERKS_EXTRA_HEARTS, 0);
         currentHealth = MaxHealth;
     }
 

@@ -8,6 +8,6 @@ public class ResetPaintMeter : MonoBehaviour
 	private void Start()
 	{
 		// This writes to temporary state when the scene starts.
-		SaveSystem.TempState.Set("Player.PaintMeter", 0);
+		SaveSystem.TempState.Set(SaveKeyCollection.PLAYER_PAINT_METER, 0);
 	}
 }

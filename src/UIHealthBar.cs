@@ -23,8 +23,7 @@ public class UIHealthBar : MonoBehaviour {
         healthFill = Mathf.MoveTowards(healthFill, playerState.CurrentHealth, Time.deltaTime * 10);
 
         for (int i = 0; i < healthImages.Length; i++) {
-            float healthfill = Mathf.Clamp01(healthFill - i);
-            healthImages[i].fillAmount = healthfill;
+            healthImages[i].fillAmount = Mathf.Clamp01(healthFill - i);
             // Slots past MaxHealth are hidden by turning off the image's parent.
             healthImages[i].transform.parent.gameObject.SetActive(i < playerState.MaxHealth);
         }
