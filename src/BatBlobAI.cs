@@ -60,7 +60,7 @@ public class BatBlobAI : BlobAI {
                     playerPositionSaved = Context.PlayerState.transform.position;
                     // Faces the saved player position and tilts toward it; 90 * (1 - scale.x) adds
                     // 180 degrees when facing right (scale -1) and nothing when facing left.
-                    transform.localScale = new Vector3(Mathf.Sign(transform.position.x - Context.PlayerState.transform.position.x), FACING_LEFT, FACING_LEFT);
+                    transform.localScale = new Vector3(Mathf.Sign(transform.position.x - Context.PlayerState.transform.position.x), 1f, 1f);
                     transform.eulerAngles = new Vector3(0, 0, 90 * (1 - transform.localScale.x) + Vector2.SignedAngle(Vector3.left, Context.PlayerState.transform.position - transform.position));
                     animator.SetTrigger("isAttacking");
                 }
@@ -68,7 +68,7 @@ public class BatBlobAI : BlobAI {
                 if (IsPlayerVisible()) {
                     blobStateType = BlobStateType.Attacking;
                     playerPositionSaved = Context.PlayerState.transform.position;
-                    transform.localScale = new Vector3(Mathf.Sign(transform.position.x - Context.PlayerState.transform.position.x), FACING_LEFT, FACING_LEFT);
+                    transform.localScale = new Vector3(Mathf.Sign(transform.position.x - Context.PlayerState.transform.position.x), 1f, 1f);
                     transform.eulerAngles = new Vector3(0, 0, 90 * (1 - transform.localScale.x) + Vector2.SignedAngle(Vector3.left, Context.PlayerState.transform.position - transform.position));
                     animator.SetTrigger("isAttacking");
                 }
@@ -93,9 +93,9 @@ public class BatBlobAI : BlobAI {
     }
 
     public override void MoveWayPoint() {
-        // FACING_LEFT is 1 here, so a waypoint counts as reached within one unit of full 2D
-        // distance; patrolWaypoints must not be empty.
-        if ((patrolWaypoints[waypointGoal].transform.position - transform.position).magnitude < FACING_LEFT) {
+        // A waypoint counts as reached within one unit of full 2D distance; patrolWaypoints must
+        // not be empty.
+        if ((patrolWaypoints[waypointGoal].transform.position - transform.position).magnitude < 1f) {
             waypointGoal++;
             if (waypointGoal == patrolWaypoints.Count) {
                 waypointGoal = 0;
@@ -225,7 +225,7 @@ public class BatBlobAI : BlobAI {
     {
         blobStateType = BlobStateType.Return;
         movementSpeed = returnSpeed;
-        transform.localScale = new Vector3(Mathf.Sign(transform.position.x - patrolPositionSaved.x), FACING_LEFT, FACING_LEFT);
+        transform.localScale = new Vector3(Mathf.Sign(transform.position.x - patrolPositionSaved.x), 1f, 1f);
     }
 
     private void OnHurtAnimationCompleted() {

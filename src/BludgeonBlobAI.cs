@@ -111,7 +111,7 @@ public class BludgeonBlobAI : BlobAI {
         // ATTACK_RANGE units in front of it.
         return (CheckDirection(FACING_LEFT, -(Context.PlayerState.transform.position.x - transform.position.x)) || 
             CheckDirection(FACING_RIGHT, Context.PlayerState.transform.position.x - transform.position.x)) &&
-            Mathf.Abs(Context.PlayerState.transform.position.y - transform.position.y) < 2;
+            Mathf.Abs(Context.PlayerState.transform.position.y - transform.position.y) < ATTACK_RANGE_HEIGHT;
     }
 
     private bool CheckDirection(int direction, float dist) {

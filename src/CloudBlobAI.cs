@@ -83,7 +83,7 @@ public class CloudBlobAI : BlobAI
         {
             this.SwitchToPatrolling();
         }
-        else if (Mathf.Abs(Context.PlayerState.transform.position.x - this.transform.position.x) <= 2.0f)
+        else if (Mathf.Abs(Context.PlayerState.transform.position.x - this.transform.position.x) <= MELEE_RANGE)
         {
             this.SwitchToAttacking();
         }
@@ -143,7 +143,7 @@ public class CloudBlobAI : BlobAI
     {
         // Flips when the target lies behind the current facing. Example: scale 1 (left) with the
         // target at a larger x flips to -1.
-        if ((this.transform.localScale.x == 1 && check > this.transform.position.x) || (this.transform.localScale.x == -1 && check < this.transform.position.x))
+        if ((this.transform.localScale.x == FACING_LEFT && check > this.transform.position.x) || (this.transform.localScale.x == FACING_RIGHT && check < this.transform.position.x))
         {
             this.transform.localScale = new Vector3(this.transform.localScale.x * -1f, 1f, 1f);
         }
@@ -174,14 +174,14 @@ public class CloudBlobAI : BlobAI
     }
 
     /// <summary>
-    /// Probably an animation event; it damages only if the player is still within reach when the
+    /// Called by the attack animation; it damages only if the player is still within reach when the
     /// whip lands.
     /// </summary>
     public void WhipAttack()
     {
         if (Mathf.Abs(Context.PlayerState.transform.position.x - this.transform.position.x) < MELEE_RANGE)
         {
-            if (Mathf.Abs(Context.PlayerState.transform.position.y - this.transform.position.y) < 2f)
+            if (Mathf.Abs(Context.PlayerState.transform.position.y - this.transform.position.y) < ATTACK_RANGE_HEIGHT)
             {
                 this.DealDamage();
             }

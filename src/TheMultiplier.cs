@@ -418,7 +418,7 @@ public class TheMultiplier : BlobAI
     {
         // Picks the patrol point from the current facing, so the patrol starts in the direction
         // the blob already looks.
-        if (transform.localScale.x == 1)
+        if (transform.localScale.x == FACING_LEFT)
         {
             pathTarget = patrolWaypoints[0].gameObject;
         }
@@ -474,12 +474,12 @@ public class TheMultiplier : BlobAI
     {
         // OverlapArea takes two opposite corners, not a size: top-left here and, on the next line,
         // bottom-right GROUND_CHECK_OFFSET below the feet.
-        Vector2 castPos = new Vector2(mainCollider.bounds.center.x - mainCollider.bounds.extents.x + xOffset,
+        Vector2 topLeft = new Vector2(mainCollider.bounds.center.x - mainCollider.bounds.extents.x + xOffset,
                                         mainCollider.bounds.center.y + mainCollider.bounds.extents.y);
-        Vector2 boxSize = new Vector2(mainCollider.bounds.center.x + mainCollider.bounds.extents.x + xOffset,
+        Vector2 bottomRight = new Vector2(mainCollider.bounds.center.x + mainCollider.bounds.extents.x + xOffset,
                                         mainCollider.bounds.center.y - (mainCollider.bounds.extents.y + GROUND_CHECK_OFFSET));
 
-        return Physics2D.OverlapArea(castPos, boxSize, obstaclesMask);
+        return Physics2D.OverlapArea(topLeft, bottomRight, obstaclesMask);
     }
     
     // Switches the state of the blob to patrolling
@@ -608,7 +608,7 @@ public class TheMultiplier : BlobAI
         // ATTACK_RANGE (30), so farther throws arc higher.
         throwDirection = new Vector2(-transform.localScale.x, Mathf.Abs(transform.position.x - Context.PlayerState.transform.position.x) / ATTACK_RANGE);
         // Force is 20 × (10 + dx); for example, dx = 15 gives 500 along direction (±1, 0.5).
-        forceModule = THROW_FORCE * (UNSAFE_FALL_MAX_HEIGHT + Mathf.Abs(transform.position.x - Context.PlayerState.transform.position.x));
+        forceModule = THROW_FORCE * (10f + Mathf.Abs(transform.position.x - Context.PlayerState.transform.position.x));
         throwForce = throwDirection * forceModule;
 
         // Above 10 health it spits little blobs, and at 10 or below it spits unstable ones, in

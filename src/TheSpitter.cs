@@ -549,8 +549,8 @@ public class TheSpitter : BlobAI
     private void FaceTarget(float targetX)
     {
         // Flips only when the target is on the side the blob is not facing, since +1 faces left.
-        if ((transform.localScale.x == 1f && targetX >= transform.position.x) ||
-            (transform.localScale.x == -1f && targetX < transform.position.x))
+        if ((transform.localScale.x == FACING_LEFT && targetX >= transform.position.x) ||
+            (transform.localScale.x == FACING_RIGHT && targetX < transform.position.x))
         {
             transform.localScale = new Vector3(transform.localScale.x * -1, 1f, 1f);
         }
