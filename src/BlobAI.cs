@@ -151,13 +151,13 @@ public abstract class BlobAI : TPA_MonoBehaviour {
     /// </summary>
     protected int FindWaypoint() {
         if(patrolWaypoints.Count > 0) {
-            float minIndex = Mathf.Infinity;
+            float minDistance = Mathf.Infinity;
             int result = 0;
 
             for(int i = 0; i < patrolWaypoints.Count; i++) {
-                float index = Mathf.Abs(patrolWaypoints[i].transform.position.x - transform.position.x);
-                if(index < minIndex) {
-                    minIndex = index;
+                float distance = Mathf.Abs(patrolWaypoints[i].transform.position.x - transform.position.x);
+                if(distance < minDistance) {
+                    minDistance = distance;
                     result = i;
                 }
             }

@@ -44,7 +44,7 @@ public class EnemyBoomerang : TPA_MonoBehaviour
     public static void Spawn(EnemyBoomerang prefab, Vector3 spawnBasePosition, float localScaleX, AttackColor attackColor, int direction, int damage, float throwForce, float boomerangLifeTime)
     {
         //Set boomerang to face forwards.
-        var boomerang = Instantiate(prefab, spawnBasePosition - Vector3.right * direction, Quaternion.identity) as EnemyBoomerang;
+        var boomerang = Instantiate(prefab, spawnBasePosition - Vector3.right * direction, Quaternion.identity);
         boomerang.transform.eulerAngles = new Vector3(0, 0, localScaleX * 90 - 90);
 
         boomerang.Fire(attackColor, direction, damage, throwForce, boomerangLifeTime);

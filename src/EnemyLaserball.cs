@@ -21,7 +21,7 @@ public class EnemyLaserball : MonoBehaviour
     public static void Spawn(EnemyLaserball prefab, Vector3 spawnBasePosition, float localScaleX, 
                     AttackColor attackColor, Vector3 targetDir, int damage ,float throwForce)
     {
-        EnemyLaserball spawnedObj = Instantiate(prefab, spawnBasePosition, Quaternion.identity) as EnemyLaserball;
+        EnemyLaserball spawnedObj = Instantiate(prefab, spawnBasePosition, Quaternion.identity);
         // A localScaleX of 1 gives 0 degrees and -1 gives -180 degrees.
         spawnedObj.transform.eulerAngles = new Vector3(0f, 0f, localScaleX * 90f - 90f);
         spawnedObj.Fire(attackColor, targetDir, damage, throwForce);

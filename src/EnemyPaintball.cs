@@ -22,7 +22,7 @@ public class EnemyPaintball : MonoBehaviour
     public static void Spawn(EnemyPaintball prefab, Vector3 spawnBasePosition, float localScaleX, AttackColor attackColor, int direction, int damage, float throwForce = 1000)
     {
         //Set projectile to face forwards.
-        var paintball = Instantiate(prefab, spawnBasePosition - Vector3.right * direction, Quaternion.identity) as EnemyPaintball;
+        var paintball = Instantiate(prefab, spawnBasePosition - Vector3.right * direction, Quaternion.identity);
         paintball.transform.eulerAngles = new Vector3(0, 0, localScaleX * 90 - 90);
 
         paintball.Fire(attackColor, direction, damage, throwForce);

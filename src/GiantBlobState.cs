@@ -40,13 +40,13 @@ public class GiantBlobState : BlobState
             if(giantBlobAI.BlobStateTYPE == BlobStateType.Stunned)
             {
                 // Ceiling means a stunned hit of 1 with multiplier 1.5 deals 2 damage.
-                processDamage = (int)Mathf.CeilToInt(stunnedDamageMultiplier * damage);
+                processDamage = Mathf.CeilToInt(stunnedDamageMultiplier * damage);
             }
             else
             {
                 // With multiplier 0.5, a hit of 1 still deals 1 and a hit of 3 deals 2, so any
                 // matching hit removes at least one point.
-                processDamage = (int)Mathf.CeilToInt(normalDamageMultiplier * damage);
+                processDamage = Mathf.CeilToInt(normalDamageMultiplier * damage);
             }
 
             CurrentHealth -= processDamage;

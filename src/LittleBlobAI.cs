@@ -26,7 +26,7 @@ public class LittleBlobAI : BlobAI
     public static void Spawn(LittleBlobAI prefab, Vector3 spawnBasePosition, float localScaleX, AttackColor attackableColor, int direction, int damage, Vector2 throwForce)
     {
         // Spawns one unit behind the throw direction.
-        LittleBlobAI spawned = Instantiate(original: prefab, position: spawnBasePosition - (Vector3.right * direction), rotation: Quaternion.identity) as LittleBlobAI;
+        LittleBlobAI spawned = Instantiate(original: prefab, position: spawnBasePosition - (Vector3.right * direction), rotation: Quaternion.identity);
 
         // set the rotation
         spawned.transform.eulerAngles = new Vector3(0, 0 ,(localScaleX * 90) -90);

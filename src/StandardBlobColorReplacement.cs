@@ -46,7 +46,7 @@ public class StandardBlobColorReplacement : MonoBehaviour, IBlobColorHandler, IS
     {
         if(spriteRenderer != null)
         {
-            spriteRenderer.color = (Color)ColorUtils.AttackColorToColor(attackableColor);
+            spriteRenderer.color = ColorUtils.AttackColorToColor(attackableColor);
         }
     }
 

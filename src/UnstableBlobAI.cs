@@ -80,12 +80,12 @@ public class UnstableBlobAI : BlobAI
     {
         // Spawned one unit behind the base position along the given direction, and rotated 0 or
         // -180 degrees from localScaleX of 1 or -1.
-        var newPaintball = Instantiate(prefab, spawnBasePosition - Vector3.right * direction, Quaternion.identity) as UnstableBlobAI;
-        newPaintball.transform.eulerAngles = new Vector3(0, 0, localScaleX * 90f - 90f);
+        var spawned = Instantiate(prefab, spawnBasePosition - Vector3.right * direction, Quaternion.identity);
+        spawned.transform.eulerAngles = new Vector3(0, 0, localScaleX * 90f - 90f);
 
-        newPaintball.blobState.AttackableColor = attackableColor;
+        spawned.blobState.AttackableColor = attackableColor;
 
-        newPaintball.Fire(throwForce);
+        spawned.Fire(throwForce);
     }
 
     private void Fire(Vector2 throwForce)

@@ -80,7 +80,7 @@ namespace PathFinding
 
          Node otherNode = other as Node;
 
-         if (otherNode == (Node)null)
+         if (otherNode == null)
          {
             return false;
          }
@@ -97,7 +97,7 @@ namespace PathFinding
       /// <returns>True/False are the nodes equal</returns>
       public bool Equals(Node other)
       {
-         if (other == (Node)null)
+         if (other == null)
          {
             return false;
          }
