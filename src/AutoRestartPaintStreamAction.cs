@@ -30,7 +30,7 @@ public class AutoRestartPaintStreamAction : MonoBehaviour
     }
 
     /// <summary>
-    /// Receives no calls from these files; with no calls, the restart time stays negative.
+    /// Called by the stream's closing animation event.
     /// </summary>
     private void OnPaintStreamClosed()
     {

@@ -6,9 +6,6 @@ using UnityEngine;
 /// </summary>
 public class ColorMaskSettings : MonoBehaviour 
 {
-	/// <summary>
-	/// These constants are not read by this class.
-	/// </summary>
 	public const float MIN_ASPECT_RATIO = 1f;
 	public const float MAX_ASPECT_RATIO = 1.5f;
 	public const float DESIRED_ASPECT_RATIO = 1f;

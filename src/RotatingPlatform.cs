@@ -35,13 +35,13 @@ public class RotatingPlatform : MonoBehaviour
     }
   }
 
-  private IEnumerator Rotate(Transform playerPosition)
+  private IEnumerator Rotate(Transform playerTransform)
   {
     this.isRotating = true;
     yield return new WaitForSeconds(rotationDelay);    
     // The platform tips away from the player's side: -90 degrees when the player is at or right of
     // centre, +90 when left. The player's position is sampled after the delay.
-    yield return StartCoroutine(RotateTowards(GetTargetRotation(playerPosition.position)));
+    yield return StartCoroutine(RotateTowards(GetTargetRotation(playerTransform.position)));
     yield return new WaitForSeconds(resetDelay);
     yield return StartCoroutine(RotateTowards(Quaternion.Euler(0.0f, 0.0f, 0.0f)));
     this.isRotating = false;

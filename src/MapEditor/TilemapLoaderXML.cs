@@ -267,17 +267,17 @@ namespace MapEditor
 			if ( uint.TryParse( str, out outUint ) )
 			{
 				flip = 0;
-				if ((outUint & 2147483648) != 0)
+				if ((outUint & TilemapLayer.HORIZONTAL_FLIP_FLAG) != 0)
 				{
-					flip = flip | 2147483648;
+					flip = flip | TilemapLayer.HORIZONTAL_FLIP_FLAG;
 				}
-				if ((outUint & 1073741824) != 0)
+				if ((outUint & TilemapLayer.VERTICAL_FILP_FLAG) != 0)
 				{
-					flip = flip | 1073741824;
+					flip = flip | TilemapLayer.VERTICAL_FILP_FLAG;
 				}
-				if ((outUint & 536870912) != 0)
+				if ((outUint & TilemapLayer.DIAGONAL_FLIP_FLAG) != 0)
 				{
-					flip = flip | 536870912;
+					flip = flip | TilemapLayer.DIAGONAL_FLIP_FLAG;
 				}
 				tile = outUint & 536870911;
 			}

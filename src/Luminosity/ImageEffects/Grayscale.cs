@@ -40,7 +40,7 @@ namespace Luminosity.ImageEffects
                 if (SaveSystem.Exists)
                 {
                     var levelIndex = SceneNavigator.GlobalLoadedLevelIndex;
-                    var savedProgress = SaveSystem.Session.Get<int>("Game.LevelProgress", 0);
+                    var savedProgress = SaveSystem.Session.Get<int>(SaveKeyCollection.GAME_LEVEL_PROGRESS, 0);
 
                     // Grayscale stays on only for level indices from zero to saved progress;
                     // levels past the player's progress, or negative indices, render in colour.
